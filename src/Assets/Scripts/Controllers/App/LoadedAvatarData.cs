@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LoadedAvatarData 
+{
+    public Texture2D Texture;
+    public string Id;
+}

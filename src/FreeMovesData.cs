@@ -1,0 +1,30 @@
+using JsonObject;
+using System;
+
+public class FreeMovesData 
+{
+    private const string CHECK_TIME_KEY = "CheckTime";
+    private const string ATTEMPTS_COUNT_KEY = "AttemptsCount";
+
+	public DateTime CheckTime;
+	public int AttemptsCount;
+
+	public FreeMovesData()
+	{
+		CheckTime = DateTime.Now;
+	}
+
+	public FreeMovesData(JSON json)
+	{
+		CheckTime = DateTime.Parse(json.ToString(CHECK_TIME_KEY));
+		AttemptsCount = json.ToInt(ATTEMPTS_COUNT_KEY);
+	}
+
+	public JSON ToJsonObject()
+	{
+		JSON jSON = new JSON();
+		jSON.fields.Add(CHECK_TIME_KEY, CheckTime);
+		jSON.fields.Add(ATTEMPTS_COUNT_KEY, AttemptsCount);
+		return jSON;
+	}
+}

@@ -1,0 +1,10 @@
+public class VKUploadServerRoot
+{
+	public VKUploadServer response;
+
+	public void ReadFromJson(JsonObject.JSON jsonObject)
+	{
+		response = new VKUploadServer();
+		response.ReadFromJson(jsonObject.ToJSON("response"));
+	}
+}

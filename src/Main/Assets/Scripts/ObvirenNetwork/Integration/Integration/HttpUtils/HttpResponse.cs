@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace IntegrationData.HttpUtils
+{
+	public class HttpResponse
+	{
+		public WWW www;
+
+		public HttpResponseType Type;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace ServerDataModel {
+	public class Packages {
+	}
+}

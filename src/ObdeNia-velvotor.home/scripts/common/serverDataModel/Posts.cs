@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace ServerDataModel {
+	public class Posts {
+
+	}
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+public class FriendsListResponse : BaseResponse {
+    public List<SocialProfile> FriendsList;
+
+    public FriendsListResponse() {
+    }
+}

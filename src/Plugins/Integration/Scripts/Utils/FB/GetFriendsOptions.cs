@@ -1,0 +1,6 @@
+public class GetFriendsOptions {
+    public bool InApp;
+
+    public GetFriendsOptions() {
+    }
+}

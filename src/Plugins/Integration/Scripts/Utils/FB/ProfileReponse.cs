@@ -1,0 +1,6 @@
+public class ProfileResponse : BaseResponse {
+    public SocialProfile Profile;
+
+    public ProfileResponse() {
+    }
+}

@@ -1,0 +1,7 @@
+using SocialArea;
+using UnityEngine;
+
+public class MiniTopLevelWindow : MiniTopController 
+{
+    
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum LevelTurorials
+{
+    Level1          =   0,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum LevelWindowSocialMode
+{
+    Online = 0,
+    Invite,
+    Offline,
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum LifebuoyType
+{
+    Red         = 0,
+    Blue        = 1,
+}

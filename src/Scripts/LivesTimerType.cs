@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum LivesTimerType
+{
+    Limited         = 0,
+    Unlimited       = 1,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum LoginResponseStep
+{
+    Login,
+    GetInvitableFriends,
+    GetInAppFriends,
+    RefreshData,
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum LooseReason
+{
+    Steps = 4,
+    Time = 5,
+}

@@ -1,0 +1,8 @@
+public enum MakeWord2016OfferChipType
+{
+    Free,
+    Default,
+    Fb,
+    Vk,
+    Ok
+}

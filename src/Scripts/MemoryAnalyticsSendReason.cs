@@ -1,0 +1,5 @@
+public enum MemoryAnalyticsSendReason
+{
+    Appstart,
+    SceneLoaded
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum NewYear2016OfferShowReason
+{
+    DailyBonus,
+    LevelLoad,
+}

@@ -1,0 +1,6 @@
+public enum OfferShowCallReason
+{
+    StartOrUnpause = 0,
+    AfterGame,
+    AfterPaywall
+}

@@ -1,0 +1,6 @@
+public enum OfferWindowCallReason
+{
+    MapButton = 0,
+    StartOrUnpause,
+    AfterGame
+}

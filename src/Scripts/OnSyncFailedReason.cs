@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum OnSyncFailedReason
+{
+    Timeout,
+    NoConnection,
+    EmptyResponse,
+    FailInResponse,
+    InvalidJson
+}
