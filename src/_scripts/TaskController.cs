@@ -1042,7 +1042,7 @@ public class TaskController : MonoBehaviour
         }
 
         var wnd = AppController.GetInstance().WindowsController.ShowWindow(windowType) as EndMovesWindow;
-        LooseReason reason = (_currentTask.Terms.Time > 0) ? LooseReason.Time : LooseReason.Moves;
+        LooseReason reason = (_currentTask.Terms.Time > 0) ? LooseReason.Time : LooseReason.Steps;
         wnd.Init(reason, OnEndMovesWindowClosed);        
         _isBuyTimeWindowShowed = true;
     }

@@ -2849,7 +2849,7 @@ public class FieldController : MonoBehaviour
         {
             if (_mainField[I, j] != null)
             {
-                if (_mainField[I, j].Type != ItemType.Empty)
+                if (_mainField[I, j].Type != ItemType.Hole)
                     value = false;
             }
         }
@@ -2874,7 +2874,7 @@ public class FieldController : MonoBehaviour
         {
             if (_mainField[col, i] != null)
             {
-                if (_mainField[col, i].Type != ItemType.Empty)
+                if (_mainField[col, i].Type != ItemType.Hole)
                 {
                     if (!Turtle.CanPress(_mainField[col, i]))
                         value = false;
@@ -2891,7 +2891,7 @@ public class FieldController : MonoBehaviour
         {
             if (_mainField[col, i] != null)
             {
-                if (_mainField[col, i].Type != ItemType.Empty)
+                if (_mainField[col, i].Type != ItemType.Hole)
                 {
                     return _mainField[col, i];
                 }

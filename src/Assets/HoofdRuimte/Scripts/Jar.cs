@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using FiguraLib.Types;
 
 public class Jar : BaseItem
 {

@@ -1,12 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using FiguraLib.Types;
-
-public enum LifebuoyType
-{
-    Red,
-    Blue,
-}
 
 
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using IntegrationData;
+using HttpUtils = IntegrationData.HttpUtils;
 
 public class BaseSocialAdapter: MonoBehaviour
 {

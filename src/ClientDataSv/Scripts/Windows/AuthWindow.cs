@@ -115,7 +115,7 @@ public class AuthWindow : WindowWithClose
             ChangeLayout(WindowMode.Auth);
 
             AuthFailWindow2 window = _windowsController.ShowWindow<AuthFailWindow2>(WindowType.AuthFail2);
-            LangElement langElement = result.currentStep == LoginResponseStep.RefreshData ? LangElement.AuthFailRequestDataText : LangElement.AuthFailCheckDataText;
+            LangElement langElement = result.currentStep == LoginResponseStep.RefreshData ? LangElement.ServerSyncFailed : LangElement.SocialConnectFailed;
             window.Initalize(_selectedNetwork, langElement);
             window.OnWindowDestroy += OnFailWindowClose;
         }

@@ -472,7 +472,7 @@ public class FieldGenerator : MonoBehaviour
 
     private bool CheckFieldGeneration(int i, int j, ItemType type, ItemType[,] arr)
     {
-        if (type == ItemType.Empty)
+        if (type == ItemType.Hole)
             return false;
 
         if (!FieldController.IsFish(type))

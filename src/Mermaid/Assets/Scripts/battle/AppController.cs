@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using AttributeExtensions;
 using UnityEngine.SceneManagement;
 
 public class AppController : MonoBehaviour

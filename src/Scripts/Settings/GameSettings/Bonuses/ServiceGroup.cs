@@ -48,7 +48,7 @@ public class ServiceGroup : MonoBehaviour
                         mailTitle = "Mermaid - Техническая поддержка";
                         break;
                     }
-                case LangType.US:
+                case LangType.EN:
                 default:
                     {
                         email = "Describe your problem: ";

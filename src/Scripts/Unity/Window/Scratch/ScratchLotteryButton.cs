@@ -1,4 +1,3 @@
-using MovementEffects;
 using UnityEngine;
 
 [RequireComponent(typeof(tk2dUIItem))]

@@ -80,7 +80,7 @@ public class LevelWindowSocialPanel : MonoBehaviour
             ChangeLocalizedLayout(_localizedLayouts[0], curLang == LangType.RU, score > 0);
             ChangeLocalizedLayout(_localizedLayouts[1], curLang != LangType.RU, score > 0);
         }
-        else if (mode == LevelWindowSocialMode.Progress)
+        else if (mode == LevelWindowSocialMode.Online)
         {
             _miniTopController.RefreshMiniTop(progress, player, score);
         }

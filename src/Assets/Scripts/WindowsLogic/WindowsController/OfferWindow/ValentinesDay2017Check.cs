@@ -1,5 +1,4 @@
 using System;
-using Extensions;
 using UnityEngine;
 
 public static class ValentinesDay2017Check

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ServerDataModel;
 using UnityEngine;
-using Integration2;
 
 public class SocialWorker : MonoBehaviour
 {

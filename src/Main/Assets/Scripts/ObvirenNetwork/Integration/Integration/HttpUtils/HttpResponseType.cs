@@ -1,0 +1,9 @@
+namespace IntegrationData.HttpUtils
+{
+	public enum HttpResponseType
+	{
+		Success,
+		Error,
+		Timeout
+	}
+}
