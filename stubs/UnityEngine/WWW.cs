@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient, in the background.
 // The setting UNITY_HOSTS (host=127.0.0.1:port,...) sends those host names to this machine; any other
-// host that is not this machine fails at once, so nothing leaves the machine.
+// host that is not this machine fails at once, so nothing leaves the machine. The Host header keeps the
+// name the game asked for, so the local stand-in server knows which service is meant.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,6 +152,7 @@ namespace UnityEngine
                     return;
                 }
                 HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Route(url));
+                request.Headers.Host = new Uri(url).Authority;
                 if (postData != null)
                 {
                     request.Content = new ByteArrayContent(postData);
