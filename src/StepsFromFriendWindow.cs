@@ -13,6 +13,7 @@ public class StepsFromFriendWindow : BaseFriendHelpWindow
         }
         else
         {
+            this._callback = callback;
             this.CloseWindow(false);
         }
     }

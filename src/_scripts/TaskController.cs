@@ -293,7 +293,7 @@ public class TaskController : MonoBehaviour
                     if (!_isInfinityMode)
                         _taskValues.Tasks[TaskType.anyColor]--;
 
-                    if (item.GetSuperType() == SuperType.none)
+                    if (item.GetSuperType() == FigureType.Simple)
                     {
                         ParticlesController.EmmitParticle(item.Coords, type, _taskPanelController.GetTargetPos(TaskType.anyColor), DicreaseDisplayNumberAnyColor);
                     }
@@ -313,7 +313,7 @@ public class TaskController : MonoBehaviour
                     if (!_isInfinityMode)
                         _taskValues.Tasks[type]--;
 
-                    if (item.GetSuperType() == SuperType.none)
+                    if (item.GetSuperType() == FigureType.Simple)
                     {
                         ParticlesController.EmmitParticle(item.Coords, type, _taskPanelController.GetTargetPos(type), DicreaseDispalyedNumber);
                     }
@@ -801,7 +801,7 @@ public class TaskController : MonoBehaviour
         _endBattleResult = UserDataHolder.EndBattle(model);
 
 
-        if (AppController.GetInstance().SpecialMode == SpecialMode.none)
+        if (AppController.GetInstance().SpecialMode == SpecialSeasonMode.None)
         {
             bool isChampion = false;
 
@@ -823,7 +823,7 @@ public class TaskController : MonoBehaviour
 
 
 
-        if (AppController.GetInstance().SpecialMode != SpecialMode.none)
+        if (AppController.GetInstance().SpecialMode != SpecialSeasonMode.None)
             _endBattleResult.IsSpecialSeason = true;
 
         // analytics
@@ -1036,7 +1036,7 @@ public class TaskController : MonoBehaviour
     private void ShowEndMovesWindow()
     {
         WindowType windowType = WindowType.EndMoves;
-        if (AppController.GetInstance().SpecialMode != SpecialMode.none)
+        if (AppController.GetInstance().SpecialMode != SpecialSeasonMode.None)
         {
             windowType = WindowType.EndMovesWindowSpecial;
         }
@@ -1060,15 +1060,6 @@ public class TaskController : MonoBehaviour
 				
 				_isLoose = true;
 				FireOnLevelLooseEvent();
-
-                if (AppController.GetInstance().SpecialMode != SpecialMode.none)
-                {
-                    AppController.GetInstance().WindowsController.ShowWindow(WindowType.LooseWindowSpecial);
-                }
-                else
-                {
-				    AppController.GetInstance().WindowsController.ShowWindow(WindowType.LooseLevel);
-                }
 
 				break;
 			case EndMovesWindowResutType.Purchase:
@@ -1211,7 +1202,7 @@ public class TaskController : MonoBehaviour
 			}
 			if (_taskValues.HasTaskItem(type))
 			{
-				return _currentTask.Tasks[type];
+				return _taskValues.Tasks[type];
 			}
 			else
 				return 0;

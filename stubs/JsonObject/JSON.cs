@@ -35,17 +35,16 @@ namespace JsonObject
         {
         }
 
-        /// <summary>Parses JSON text whose root is an object; empty text gives an empty object, bad text throws JsonException.</summary>
+        /// <summary>Parses JSON text; empty text or a root that is not an object gives an empty object, bad text throws JsonException.</summary>
         public JSON(string text)
         {
             if (string.IsNullOrWhiteSpace(text)) return;
             using (JsonDocument document = JsonDocument.Parse(text, _readOptions))
             {
-                if (document.RootElement.ValueKind != JsonValueKind.Object)
+                if (document.RootElement.ValueKind == JsonValueKind.Object)
                 {
-                    throw new JsonException("The JSON text is not an object: " + document.RootElement.ValueKind);
+                    fields = ((JSON)FromElement(document.RootElement)).fields;
                 }
-                fields = ((JSON)FromElement(document.RootElement)).fields;
             }
         }
 

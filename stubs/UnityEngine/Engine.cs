@@ -106,6 +106,7 @@ namespace UnityEngine
             {
                 DestroyNow(go);
             }
+            bool first = ActiveScene == "";
             ActiveScene = name;
             Action build;
             if (!_sceneBuilders.TryGetValue(name, out build))
@@ -116,7 +117,7 @@ namespace UnityEngine
             {
                 Build(build);
             }
-            foreach (MonoBehaviour behaviour in Behaviours().Where(b => b.isActiveAndEnabled))
+            foreach (MonoBehaviour behaviour in Behaviours().Where(b => !first && b.isActiveAndEnabled))
             {
                 Call(behaviour, "OnLevelWasLoaded", SceneIndex(name));
             }
@@ -278,7 +279,10 @@ namespace UnityEngine
 
         private static Component CreateComponent(GameObject go, Type type)
         {
-            Component component = (Component)Activator.CreateInstance(type, true);
+            // Unity makes a component without calling a constructor that takes arguments.
+            Component component = (Component)(type.GetConstructor(InstanceMembers, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             component._gameObject = go;
             go._components.Add(component);
             return component;

@@ -83,6 +83,11 @@ namespace UnityEngine
             }
         }
 
+        public AssetBundle assetBundle
+        {
+            get { return isDone && _error == null ? AssetBundle.LoadFromMemory(_bytes) : null; }
+        }
+
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
             WWW www = new WWW(url);

@@ -2255,7 +2255,7 @@ public class FieldController : MonoBehaviour
     #region Helpers
     public static bool IsFish(ItemType type)
     {
-        if (type >= ItemType.Bottle && type <= ItemType.Anchor)
+        if (type >= ItemType.FishRed && type <= ItemType.FishWhite)
         {
             return true;
         }

@@ -89,7 +89,7 @@ public class OfferWallCacheData
             var cacheItem = new OfferWallCacheItem();
             cacheItem.ExpirationDate = expirationDate.ToString("yyyy.MM.dd HH:mm:ss");
             cacheItem.ID = bannerId;
-            cacheItem.Path = _cacheBannerPath + bannerId.ToString() + ".jpg";
+            cacheItem.Path = path;
             Items.Add(cacheItem);
         }
     }

@@ -479,7 +479,7 @@ public class TilesDestroyer
 
     private bool IsFish(ItemType type)
     {
-        return type >= ItemType.FishRed && type <= ItemType.FishYellow ? true : false;
+        return type >= ItemType.FishRed && type <= ItemType.FishWhite ? true : false;
     }
 
     private bool IsTurtle(ItemType type)
@@ -489,7 +489,7 @@ public class TilesDestroyer
 
     private bool IsFishOrRun(ItemType type)
     {
-        return type >= ItemType.FishRed && type <= ItemType.FishYellow || type == ItemType.RunFish ? true : false;
+        return type >= ItemType.FishRed && type <= ItemType.FishWhite || type == ItemType.RunFish ? true : false;
     }
 
     private void AddToDamageList(BaseItem item, List<BaseItem> listToDamage, List<BaseItem> centers, 

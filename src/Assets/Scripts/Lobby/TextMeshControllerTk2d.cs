@@ -130,7 +130,7 @@ public class TextMeshControllerTk2d : MonoBehaviour
         }
     }
     
-    public void Commit()
+    public virtual void Commit()
     {
         string newText = FormatText(Text);
         if (TextMesh.text != newText)

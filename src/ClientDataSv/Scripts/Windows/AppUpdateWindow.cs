@@ -35,7 +35,7 @@ public class AppUpdateWindow : BaseWindow
 
     private void DownloadButtonOnClick(tk2dUIItem tk2dUiItem)
     {
-        AppUpdateController.Instance.OpenMarket(AppUpdateCallReason.FromSwitchToMap);
+        AppUpdateController.Instance.OpenMarket(_callReason);
     }
 
     private void OnDestroy()

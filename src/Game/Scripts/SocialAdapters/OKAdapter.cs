@@ -698,6 +698,7 @@ public class OKMobileAdapter : BaseSocialAdapter
             loginData.user_id = profileResponse.Profile.Uid;
             _userID = profileResponse.Profile.Uid;
             response.UserId = _userID;
+            response.AccessToken = _accessToken;
             response.Type = SocialNetworkType.OK;
             SaveLoginData(loginData);
             IsLogined = true;

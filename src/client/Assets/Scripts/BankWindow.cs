@@ -84,7 +84,7 @@ public class BankWindow : WindowWithClose
 	{
 		_reason = reason;
 
-		if (reason == BankWindowReason.Store)
+		if (reason == BankWindowReason.OpenStore)
 		{
 			SendOpenStoreData();
 		}

@@ -126,7 +126,7 @@ public class RateWindow : WindowWithClose
             CloseWithEvent();
         }
 
-        _analytics.SendRateClick(_activeStarsCount + 1);
+        _analytics.SendRateClick(_activeStarsCount);
     }
 
     private void RateSimple()

@@ -201,7 +201,7 @@ public class LevelWinWindow : BaseLevelWindow
 
     protected override void RefreshStarsAndScore()
     {
-        if (_result.levelWinData.Type == BattleType.CLASSIC)
+        if (_result.levelWinData.Type == LevelType.Normal)
         {
             _stars = _result.levelWinData.Stars;
             _score = _result.levelWinData.Points;

@@ -51,6 +51,7 @@ public class LevelWindowSocialPanel : MonoBehaviour
 
     public void RefreshPanel(LevelWindowSocialMode mode, List<FriendProgress> progress, SocialProfile player, int score, bool isRewardAvaliable = false)
     {
+        _mode = mode;
         float backLengthOffset = 0;
         var modeIndex = (int)mode;
 

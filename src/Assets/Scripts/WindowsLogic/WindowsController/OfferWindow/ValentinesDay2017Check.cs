@@ -34,7 +34,7 @@ public static class ValentinesDay2017Check
 				}
 				isOddLevelLoad = !isOddLevelLoad;
 			}
-			else if (reason == ValentinesDay2017OfferShowReason.Daily)
+			else if (reason == ValentinesDay2017OfferShowReason.DailyBonus)
 			{
 				if ((DateTime.Now - lastDailyOpen).Days > 0)
 				{

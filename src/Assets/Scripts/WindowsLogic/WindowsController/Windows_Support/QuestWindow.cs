@@ -61,7 +61,7 @@ public class QuestWindow : BaseInfoWindow
         TaskNodes[1].State = _viralQuestData.SocialNet ? UIElementCompleteState.Completed : UIElementCompleteState.NotCompleted;
         TaskNodes[2].State = _viralQuestData.Friends ? UIElementCompleteState.Completed : UIElementCompleteState.NotCompleted;
 
-		GetButtonStateController.State = IsQuestCompleted() ? UIElementState.Active : UIElementState.Passive;
+		GetButtonStateController.State = IsQuestCompleted() ? UIElementState.Active : UIElementState.Inactive;
 
 		GetButtonTextController.Text = LangManager.GetText(LangElement.BankWindowButton) + " 300";
 		GetButtonTextController.Commit();

@@ -223,6 +223,7 @@ public class SocialWorker : MonoBehaviour
                 loginResponse.UserId = _socialData.UserId;
                 loginResponse.Type = _socialData.Type;
                 loginResponse.AccessToken = _socialData.AccessToken;
+                loginResponse.Code = 10;
                 loginResponse.currentStep = LoginResponseStep.RefreshData;
 
                 RefreshData(loginResponse,

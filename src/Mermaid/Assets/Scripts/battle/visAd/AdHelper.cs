@@ -80,7 +80,7 @@ public static class AdHelper
     {
         var options = new ShowOptions();
         options.pause = true;
-        if (type == AdShowType.Coin)
+        if (type == AdShowType.DefaultCoinsReward)
         {
             options.resultCallback = OnAdShowEndsCoin;
         }

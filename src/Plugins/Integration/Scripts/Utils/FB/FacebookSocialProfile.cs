@@ -1,6 +1,6 @@
 using JsonObject;
 
-public class FacebookSocialProfile {
+public class FacebookSocialProfile : SocialProfile {
     public const string TIME_FORMAT = "MM/dd/yyyy";
     public string first_name;
     public string last_name;
@@ -38,5 +38,13 @@ public class FacebookSocialProfile {
                 }
             }
         }
+        Uid = id;
+        FirstName = first_name;
+        LastName = last_name;
+        PictureUrl = picture.data.url;
+        Sex = gender == "female" ? 1 : gender == "male" ? 2 : 0;
+        City = city;
+        Country = country;
+        NetworkType = SocialNetworkType.Facebook;
     }
 }

@@ -1,0 +1,24 @@
+/// <summary>
+/// A tile of the field: I is the column (left to right), J the row (top to bottom).
+/// </summary>
+public class ItemCoords
+{
+    public int I;
+    public int J;
+
+    public ItemCoords(int i, int j)
+    {
+        I = i;
+        J = j;
+    }
+
+    public bool OnField()
+    {
+        return I >= 0 && I < Constants.TILES_HORIZONTAL && J >= 0 && J < Constants.TILES_VERTICAL;
+    }
+
+    public override string ToString()
+    {
+        return "(" + I + ", " + J + ")";
+    }
+}

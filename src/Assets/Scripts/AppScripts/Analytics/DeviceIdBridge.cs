@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// The device id for analytics and the game server: the Android ID, asked of Android once; where Android gives
+/// none, the device's unique identifier.
+/// </summary>
+public class DeviceIdBridge
+{
+    private string _androidId;
+
+    public string GetAndroidID()
+    {
+        if (string.IsNullOrEmpty(_androidId))
+        {
+            if (Application.platform == RuntimePlatform.Android && !Application.isEditor)
+            {
+                using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (var activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (var resolver = activity.Call<AndroidJavaObject>("getContentResolver"))
+                using (var secure = new AndroidJavaClass("android.provider.Settings$Secure"))
+                {
+                    _androidId = secure.CallStatic<string>("getString", resolver, "android_id");
+                }
+            }
+
+            if (string.IsNullOrEmpty(_androidId))
+            {
+                _androidId = SystemInfo.deviceUniqueIdentifier;
+            }
+        }
+
+        return _androidId;
+    }
+}

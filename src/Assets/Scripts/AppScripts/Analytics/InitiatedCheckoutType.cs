@@ -1,0 +1,6 @@
+public enum InitiatedCheckoutType
+{
+    Bank = 0,
+    Offer,
+    Other,
+}

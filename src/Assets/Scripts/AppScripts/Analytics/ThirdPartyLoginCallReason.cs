@@ -1,0 +1,6 @@
+public enum ThirdPartyLoginCallReason
+{
+    AppStart,
+    FBFriends,
+    Login
+}

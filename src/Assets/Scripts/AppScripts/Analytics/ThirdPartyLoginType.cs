@@ -1,0 +1,8 @@
+public enum ThirdPartyLoginType
+{
+    None,
+    FB,
+    OK,
+    VK,
+    GooglePlayGameService
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// A level's bomb source on an octopus (LevelFieldData.BombTossGenerators): where it sits, how often it tosses,
+/// how many bombs it allows on the field, and the colours and countdowns of its bombs (Types[k] counts Moves[k] moves).
+/// </summary>
+[System.Serializable]
+public class BombTossGenerator
+{
+    public int I;
+    public int J;
+    public int Period = 1;
+    public int MaxBombs = 1;
+    public ItemType[] Types;
+    public int[] Moves;
+
+    public ItemCoords GetPos()
+    {
+        return new ItemCoords(I, J);
+    }
+
+    /// <summary>Tosses on every Period-th move while fewer than MaxBombs are on the field.</summary>
+    public bool CanGenerate(int bombsOnField, int usedMoves)
+    {
+        return bombsOnField < MaxBombs && usedMoves % Mathf.Max(Period, 1) == 0;
+    }
+
+    public ItemType GetRandomizedType()
+    {
+        return Types[Random.Range(0, Types.Length)];
+    }
+
+    public int getMoves(ItemType type)
+    {
+        return Moves[System.Array.IndexOf(Types, type)];
+    }
+}

@@ -1,0 +1,7 @@
+public enum AppUpdateCallReason
+{
+    None = 0,
+    FromSwitchToMap,
+    FromMenuButton,
+    FromUnpauseApp,
+}

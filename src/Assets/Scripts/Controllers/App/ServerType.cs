@@ -1,0 +1,5 @@
+public enum ServerType
+{
+    Release,
+    Test
+}

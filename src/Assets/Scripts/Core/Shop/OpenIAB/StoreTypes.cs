@@ -1,0 +1,4 @@
+public enum StoreTypes
+{
+    Market = 0,
+}

@@ -1,0 +1,12 @@
+public interface IPaymentCheckItem
+{
+    string GetOrderId();
+
+    string GetPackageName();
+
+    string GetProductId();
+
+    string GetToken();
+
+    float GetPrice();
+}

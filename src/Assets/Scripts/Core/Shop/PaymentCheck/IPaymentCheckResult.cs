@@ -1,0 +1,8 @@
+public interface IPaymentCheckResult
+{
+    PaymentCheckResultCode GetCode();
+
+    IPaymentCheckItem GetItem();
+
+    string GetResponceString();
+}

@@ -1,0 +1,32 @@
+/// <summary>
+/// What the level-type panel of the win window shows: the seashells won on the level (one for each of its
+/// normal, jar and time versions passed), the stars of this win, and whether this win brought a new seashell.
+/// </summary>
+public class LevelTypePanelData
+{
+    private readonly int _seashells;
+    private readonly int _stars;
+    private readonly bool _isNewSeashell;
+
+    public LevelTypePanelData(int seashells, int stars, bool isNewSeashell)
+    {
+        _seashells = seashells;
+        _stars = stars;
+        _isNewSeashell = isNewSeashell;
+    }
+
+    public int GetSeashells()
+    {
+        return _seashells;
+    }
+
+    public int GetStars()
+    {
+        return _stars;
+    }
+
+    public bool IsNewSeashell()
+    {
+        return _isNewSeashell;
+    }
+}

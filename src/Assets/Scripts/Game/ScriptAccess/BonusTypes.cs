@@ -1,0 +1,6 @@
+public enum BonusTypes
+{
+    Dolphin = 0,
+    Hoop,
+    Tornado,
+}

@@ -1,0 +1,5 @@
+public enum CrossPromoType
+{
+    FunnyFarm = 0,
+    Goodies,
+}

@@ -1,0 +1,6 @@
+public class BaseOfferWindowInitData
+{
+	public string OfferId;
+	public OfferData OfferData;
+	public OfferWindowCallReason OfferWindowCallReason;
+}

@@ -1,0 +1,6 @@
+public enum ValentinesDay2017OfferShowReason
+{
+	ButtonPressed,
+	LevelLoad,
+	DailyBonus
+}

@@ -1,0 +1,50 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Asks to confirm a switch to another social network (the player is signed in with a different one): yes closes
+/// the window and calls the given action, no or close only closes it.
+/// </summary>
+public class ConfirmWindow : WindowWithClose
+{
+    [SerializeField]
+    private TextMeshController _message;
+
+    [SerializeField]
+    private tk2dUIItem _yesButton;
+
+    [SerializeField]
+    private tk2dUIItem _noButton;
+
+    private Action<tk2dUIItem> _onConfirm;
+
+    public void Init(SocialNetworkType network, Action<tk2dUIItem> onConfirm)
+    {
+        _onConfirm = onConfirm;
+        _message.Text = string.Format(LangManager.GetText(LangElement.ConfirmWindowMessage), Constants.NETWORK_NAMES[network]);
+        _message.Commit();
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        _yesButton.OnClickUIItem += OnYesButtonPressed;
+        _noButton.OnClickUIItem += tk2dOnCloseButtonPressed;
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        _yesButton.OnClickUIItem -= OnYesButtonPressed;
+        _noButton.OnClickUIItem -= tk2dOnCloseButtonPressed;
+    }
+
+    private void OnYesButtonPressed(tk2dUIItem item)
+    {
+        CloseWithEvent();
+        if (_onConfirm != null)
+        {
+            _onConfirm(item);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public enum CrossPromoSource
+{
+	Default = 0,
+	Lives,
+	Paywall,
+}

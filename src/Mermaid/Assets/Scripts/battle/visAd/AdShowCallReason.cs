@@ -1,0 +1,6 @@
+public enum AdShowCallReason
+{
+    Coins = 0,
+    Moves,
+    AfterDailyBonus,
+}

@@ -1,0 +1,5 @@
+public enum AdShowType
+{
+    DefaultCoinsReward = 0,
+    CustomReward,
+}

@@ -1,0 +1,12 @@
+public enum SelectFriendSource
+{
+    Unknown = 0,
+    FriendPanel,
+    MapButton,
+    StartLevelWindowBig,
+    StartLevelWindowSmall,
+    WinLevelWindowBig,
+    WinLevelWindowSmall,
+    Quest,
+    Offer,
+}

@@ -1,0 +1,7 @@
+public enum ViralMode
+{
+    None = 0,
+    Progress,
+    Success,
+    Failed,
+}

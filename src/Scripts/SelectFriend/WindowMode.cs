@@ -1,0 +1,10 @@
+namespace SelectFriend
+{
+    public enum WindowMode
+    {
+        Invite = 0,
+        Lives,
+        Moves,
+        Time,
+    }
+}

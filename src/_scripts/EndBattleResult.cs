@@ -1,0 +1,22 @@
+/// <summary>
+/// What a finished level brought (UserDataHolder.EndBattle): it decides the windows shown after a win.
+/// </summary>
+public class EndBattleResult
+{
+    public LevelEndData levelWinData;
+
+    public int SeashellCount;
+    public bool Seashell;
+
+    public bool IsNewLevel;
+    public bool IsNewSeason;
+    public bool IsPaywallReady;
+    public bool IsFirstWin;
+
+    public bool IsChampion;
+    public bool IsSpecialSeason;
+    public bool FriendSecured;
+
+    public bool IsBonusLevel;
+    public bool Treasure;
+}

@@ -1,0 +1,6 @@
+public enum EndMovesWindowResutType
+{
+    Canceled,
+    Purchase,
+    Free,
+}

@@ -1,0 +1,23 @@
+/// <summary>
+/// The outcome of a played level as it is saved: won or lost, its mode, the score, stars, and what was used and left.
+/// </summary>
+public class LevelEndData
+{
+    public bool IsWin;
+    public LevelType Type;
+    public int Points;
+    public int Season;
+    public int LevelNumber;
+    public TermsData Terms;
+
+    public int Task1Number;
+    public int Task2Number;
+    public int Task3Number;
+
+    public int UsedMoves;
+    public int UsedTime;
+
+    public int Moves;
+    public int Time;
+    public int Stars;
+}

@@ -1,0 +1,8 @@
+public enum BankWindowReason
+{
+    OpenStore = 0,
+    Items,
+    Attempts,
+    Moves,
+    Season,
+}

@@ -1,0 +1,6 @@
+public enum BonusPackageType
+{
+    Package1 = 0,
+    Package2,
+    Package3,
+}

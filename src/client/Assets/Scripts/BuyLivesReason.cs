@@ -1,0 +1,6 @@
+public enum BuyLivesReason
+{
+    Store = 0,
+    Retry,
+    Map,
+}

@@ -1,0 +1,6 @@
+public enum BuyLivesWindowState
+{
+    Full = 0,
+    Free,
+    Paid,
+}

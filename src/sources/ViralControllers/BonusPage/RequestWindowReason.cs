@@ -1,0 +1,6 @@
+public enum RequestWindowReason
+{
+    Lives = 0,
+    Moves,
+    Time,
+}
