@@ -739,6 +739,7 @@ namespace UnityEngine
                     return linked[0];
                 }
                 GameObject blank = new GameObject(name);
+                blank._isAsset = owner._isAsset;
                 blank.transform.SetParent(owner.transform, false);
                 if (type == typeof(GameObject))
                 {

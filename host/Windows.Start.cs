@@ -1,0 +1,111 @@
+// The window prefabs of the start, the menu and the map (level start, season paywall, quest, daily bonus, exit, info, language, settings, app update), as the preloader's inspector lists them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Windows
+{
+    [Windows]
+    private static void Start(List<WindowsController.WindowPrefab> windows)
+    {
+        // No start-window class of its own in src yet: the level window base shows the level and sets the version played.
+        LevelWindow(Add(windows, WindowType.LevelStart, typeof(BaseLevelWindow), "LevelStartWindow"));
+
+        GameObject openSeason = Add(windows, WindowType.OpenSeason, typeof(OpenSeasonWindow));
+        OpenSeasonWindow openSeasonWindow = openSeason.GetComponent<OpenSeasonWindow>();
+        openSeasonWindow.BackgroudLength = new[] { 520f, 600f };
+        openSeasonWindow.PanelPosition = new[] { -40f, -80f };
+
+        GameObject quest = Add(windows, WindowType.Quest, typeof(QuestWindow));
+        QuestWindow questWindow = quest.GetComponent<QuestWindow>();
+        questWindow.TaskNodes = new List<UIStateCompleteController>();
+        foreach (string task in new[] { "LevelsTask", "SocialNetTask", "FriendsTask" })
+        {
+            questWindow.TaskNodes.Add(Scenes.Child<UIStateCompleteController>(quest, task));
+        }
+
+        Add(windows, WindowType.DailyBonus, typeof(DailyBonusWindow));
+        Add(windows, WindowType.DailyBonusCheck, typeof(DailyBonusCheckWindow));
+        Add(windows, WindowType.GameExit, typeof(GameExitWindow));
+        Add(windows, WindowType.Confirm, typeof(ConfirmWindow));
+        Add(windows, WindowType.Info, typeof(InfoWindow));
+        Add(windows, WindowType.Help, typeof(WindowWithClose), "HelpWindow");
+        Add(windows, WindowType.BlockSeason, typeof(WindowWithClose), "BlockSeasonWindow");
+        Add(windows, WindowType.ComingSoon, typeof(WindowWithClose), "ComingSoonWindow");
+
+        // The language button shows the current language's flag on a sprite under it.
+        GameObject settings = Add(windows, WindowType.Settings, typeof(SettingsWindow));
+        SettingsWindow settingsWindow = settings.GetComponent<SettingsWindow>();
+        settingsWindow.LangButton = Scenes.Button(settings, "LangButton");
+        Scenes.Child(settingsWindow.LangButton.gameObject, "Flag", typeof(tk2dSprite));
+
+        // The map shows it when the update server has a newer version; the changes text is measured by its renderer.
+        GameObject appUpdate = Add(windows, WindowType.AppUpdate, typeof(AppUpdateWindow));
+        Scenes.Set(appUpdate.GetComponent<AppUpdateWindow>(), "_message",
+            Scenes.Child(appUpdate, "_message", typeof(TextMeshController), typeof(MeshRenderer)).GetComponent<TextMeshController>());
+
+        // One button per language, in the order of LangType.
+        GameObject language = Add(windows, WindowType.Language, typeof(LanguageWindow));
+        List<LanguageButton> buttons = new List<LanguageButton>();
+        foreach (LangType lang in Enum.GetValues(typeof(LangType)))
+        {
+            buttons.Add(Scenes.Button(language, "Lang" + lang, typeof(LanguageButton)).GetComponent<LanguageButton>());
+        }
+        Scenes.Set(language.GetComponent<LanguageWindow>(), "_buttons", buttons.ToArray());
+    }
+
+    /// <summary>
+    /// The inspector data of a level window (BaseLevelWindow: the start window, the win window): the version buttons
+    /// Normal, Jar and Time with an icon each for "not won" and "won", 3 goal nodes, 3 seashells, and the social panel's
+    /// layouts: its items (0 friends' top, 1 the invite button, 2 the login group) shown per mode (Online, Invite,
+    /// Offline), the RU and EN login layouts, the RU login buttons VK and OK, the EN one Facebook, and the reward icon.
+    /// </summary>
+    public static void LevelWindow(GameObject window)
+    {
+        GameObject types = Scenes.Child(window, "_levelTypePanel", typeof(LevelTypePanel));
+        List<LevelTypeButton> typeButtons = new List<LevelTypeButton>();
+        foreach (LevelType type in new[] { LevelType.Normal, LevelType.Jar, LevelType.Time })
+        {
+            GameObject button = Scenes.Child(types, type + "Button", typeof(StarsLevelTypeButton));
+            Scenes.Set(button.GetComponent<StarsLevelTypeButton>(), "_type", type);
+            Scenes.Set(button.GetComponent<StarsLevelTypeButton>(), "_icons", new[] { Scenes.Child(button, "Icon0"), Scenes.Child(button, "Icon1") });
+            typeButtons.Add(button.GetComponent<StarsLevelTypeButton>());
+        }
+        Scenes.Set(types.GetComponent<LevelTypePanel>(), "_buttons", typeButtons.ToArray());
+
+        GameObject tasks = Scenes.Child(window, "_taskPanel", typeof(TaskPanelSpecial));
+        GameObject nodes = Scenes.Child(tasks, "Nodes");
+        Scenes.Set(tasks.GetComponent<TaskPanelSpecial>(), "_nodesParent", nodes.transform);
+        Scenes.Set(tasks.GetComponent<TaskPanelSpecial>(), "_nodeOffset", new Vector3(120f, 0f, 0f));
+        Scenes.Set(tasks.GetComponent<TaskPanelSpecial>(), "_nodes", new[] { 1, 2, 3 }
+            .Select(i => Scenes.Child<TaskPanelNode>(nodes, "Task" + i)).ToArray());
+
+        GameObject seashells = Scenes.Child(window, "_seashellPanel", typeof(SeashellPanel));
+        Scenes.Set(seashells.GetComponent<SeashellPanel>(), "_seashellsGameObject", new[] { 1, 2, 3 }
+            .Select(i => Scenes.Child(seashells, "Seashell" + i)).ToArray());
+
+        GameObject social = Scenes.Child(window, "_socialPanel", typeof(LevelWindowSocialPanel));
+        LevelWindowSocialPanel panel = social.GetComponent<LevelWindowSocialPanel>();
+        Scenes.Set(panel, "_layoutItems", new[] { Scenes.Child(social, "FriendsTop"), Scenes.Button(social, "InviteButton").gameObject, Scenes.Child(social, "LoginGroup") });
+        Scenes.Set(panel, "_layouts", new[]
+        {
+            new LevelWindowSocialPanelLayout { State = new[] { true, true, false }, BackgroundLength = 260f, InvitePosition = -100f },
+            new LevelWindowSocialPanelLayout { State = new[] { false, true, false }, BackgroundLength = 160f, InvitePosition = 0f },
+            new LevelWindowSocialPanelLayout { State = new[] { false, false, true }, BackgroundLength = 200f, InvitePosition = 0f }
+        });
+        GameObject ruLogin = Scenes.Child(social, "LoginRU");
+        GameObject enLogin = Scenes.Child(social, "LoginEN");
+        Scenes.Set(panel, "_localizedLayouts", new[] { ruLogin, enLogin });
+        // A RU button's index + 1 is its SocialNetworkType: VK, OK, Facebook.
+        Scenes.Set(panel, "_ruAuthButtons", new[] { Scenes.Button(ruLogin, "VKLoginButton"), Scenes.Button(ruLogin, "OKLoginButton"), Scenes.Button(ruLogin, "FBLoginButton") });
+        Scenes.Set(panel, "_enAuthButton", Scenes.Button(enLogin, "FBLoginButton"));
+        Scenes.Set(panel, "_rewardIcons", new[] { Scenes.Child(social, "RewardIcon") });
+
+        BaseLevelWindow levelWindow = window.GetComponent<BaseLevelWindow>();
+        Scenes.Set(levelWindow, "_levelTypePanel", types.GetComponent<LevelTypePanel>());
+        Scenes.Set(levelWindow, "_taskPanel", tasks.GetComponent<TaskPanelSpecial>());
+        Scenes.Set(levelWindow, "_seashellPanel", seashells.GetComponent<SeashellPanel>());
+        Scenes.Set(levelWindow, "_socialPanel", panel);
+    }
+}
