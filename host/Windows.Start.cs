@@ -1,4 +1,4 @@
-// The window prefabs of the start, the menu and the map (level start, season paywall, quest, daily bonus, exit, info, language, settings, app update), as the preloader's inspector lists them.
+// The window prefabs of the start, the menu and the map (level start, season paywall, quest, daily bonus, exit, info, language), as the preloader's inspector lists them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,17 +33,6 @@ public static partial class Windows
         Add(windows, WindowType.Help, typeof(WindowWithClose), "HelpWindow");
         Add(windows, WindowType.BlockSeason, typeof(WindowWithClose), "BlockSeasonWindow");
         Add(windows, WindowType.ComingSoon, typeof(WindowWithClose), "ComingSoonWindow");
-
-        // The language button shows the current language's flag on a sprite under it.
-        GameObject settings = Add(windows, WindowType.Settings, typeof(SettingsWindow));
-        SettingsWindow settingsWindow = settings.GetComponent<SettingsWindow>();
-        settingsWindow.LangButton = Scenes.Button(settings, "LangButton");
-        Scenes.Child(settingsWindow.LangButton.gameObject, "Flag", typeof(tk2dSprite));
-
-        // The map shows it when the update server has a newer version; the changes text is measured by its renderer.
-        GameObject appUpdate = Add(windows, WindowType.AppUpdate, typeof(AppUpdateWindow));
-        Scenes.Set(appUpdate.GetComponent<AppUpdateWindow>(), "_message",
-            Scenes.Child(appUpdate, "_message", typeof(TextMeshController), typeof(MeshRenderer)).GetComponent<TextMeshController>());
 
         // One button per language, in the order of LangType.
         GameObject language = Add(windows, WindowType.Language, typeof(LanguageWindow));
