@@ -14,7 +14,7 @@ public static class Program
         Engine.LoadScene(Scenes.First);
         Console.WriteLine("[host] scene \"" + Engine.ActiveScene + "\"");
         Run(3f);
-        Console.WriteLine("[host] commands: click NAME, wait SECONDS, list, quit");
+        Console.WriteLine("[host] commands: click NAME, wait SECONDS, list, pause, resume, quit");
         bool quit = false;
         string line;
         while (!quit && !Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -35,6 +35,11 @@ public static class Program
                 case "wait":
                     float seconds;
                     Run(float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) ? seconds : AfterCommand);
+                    break;
+                case "pause":
+                case "resume":
+                    Engine.Pause(words[0] == "pause");
+                    Run(AfterCommand);
                     break;
                 case "list":
                     Console.WriteLine("[host] can be clicked in \"" + Engine.ActiveScene + "\":");

@@ -43,7 +43,7 @@ public static class Taps
     /// <summary>The active object named name (or whose path ends with name), the newest when several match; else null.</summary>
     public static GameObject Find(string name)
     {
-        return Objects().LastOrDefault(go => go.name == name || PathOf(go).EndsWith("/" + name));
+        return Objects().LastOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name));
     }
 
     /// <summary>The paths of the active objects that have an enabled tk2dUIItem.</summary>

@@ -1,4 +1,4 @@
-// The window prefabs of the start, the menu and the map (level start, season paywall, quest, daily bonus, exit, info, language), as the preloader's inspector lists them.
+// The window prefabs of the start, the menu and the map (level start, season paywall, quest and its reward, daily bonus, exit, info, language), as the preloader's inspector lists them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,8 +9,7 @@ public static partial class Windows
     [Windows]
     private static void Start(List<WindowsController.WindowPrefab> windows)
     {
-        // No start-window class of its own in src yet: the level window base shows the level and sets the version played.
-        LevelWindow(Add(windows, WindowType.LevelStart, typeof(BaseLevelWindow), "LevelStartWindow"));
+        LevelWindow(Add(windows, WindowType.LevelStart, typeof(LevelStartWindow)));
 
         GameObject openSeason = Add(windows, WindowType.OpenSeason, typeof(OpenSeasonWindow));
         OpenSeasonWindow openSeasonWindow = openSeason.GetComponent<OpenSeasonWindow>();
@@ -24,6 +23,15 @@ public static partial class Windows
         {
             questWindow.TaskNodes.Add(Scenes.Child<UIStateCompleteController>(quest, task));
         }
+        // The get button's state controller makes it tappable only while all the tasks are done.
+        questWindow.GetButton = Scenes.Button(quest, "GetButton", typeof(UIStateController));
+        questWindow.GetButtonStateController = questWindow.GetButton.GetComponent<UIStateController>();
+        Scenes.Set(questWindow.GetButtonStateController, "ClickHandler", questWindow.GetButton);
+
+        // The reward of the viral quest (and of the video on the map): one coin node, or up to 3 rewards side by side.
+        GameObject reward = Add(windows, WindowType.Reward, typeof(RewardWindow));
+        Scenes.Set(reward.GetComponent<RewardWindow>(), "_singlePanel", AddRewardPanel<SingleCoinRewardNode>(reward, "SinglePanel", 1));
+        Scenes.Set(reward.GetComponent<RewardWindow>(), "_multiplePanel", AddRewardPanel<BaseRewardNode>(reward, "MultiplePanel", 4));
 
         Add(windows, WindowType.DailyBonus, typeof(DailyBonusWindow));
         Add(windows, WindowType.DailyBonusCheck, typeof(DailyBonusCheckWindow));
@@ -46,9 +54,10 @@ public static partial class Windows
 
     /// <summary>
     /// The inspector data of a level window (BaseLevelWindow: the start window, the win window): the version buttons
-    /// Normal, Jar and Time with an icon each for "not won" and "won", 3 goal nodes, 3 seashells, and the social panel's
-    /// layouts: its items (0 friends' top, 1 the invite button, 2 the login group) shown per mode (Online, Invite,
-    /// Offline), the RU and EN login layouts, the RU login buttons VK and OK, the EN one Facebook, and the reward icon.
+    /// Normal (its icons Stars0..Stars3 for the stars won), Jar and Time (an icon each for "not won" and "won"), 3 goal
+    /// nodes, 3 seashells, and the social panel's layouts: its items (0 friends' top, 1 the invite button, 2 the login
+    /// group) shown per mode (Online, Invite, Offline), the RU and EN login layouts, the RU login buttons VK and OK, the
+    /// EN one Facebook, and the reward icon.
     /// </summary>
     public static void LevelWindow(GameObject window)
     {
@@ -56,10 +65,13 @@ public static partial class Windows
         List<LevelTypeButton> typeButtons = new List<LevelTypeButton>();
         foreach (LevelType type in new[] { LevelType.Normal, LevelType.Jar, LevelType.Time })
         {
-            GameObject button = Scenes.Child(types, type + "Button", typeof(StarsLevelTypeButton));
-            Scenes.Set(button.GetComponent<StarsLevelTypeButton>(), "_type", type);
-            Scenes.Set(button.GetComponent<StarsLevelTypeButton>(), "_icons", new[] { Scenes.Child(button, "Icon0"), Scenes.Child(button, "Icon1") });
-            typeButtons.Add(button.GetComponent<StarsLevelTypeButton>());
+            // The normal version's button shows the stars won (icon i for i stars), the others whether they are won.
+            bool stars = type == LevelType.Normal;
+            GameObject button = Scenes.Child(types, type + "Button", stars ? typeof(StarsLevelTypeButton) : typeof(LevelTypeButton));
+            LevelTypeButton typeButton = button.GetComponent<LevelTypeButton>();
+            Scenes.Set(typeButton, "_type", type);
+            Scenes.Set(typeButton, "_icons", Enumerable.Range(0, stars ? 4 : 2).Select(i => Scenes.Child(button, (stars ? "Stars" : "Icon") + i)).ToArray());
+            typeButtons.Add(typeButton);
         }
         Scenes.Set(types.GetComponent<LevelTypePanel>(), "_buttons", typeButtons.ToArray());
 
@@ -76,15 +88,16 @@ public static partial class Windows
 
         GameObject social = Scenes.Child(window, "_socialPanel", typeof(LevelWindowSocialPanel));
         LevelWindowSocialPanel panel = social.GetComponent<LevelWindowSocialPanel>();
-        Scenes.Set(panel, "_layoutItems", new[] { Scenes.Child(social, "FriendsTop"), Scenes.Button(social, "InviteButton").gameObject, Scenes.Child(social, "LoginGroup") });
+        GameObject loginGroup = Scenes.Child(social, "LoginGroup");
+        Scenes.Set(panel, "_layoutItems", new[] { Scenes.Child(social, "FriendsTop"), Scenes.Button(social, "InviteButton").gameObject, loginGroup });
         Scenes.Set(panel, "_layouts", new[]
         {
             new LevelWindowSocialPanelLayout { State = new[] { true, true, false }, BackgroundLength = 260f, InvitePosition = -100f },
             new LevelWindowSocialPanelLayout { State = new[] { false, true, false }, BackgroundLength = 160f, InvitePosition = 0f },
             new LevelWindowSocialPanelLayout { State = new[] { false, false, true }, BackgroundLength = 200f, InvitePosition = 0f }
         });
-        GameObject ruLogin = Scenes.Child(social, "LoginRU");
-        GameObject enLogin = Scenes.Child(social, "LoginEN");
+        GameObject ruLogin = Scenes.Child(loginGroup, "LoginRU");
+        GameObject enLogin = Scenes.Child(loginGroup, "LoginEN");
         Scenes.Set(panel, "_localizedLayouts", new[] { ruLogin, enLogin });
         // A RU button's index + 1 is its SocialNetworkType: VK, OK, Facebook.
         Scenes.Set(panel, "_ruAuthButtons", new[] { Scenes.Button(ruLogin, "VKLoginButton"), Scenes.Button(ruLogin, "OKLoginButton"), Scenes.Button(ruLogin, "FBLoginButton") });

@@ -97,6 +97,7 @@ public class TreasureWindow : WindowWithClose, ITestWindow
             postWallData.AdditionalData.Add(AdditionalPostDataType.AppTitle, LangManager.GetText(LangElement.OkPostTitle));
             this._postWallData = postWallData;
             this.SendShareData();
+            this._indication.ReportOperationStart();
             if (this._testMode)
             {
                 base.StartCoroutine(this.TestShare());
@@ -105,7 +106,6 @@ public class TreasureWindow : WindowWithClose, ITestWindow
             {
                 this._socialWorker.PostWall(postWallData, null);
             }
-            this._indication.ReportOperationStart();
         }
         else
         {

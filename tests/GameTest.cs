@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +18,8 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected const float Step = 0.1f;
+
+    private static List<KeyValuePair<FieldInfo, object>> _initialStatics;
 
     static GameTest()
     {
@@ -32,10 +37,20 @@ public abstract class GameTest : IDisposable
         PlayerPrefs.DeleteAll();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         ResetGameStatics();
+        OnePF.BillingTestControl.Reset();
+        StandInServer.ClearValidPurchases();
+        UnityEngine.Advertisements.Advertisement.Reset();
+        Application.OpenedUrls.Clear();
+        Caching.ClearCache();
     }
 
     /// <summary>The player quits: every object is destroyed (OnDisable, OnDestroy), so nothing stays subscribed to static events.</summary>
     public virtual void Dispose()
+    {
+        Quit();
+    }
+
+    private static void Quit()
     {
         foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
         {
@@ -55,6 +70,17 @@ public abstract class GameTest : IDisposable
         Assert.True(reached, "the game stayed in \"" + Engine.ActiveScene + "\"; start errors: " + string.Join("\n", startErrors)
             + "; exceptions: " + string.Join("\n", Engine.Exceptions));
         Engine.Frame(Step);
+    }
+
+    /// <summary>The player quits and starts the game again: what was saved stays, everything else is new.</summary>
+    protected static void Restart()
+    {
+        PlayerPrefs.Save();
+        Quit();
+        Engine.Reset();
+        PlayerPrefs.Reload();
+        ResetGameStatics();
+        StartGame();
     }
 
     /// <summary>Runs frames of stand-in time until condition holds (true) or maxSeconds have passed (false).</summary>
@@ -77,24 +103,40 @@ public abstract class GameTest : IDisposable
         Assert.True(Taps.Click(name), "no active object named " + name + "; can be clicked: " + string.Join(", ", Taps.Clickable()));
     }
 
-    /// <summary>Sets every static field of the game's classes back to what a new process has: defaults, then the static initializers.</summary>
+    /// <summary>
+    /// Sets every static field of the game's classes back to what a new process has: the values they held, after their
+    /// static initializers, before the first test ran (arrays and collections copied, so no test sees another's changes).
+    /// </summary>
     private static void ResetGameStatics()
     {
-        Type[] types = typeof(AppController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
-        foreach (Type type in types)
+        if (_initialStatics == null)
         {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            _initialStatics = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (Type type in typeof(AppController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {
-                if (!field.IsLiteral && !field.IsInitOnly)
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                    {
+                        _initialStatics.Add(new KeyValuePair<FieldInfo, object>(field, Copy(field.GetValue(null))));
+                    }
                 }
             }
         }
-        foreach (Type type in types)
+        foreach (KeyValuePair<FieldInfo, object> initial in _initialStatics)
         {
-            type.TypeInitializer?.Invoke(null, null);
+            initial.Key.SetValue(null, Copy(initial.Value));
         }
+    }
+
+    private static object Copy(object value)
+    {
+        if (value is Array array)
+        {
+            return array.Clone();
+        }
+        return value is ICollection && value.GetType().IsGenericType ? Activator.CreateInstance(value.GetType(), value) : value;
     }
 
     private static void CopyFolder(string from, string to)

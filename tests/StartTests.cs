@@ -1,9 +1,16 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
+/// <summary>The start, the menu, and what the app does around them: pausing, the device's memory.</summary>
 public class StartTests : GameTest
 {
+    private static WindowsController Wc
+    {
+        get { return AppController.GetInstance().WindowsController; }
+    }
+
     [Fact]
     public void TheStartReachesTheMenuWithTheProfileLivesAndOffersLoaded()
     {
@@ -22,20 +29,85 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void ThePlayButtonLeadsToTheMapOnceTheFirstLevelsTutorialIsDoneAndALevelOpensItsWindow()
+    public void ANewPlayersPlayButtonStartsTheFirstLevelForALife()
     {
         StartGame();
-        UserDataHolder.ReportNormalModeTutorialComplete();
-        Engine.Run(2f);
 
         Click("PlayButtonIfGuest");
 
-        Assert.True(RunUntil(() => Engine.ActiveScene == "map", 5f));
-        Engine.Run(1f);
-        Assert.Contains(AppController.GetAnalyticsSender().SentEvents, e => e.event_id == "1.9");
-        Click("Level1");
-        Assert.True(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.LevelStart));
-        Assert.Equal(0, AppController.GetInstance().currentLevel);
+        Assert.True(RunUntil(() => Engine.ActiveScene == "game", 5f));
+        AppController app = AppController.GetInstance();
+        Assert.Equal((0, 0, LevelType.Normal), (app.currentSeason, app.currentLevel, app.currentLevelVersion));
+        Assert.Equal(4, LivesController.Instance.GetLivesCount());
+        Assert.Contains(AppController.GetAnalyticsSender().SentEvents, e => e.event_id == "1.8");
+    }
+
+    [Fact]
+    public void TheMenuOpensTheSettingsAndTheLanguagesAndItsExitButtonAsksBeforeQuitting()
+    {
+        StartGame();
+
+        Click("SettingsButton");
+        Assert.True(Wc.IsWindowActive(WindowType.Settings));
+        Click("LangButton");
+        Assert.True(Wc.IsWindowActive(WindowType.Language));
+        Engine.Frame(Step);
+        Click("LangRU");
+        Assert.Equal(LangType.RU, LangManager.GetCurrentLanguage());
+        Assert.Equal(LangType.RU, PlayerPrefsSaver.ReadUserOptions().Language);
+        Click("LanguageWindow/_closeButton");
+
+        // The menu has no Escape of its own: leaving is its exit button's, which asks first.
+        Click("ExitButton");
+        Click("GameExitWindow/ContinueButton");
+        Assert.False(Wc.IsWindowActive(WindowType.GameExit));
+        Assert.False(Engine.QuitRequested);
+        Click("ExitButton");
+        Click("GameExitWindow/ExitButton");
+        Assert.True(Engine.QuitRequested);
+        Assert.Contains(AppController.GetAnalyticsSender().SentEvents, e => e.event_id == "10.18");
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void PausingSchedulesTheNotificationsAndResumingCancelsThemAndOffersTheDailyBonusAgain()
+    {
+        StartGame();
+        AppUpdateController.Instance.WriteLastShowTimeForUpdateWindow();
+        UserDataHolder.ReportNormalModeTutorialComplete();
+        Click("PlayButtonIfGuest");
+        Assert.True(RunUntil(() => Engine.ActiveScene == "map", 5f));
+        Engine.Run(2f);
+        Assert.False(Wc.IsWindowActive(WindowType.DailyBonusCheck));
+        int scheduled = LocalNotificationManager.Scheduled.Count;
+
+        Engine.Pause(true);
+
+        // With full lives only the reminder is scheduled, a day later: by day only.
+        bool byDay = DateTime.Now.Hour >= 9 && DateTime.Now.Hour < 21;
+        Assert.Equal(scheduled + (byDay ? 1 : 0), LocalNotificationManager.Scheduled.Count);
+        Assert.Equal("10.16", AppController.GetAnalyticsSender().SentEvents.Last().event_id);
+
+        Engine.Pause(false);
+
+        Assert.Empty(LocalNotificationManager.Scheduled);
+        Assert.Contains(AppController.GetAnalyticsSender().SentEvents, e => e.event_id == "10.15");
+        Assert.True(Wc.IsWindowActive(WindowType.DailyBonusCheck));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheStartAndTheMapsLoadReportTheDevicesMemory()
+    {
+        StartGame();
+        UserDataHolder.ReportNormalModeTutorialComplete();
+        Click("PlayButtonIfGuest");
+        Assert.True(RunUntil(() => Engine.ActiveScene == "map", 5f));
+        Engine.Frame(Step);
+
+        AnalyticsEvent[] memory = AppController.GetAnalyticsSender().SentEvents.Where(e => e.event_id == "10.74").ToArray();
+        Assert.Equal(new[] { "appstart", "scene loaded" }, memory.Select(e => e.event_label));
+        Assert.All(memory, e => Assert.Equal(SystemInfo.systemMemorySize.ToString(), e.text1));
+        Assert.Equal("2x", tk2dSystem.CurrentPlatform);
     }
 }

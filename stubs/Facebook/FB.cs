@@ -53,10 +53,7 @@ namespace Facebook.Unity
                     { "access_token", token }, { "user_id", SignInBrowser.Param(result.Redirect, "user_id") }
                 });
             }
-            if (callback != null)
-            {
-                callback(result);
-            }
+            Answer(() => callback?.Invoke(result));
         }
 
         public static void LogOut()
@@ -77,10 +74,7 @@ namespace Facebook.Unity
             {
                 result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object> { { "request", request }, { "to", recipients } });
             }
-            if (callback != null)
-            {
-                callback(result);
-            }
+            Answer(() => callback?.Invoke(result));
         }
 
         public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "",
@@ -97,10 +91,17 @@ namespace Facebook.Unity
             {
                 result.RawResult = JsonSerializer.Serialize(new Dictionary<string, string> { { "post_id", postId } });
             }
-            if (callback != null)
+            Answer(() => callback?.Invoke(result));
+        }
+
+        /// <summary>The dialog answers on the next frame, after the player acted, as the real SDK's dialogs do.</summary>
+        private static void Answer(Action answer)
+        {
+            UnityEngine.Engine.AddUpdater(() =>
             {
-                callback(result);
-            }
+                answer();
+                return false;
+            });
         }
 
         public static void ActivateApp()

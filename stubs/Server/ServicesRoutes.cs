@@ -1,6 +1,6 @@
 // Stand-in routes for the game's services beside play: the app-update server, cross-promo (banners and the
 // statistics events its EventTracker posts), the offer wall, their banner CDN and the map backgrounds' asset CDN.
-// Each answers from the data folder's services/ files; the cross-promo events it was sent are kept and listed back.
+// Each answers from the data folder's services/ files; the requests and the cross-promo events it was sent are kept.
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
@@ -10,6 +10,9 @@ public static partial class StandInServer
 {
     /// <summary>The bodies of the cross-promo statistics events received, in order.</summary>
     public static readonly List<string> TrackedEvents = new List<string>();
+
+    /// <summary>The requests the services' files were asked with ("host/path?query"), in order.</summary>
+    public static readonly List<string> ServiceRequests = new List<string>();
 
     private static void MapServicesRoutes()
     {
@@ -38,6 +41,10 @@ public static partial class StandInServer
 
     private static async Task SendServicesFile(HttpContext context, string folder, string relativePath, string contentType)
     {
+        lock (ServiceRequests)
+        {
+            ServiceRequests.Add(context.Request.Host.Host + context.Request.Path + context.Request.QueryString);
+        }
         string root = Path.GetFullPath(Path.Combine(DataFolder, "services", folder));
         string file = Path.GetFullPath(Path.Combine(root, relativePath.TrimStart('/')));
         if (!file.StartsWith(root + Path.DirectorySeparatorChar) || !File.Exists(file))

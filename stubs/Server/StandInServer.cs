@@ -27,7 +27,7 @@ public static partial class StandInServer
     public static void Main(string[] args)
     {
         int port = 8080;
-        string data = Path.Combine(AppContext.BaseDirectory, "server-data");
+        string data = Path.Combine(AppContext.BaseDirectory, "data");
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--port")

@@ -63,6 +63,16 @@ namespace UnityEngine.Advertisements
             get { return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer; }
         }
 
+        /// <summary>For tests: no ad loaded, none showing, nothing shown and the next one finishing, as a new install has it.</summary>
+        public static void Reset()
+        {
+            isInitialized = false;
+            _isLoaded = false;
+            _isShowing = false;
+            ShownAds.Clear();
+            NextResult = ShowResult.Finished;
+        }
+
         public static void Initialize(string appId, bool testMode)
         {
             if (isInitialized)

@@ -144,7 +144,7 @@ namespace UnityEngine
             }
             if (outer)
             {
-                foreach (Component component in deferred.Where(c => !c._destroyed && c.gameObject.activeInHierarchy))
+                foreach (Component component in deferred.Where(c => !c._destroyed && c.gameObject.activeInHierarchy && !c.gameObject.IsAsset))
                 {
                     Wake(component);
                 }
@@ -231,7 +231,7 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> LiveObjects()
         {
-            return _objects.Where(go => !go._destroyed && !go._isAsset).ToArray();
+            return _objects.Where(go => !go._destroyed && !go.IsAsset).ToArray();
         }
 
         private static IEnumerable<MonoBehaviour> Behaviours()
@@ -262,7 +262,7 @@ namespace UnityEngine
                 }
             }
             Component component = CreateComponent(go, type);
-            if (go._isAsset)
+            if (go.IsAsset)
             {
                 return component;
             }
@@ -310,7 +310,7 @@ namespace UnityEngine
             bool wasActive = go.activeInHierarchy;
             List<GameObject> affected = wasActive ? ActiveTree(go) : null;
             go._activeSelf = value;
-            if (go._isAsset || wasActive == go.activeInHierarchy || (_deferred != null && !wasActive))
+            if (go.IsAsset || wasActive == go.activeInHierarchy || (_deferred != null && !wasActive))
             {
                 return;
             }
@@ -426,7 +426,7 @@ namespace UnityEngine
 
         private static void DestroyComponent(Component component, bool active)
         {
-            if (active && !component.gameObject._isAsset)
+            if (active && !component.gameObject.IsAsset)
             {
                 Sleep(component);
             }
@@ -732,14 +732,14 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
+                // A scene object links to the scene's one object of that type; a prefab's links are set by its builder.
                 Component[] linked = explicitComponents.Concat(LiveObjects().Where(go => go._keepOnLoad).SelectMany(go => go._components))
-                    .Where(c => c.GetType() == type && !c._destroyed).Distinct().ToArray();
-                if (type.Assembly != typeof(Engine).Assembly && linked.Length == 1)
+                    .Where(c => c.GetType() == type && !c._destroyed && !c.gameObject.IsAsset).Distinct().ToArray();
+                if (type.Assembly != typeof(Engine).Assembly && linked.Length == 1 && !owner.IsAsset)
                 {
                     return linked[0];
                 }
                 GameObject blank = new GameObject(name);
-                blank._isAsset = owner._isAsset;
                 blank.transform.SetParent(owner.transform, false);
                 if (type == typeof(GameObject))
                 {

@@ -184,6 +184,12 @@ namespace UnityEngine
             get { return this; }
         }
 
+        /// <summary>A prefab, or a part of one: not in the scene.</summary>
+        internal bool IsAsset
+        {
+            get { return _isAsset || (_transform.parent != null && _transform.parent.gameObject.IsAsset); }
+        }
+
         public bool activeSelf
         {
             get { return _activeSelf; }

@@ -380,7 +380,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The Android bridge: no Java here, so every call answers its type's default value.</summary>
+    /// <summary>
+    /// The Android bridge: no Java here, so every call answers its type's default value; a call for a Java object answers a
+    /// blank one (the activity, the package manager ...), but no other app is installed: a launch intent is null.
+    /// </summary>
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)
@@ -389,7 +392,7 @@ namespace UnityEngine
 
         public T Call<T>(string methodName, params object[] args)
         {
-            return Default<T>();
+            return methodName == "getLaunchIntentForPackage" ? default(T) : Default<T>();
         }
 
         public void Call(string methodName, params object[] args)

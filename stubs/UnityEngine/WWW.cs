@@ -20,6 +20,7 @@ namespace UnityEngine
         private byte[] _bytes = new byte[0];
         private string _error;
         private Texture2D _texture;
+        private volatile bool _arrived;
 
         public WWW(string url) : this(url, (byte[])null, null)
         {
@@ -45,9 +46,10 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
+        /// <summary>True from the frame after the answer came, as in Unity (never within the frame that asked).</summary>
         public bool isDone
         {
-            get { return _task.IsCompleted; }
+            get { return _arrived; }
         }
 
         public override bool keepWaiting
@@ -88,11 +90,31 @@ namespace UnityEngine
             get { return isDone && _error == null ? AssetBundle.LoadFromMemory(_bytes) : null; }
         }
 
+        /// <summary>Answers from the cache when that version was downloaded before (offline too), else downloads and keeps it.</summary>
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
+            byte[] cached = Caching.Get(url, version);
+            if (cached != null)
+            {
+                return new WWW(cached, url);
+            }
             WWW www = new WWW(url);
-            www._task.ContinueWith(t => Caching.Add(url, version, www._error == null));
+            www._task.ContinueWith(t =>
+            {
+                if (www._error == null)
+                {
+                    Caching.Add(url, version, www._bytes);
+                }
+            });
             return www;
+        }
+
+        private WWW(byte[] cached, string url)
+        {
+            this.url = url;
+            _bytes = cached;
+            _task = Task.CompletedTask;
+            _arrived = true;
         }
 
         public static string EscapeURL(string s)
@@ -109,7 +131,7 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Waits (in real time) for the requests sent before this frame, so that each answer arrives in the next frame.</summary>
+        /// <summary>Waits (in real time) for the requests sent before this frame, so that each answer arrives in this frame.</summary>
         internal static void WaitForPending()
         {
             WWW[] pending;
@@ -121,6 +143,14 @@ namespace UnityEngine
             foreach (WWW www in pending)
             {
                 www._task.Wait(TimeSpan.FromSeconds(35));
+                www._arrived = www._task.IsCompleted;
+                if (!www._arrived)
+                {
+                    lock (_pending)
+                    {
+                        _pending.Add(www);
+                    }
+                }
             }
         }
 
@@ -209,27 +239,38 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Remembers which versions of which addresses were downloaded through LoadFromCacheOrDownload.</summary>
+    /// <summary>Keeps what LoadFromCacheOrDownload downloaded, by address and version, for this run of the player.</summary>
     public static class Caching
     {
-        private static readonly HashSet<string> _cached = new HashSet<string>();
+        private static readonly Dictionary<string, byte[]> _cached = new Dictionary<string, byte[]>();
 
         public static bool IsVersionCached(string url, int version)
         {
+            return Get(url, version) != null;
+        }
+
+        public static bool ClearCache()
+        {
             lock (_cached)
             {
-                return _cached.Contains(version + " " + url);
+                _cached.Clear();
+            }
+            return true;
+        }
+
+        internal static byte[] Get(string url, int version)
+        {
+            lock (_cached)
+            {
+                return _cached.TryGetValue(version + " " + url, out byte[] bytes) ? bytes : null;
             }
         }
 
-        internal static void Add(string url, int version, bool succeeded)
+        internal static void Add(string url, int version, byte[] bytes)
         {
-            if (succeeded)
+            lock (_cached)
             {
-                lock (_cached)
-                {
-                    _cached.Add(version + " " + url);
-                }
+                _cached[version + " " + url] = bytes;
             }
         }
     }

@@ -85,10 +85,10 @@ public class SaveFriendWindow : BaseInfoWindow, IShareReciever
 
             wallData.AdditionalData.Add(AdditionalPostDataType.AppTitle, LangManager.GetText(LangElement.OkPostTitle));
 
+            _postWallData = wallData;
+
             socialWorker.PostWall(wallData);
             Indication.StartShare();
-
-            _postWallData = wallData;
 
             this.SendShareData();
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// An item the player can pick and swap (fish, lifebuoy). A tap reaches FieldController.OnItemSelect;
+/// An item the player can pick and swap (fish, lifebuoy), or pick for a booster. A tap reaches FieldController.OnItemSelect;
 /// dragging onto a neighbour (the pointer enters it while another item is picked) reaches OnSelectableItemMouseEnter.
 /// </summary>
 public class SelectableItem : MovingItem
@@ -22,7 +22,16 @@ public class SelectableItem : MovingItem
 
     private void OnMouseDown()
     {
-        if (IsCanSelect())
+        // A booster picks any tile, as a tap on an actinia does (Actinia.OnMouseDown): a tile that may not be swapped
+        // (sanded under a crab, in a conch ...) may still be hit; FieldController.OnItemSelect decides what it takes.
+        if (MyFieldController.GetSelectionModeState())
+        {
+            if (!MyFieldController.GetInputLockedState())
+            {
+                MyFieldController.OnItemSelect(this);
+            }
+        }
+        else if (IsCanSelect())
         {
             EnableSelectionIndicator(MyFieldController.OnItemSelect(this));
         }

@@ -20,7 +20,7 @@ public class AuthWindow : WindowWithClose
     public void Init(SocialNetworkType type, System.Action<LoginResponse> callback, bool isPaywall = false)
     {
         _callback = callback;
-        if (type == SocialNetworkType.UNDEFINED)
+        if (type == SocialNetworkType.UNDEFINED || type == SocialNetworkType.None)
         {
             ChangeLayout(WindowMode.Auth);
         }

@@ -354,7 +354,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         {
             id = REQUEST_DATA.UserIds[REQUEST_INDEX];
         }
-        else if (REQUEST_INDEX >= REQUEST_DATA.UserIds.Length)
+        else if (REQUEST_DATA.UserIds.Length > 0 && REQUEST_INDEX >= REQUEST_DATA.UserIds.Length)
         {
             callback(new BaseResponse() { Code = 10 } );
             return;

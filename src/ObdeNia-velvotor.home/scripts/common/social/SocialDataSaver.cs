@@ -49,5 +49,6 @@ public class SocialDataSaver {
 
 	public void Clear() {
 		PlayerPrefsSaver.ClearSocialDataContainer();
+		ReadData(SocialNetworkType.None);
 	}
 }

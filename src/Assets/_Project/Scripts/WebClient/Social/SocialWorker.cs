@@ -1132,6 +1132,7 @@ public class SocialWorker : MonoBehaviour
             ViralController.ReportClearFriends();
 
             _socialDataSaver.Clear();
+            _friendsScores = _socialDataSaver.GetFriendsScore();
 
             CleanAnalyticsAfterLogout();
 
