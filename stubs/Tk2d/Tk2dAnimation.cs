@@ -4,16 +4,10 @@ using UnityEngine;
 
 public class tk2dSpriteAnimationClip
 {
+    /// <summary>A clip has no frames here: each lasts one second of stand-in time.</summary>
+    internal const float Length = 1f;
+
     public string name = "";
-    public float fps = 30f;
-
-    /// <summary>Stand-in for tk2d's frames: the clip lasts frameCount / fps seconds, or 1 second when it has no frames.</summary>
-    public int frameCount;
-
-    internal float Length
-    {
-        get { return frameCount > 0 && fps > 0f ? frameCount / fps : 1f; }
-    }
 }
 
 public class tk2dSpriteAnimator : MonoBehaviour
@@ -46,7 +40,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
     }
 
     /// <summary>Starts the clip from its start, unless it is playing already (it then plays on, as in tk2d). A pause stays until Resume.</summary>
-    public void Play(tk2dSpriteAnimationClip clip)
+    private void Play(tk2dSpriteAnimationClip clip)
     {
         if (clip == _run.Clip && _run.Playing)
         {
@@ -79,7 +73,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
             return;
         }
         _run.Time += Time.deltaTime;
-        if (_run.Time >= _run.Clip.Length - 1e-4f)
+        if (_run.Time >= tk2dSpriteAnimationClip.Length - 1e-4f)
         {
             _run.Playing = false;
             _run.Completed?.Invoke(this, _run.Clip);

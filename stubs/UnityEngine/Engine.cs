@@ -612,9 +612,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
+        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time)
         {
-            _invokes.Add(new InvokeTimer { Owner = owner, Method = methodName, At = Time._time + time, Repeat = repeatRate });
+            _invokes.Add(new InvokeTimer { Owner = owner, Method = methodName, At = Time._time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string methodName)
@@ -622,30 +622,14 @@ namespace UnityEngine
             _invokes.RemoveAll(i => i.Owner == (object)owner && (methodName == null || i.Method == methodName));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return _invokes.Any(i => i.Owner == (object)owner && i.Method == methodName);
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeTimer timer in _invokes.Where(i => i.At <= Time._time + 1e-4).ToArray())
             {
-                if (timer.Repeat > 0f)
-                {
-                    timer.At += timer.Repeat;
-                }
-                else
-                {
-                    _invokes.Remove(timer);
-                }
+                _invokes.Remove(timer);
                 if (timer.Owner)
                 {
                     Call(timer.Owner, timer.Method, null);
-                }
-                else
-                {
-                    _invokes.Remove(timer);
                 }
             }
         }
@@ -655,7 +639,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Method;
             public double At;
-            public float Repeat;
         }
 
         #endregion

@@ -277,17 +277,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out value) && value.ValueKind == JsonValueKind.Number && value.TryGetInt32(out int result) ? result : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Values[key] = JsonSerializer.SerializeToElement(new[] { value });
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            JsonElement value;
-            return Values.TryGetValue(key, out value) && value.ValueKind == JsonValueKind.Array ? value[0].GetSingle() : defaultValue;
-        }
-
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
