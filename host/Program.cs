@@ -1,6 +1,8 @@
 // The host: does the player program's part. It registers the scene builders, loads "preloader", runs frames and prints the log; typed lines drive it.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -14,7 +16,7 @@ public static class Program
         Engine.LoadScene(Scenes.First);
         Console.WriteLine("[host] scene \"" + Engine.ActiveScene + "\"");
         Run(3f);
-        Console.WriteLine("[host] commands: click NAME, wait SECONDS, list, pause, resume, quit");
+        Console.WriteLine("[host] commands: click NAME, texts NAME, key NAME, wait SECONDS, list, pause, resume, quit");
         bool quit = false;
         string line;
         while (!quit && !Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -30,6 +32,30 @@ public static class Program
                     continue;
                 case "click":
                     Console.WriteLine(Taps.Click(argument) ? "[host] clicked " + argument : "[host] no active object named " + argument);
+                    Run(AfterCommand);
+                    break;
+                case "texts":
+                    IEnumerable<string> texts = Taps.Texts(argument);
+                    if (texts == null)
+                    {
+                        Console.WriteLine("[host] no active object named " + argument);
+                        break;
+                    }
+                    Console.WriteLine("[host] texts under " + argument + ":");
+                    foreach (string text in texts)
+                    {
+                        Console.WriteLine("  " + text.Replace("\n", "\\n"));
+                    }
+                    break;
+                case "key":
+                    KeyCode key;
+                    if (!Enum.TryParse(argument, true, out key) || key == KeyCode.None || !Enum.IsDefined(key))
+                    {
+                        Console.WriteLine("[host] no key named " + argument + "; keys: " + string.Join(", ", Enum.GetNames(typeof(KeyCode)).Skip(1)));
+                        break;
+                    }
+                    Input.PressKey(key);
+                    Console.WriteLine("[host] pressed " + key);
                     Run(AfterCommand);
                     break;
                 case "wait":

@@ -25,7 +25,7 @@ public static partial class Scenes
         Child<LogoController>(app, "Logo");
         foreach (string music in new[] { "TitleMusic", "GameMusic", "SpecialMap", "SpecialGame" })
         {
-            Child<AudioSource>(app, music);
+            Set(app.GetComponent<AppController>(), music, Child<AudioSource>(app, music));
         }
 
         // The singletons.

@@ -1,4 +1,4 @@
-// The scratch lottery's button on the map (a builder added to the map's own), and the widgets that windows hold: the animated seashell panel, the text input.
+// The scratch lottery's button on the map (a builder added to the map's own), and the widgets that windows hold: the level windows' seashell panel, the text input.
 using System.Linq;
 using UnityEngine;
 
@@ -13,32 +13,36 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The seashell panel of the window after a win, animated: three seashells "Seashell1".."Seashell3" in a row; the new
-    /// one flies in from below to its place, fast at first, then the panel reports the end. For a win window's
-    /// _seashellPanel: Scenes.Set(window, "_seashellPanel", Scenes.AnimatedSeashellPanel(windowObject)).
+    /// The seashell panel "_seashellPanel" of a level window: three seashells "Seashell1".."Seashell3" in a row. The win
+    /// window's is animated: the new seashell flies in from below to its place, fast at first, then the panel reports the end.
     /// </summary>
-    public static SeashellPanelAnimated AnimatedSeashellPanel(GameObject window)
+    public static SeashellPanel LevelSeashells(GameObject window, bool animated)
     {
-        GameObject panel = Child(window, "SeashellPanelAnimated", typeof(SeashellPanelAnimated));
+        GameObject panel = Child(window, "_seashellPanel", animated ? typeof(SeashellPanelAnimated) : typeof(SeashellPanel));
         GameObject[] seashells = new GameObject[3];
         Transform[] starts = new Transform[3];
         for (int i = 0; i < seashells.Length; i++)
         {
             seashells[i] = Child(panel, "Seashell" + (i + 1), typeof(tk2dSprite));
             seashells[i].transform.localPosition = new Vector3((i - 1) * 80f, 0f, 0f);
-            starts[i] = Child(panel, "Start" + (i + 1)).transform;
-            starts[i].localPosition = new Vector3((i - 1) * 80f, -400f, 0f);
+            if (animated)
+            {
+                starts[i] = Child(panel, "Start" + (i + 1)).transform;
+                starts[i].localPosition = new Vector3((i - 1) * 80f, -400f, 0f);
+            }
         }
-        GameObject animated = Child(panel, "AnimatedSeashell", typeof(tk2dSprite));
-        animated.SetActive(false);
-
-        SeashellPanelAnimated component = panel.GetComponent<SeashellPanelAnimated>();
+        SeashellPanel component = panel.GetComponent<SeashellPanel>();
         Set(component, "_seashellsGameObject", seashells);
-        Set(component, "_startPositions", starts);
-        Set(component, "_targets", seashells.Select(s => s.transform).ToArray());
-        Set(component, "_animatedSeashell", animated.transform);
-        // The speed, by the part of the way left: 900 a second at the start, 300 at the end.
-        Set(component, "_speedCurve", AnimationCurve.Linear(0f, 300f, 1f, 900f));
+        if (animated)
+        {
+            GameObject flying = Child(panel, "AnimatedSeashell", typeof(tk2dSprite));
+            flying.SetActive(false);
+            Set(component, "_startPositions", starts);
+            Set(component, "_targets", seashells.Select(s => s.transform).ToArray());
+            Set(component, "_animatedSeashell", flying.transform);
+            // The speed, by the part of the way left: 900 a second at the start, 300 at the end.
+            Set(component, "_speedCurve", AnimationCurve.Linear(0f, 300f, 1f, 900f));
+        }
         return component;
     }
 

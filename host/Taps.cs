@@ -1,4 +1,4 @@
-// The player's taps, as the host gives them: finds the active object of a name and taps it (its tk2dUIItem, else its OnMouseDown/OnMouseUp).
+// The player's taps, as the host gives them: finds the active object of a name and taps it (its tk2dUIItem, else its OnMouseDown/OnMouseUp), or reads the texts shown under it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +44,27 @@ public static class Taps
     public static GameObject Find(string name)
     {
         return Objects().LastOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name));
+    }
+
+    /// <summary>
+    /// The texts shown under the active object named name (found as Find does): one "path: text" for each text mesh
+    /// (tk2dTextMesh or TextMesh) that is active, with its renderer on and not empty, by its path from that object (as
+    /// "LivesPanel/LivesCount: 5"); null when no such object is active.
+    /// </summary>
+    public static IEnumerable<string> Texts(string name)
+    {
+        GameObject target = Find(name);
+        if (target == null)
+        {
+            return null;
+        }
+        int start = PathOf(target).Length - target.name.Length;
+        return target.GetComponentsInChildren<Component>()
+            .Where(c => (c is tk2dTextMesh || c is TextMesh) && (c.GetComponent<Renderer>() == null || c.GetComponent<Renderer>().enabled))
+            .Select(c => new { c.gameObject, Text = c is tk2dTextMesh mesh ? mesh.text : ((TextMesh)c).text })
+            .Where(t => t.Text.Length > 0)
+            .Select(t => PathOf(t.gameObject).Substring(start) + ": " + t.Text)
+            .ToList();
     }
 
     /// <summary>The paths of the active objects that have an enabled tk2dUIItem.</summary>

@@ -27,7 +27,7 @@ public static partial class Windows
 
         // The chest's coins and the checkbox that posts the chest to the wall.
         GameObject treasure = Add(windows, WindowType.Treasure, typeof(TreasureWindow));
-        Scenes.Set(treasure.GetComponent<TreasureWindow>(), "_panel", AddRewardPanel<BaseRewardNode>(treasure, "RewardPanel", 1));
+        Scenes.Set(treasure.GetComponent<TreasureWindow>(), "_panel", AddRewardPanel<RewardNodePurchase>(treasure, "RewardPanel", 1));
         Scenes.Set(treasure.GetComponent<TreasureWindow>(), "_shareCheckbox", Scenes.Button(treasure, "ShareCheckbox", typeof(tk2dUIToggleButton)).GetComponent<tk2dUIToggleButton>());
         Scenes.Set(treasure.GetComponent<TreasureWindow>(), "_takeButton", Scenes.Button(treasure, "TakeButton"));
         Scenes.Set(treasure.GetComponent<TreasureWindow>(), "_indication", Scenes.Child<BaseAsyncIndication>(treasure, "ShareIndication"));

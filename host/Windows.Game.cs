@@ -26,7 +26,8 @@ public static partial class Windows
         Scenes.Set(champion.GetComponent<ChampionWindow>(), "_friendsText", Scenes.Child<TextMeshController>(champion, "FriendsText"));
 
         GameObject win = Add(windows, WindowType.LevelWin, typeof(LevelWinWindow));
-        LevelWindow(win);
+        // A new seashell flies in to its place; Next, Play and Close wait until it is there.
+        LevelWindow(win, true);
         LevelWinWindow winWindow = win.GetComponent<LevelWinWindow>();
         // Next: a yellow button with a dark outline while versions are left to win, else a green one.
         winWindow.NextButton = Scenes.Button(win, "NextButton");

@@ -15,6 +15,11 @@ public static partial class Windows
         OpenSeasonWindow openSeasonWindow = openSeason.GetComponent<OpenSeasonWindow>();
         openSeasonWindow.BackgroudLength = new[] { 520f, 600f };
         openSeasonWindow.PanelPosition = new[] { -40f, -80f };
+        // The price on the action button, centred with the coin at its left ("Free" has no coin).
+        openSeasonWindow.ActionButton = Scenes.Button(openSeason, "ActionButton");
+        openSeasonWindow.ButtonCoin = Scenes.Child(openSeasonWindow.ActionButton.gameObject, "Coin", typeof(tk2dSprite));
+        openSeasonWindow.ActionText = TextWithSprite<TextWithSpriteFormatterCentered>(
+            Scenes.Child<TextMeshController>(openSeasonWindow.ActionButton.gameObject, "Text"), openSeasonWindow.ButtonCoin, false);
 
         GameObject quest = Add(windows, WindowType.Quest, typeof(QuestWindow));
         QuestWindow questWindow = quest.GetComponent<QuestWindow>();
@@ -27,11 +32,15 @@ public static partial class Windows
         questWindow.GetButton = Scenes.Button(quest, "GetButton", typeof(UIStateController));
         questWindow.GetButtonStateController = questWindow.GetButton.GetComponent<UIStateController>();
         Scenes.Set(questWindow.GetButtonStateController, "ClickHandler", questWindow.GetButton);
+        // "Take 300" on it, the coin at its right.
+        questWindow.GetButtonTextController = Scenes.Child<TextMeshController>(questWindow.GetButton.gameObject, "Text");
+        questWindow.textWithSpriteFormatter = TextWithSprite<TextWithSpriteFormatter>(
+            questWindow.GetButtonTextController, Scenes.Child(questWindow.GetButton.gameObject, "Coin", typeof(tk2dSprite)), true);
 
         // The reward of the viral quest (and of the video on the map): one coin node, or up to 3 rewards side by side.
         GameObject reward = Add(windows, WindowType.Reward, typeof(RewardWindow));
         Scenes.Set(reward.GetComponent<RewardWindow>(), "_singlePanel", AddRewardPanel<SingleCoinRewardNode>(reward, "SinglePanel", 1));
-        Scenes.Set(reward.GetComponent<RewardWindow>(), "_multiplePanel", AddRewardPanel<BaseRewardNode>(reward, "MultiplePanel", 4));
+        Scenes.Set(reward.GetComponent<RewardWindow>(), "_multiplePanel", AddRewardPanel<RewardNodePurchase>(reward, "MultiplePanel", 4));
 
         Add(windows, WindowType.DailyBonus, typeof(DailyBonusWindow));
         Add(windows, WindowType.DailyBonusCheck, typeof(DailyBonusCheckWindow));
@@ -52,14 +61,26 @@ public static partial class Windows
         Scenes.Set(language.GetComponent<LanguageWindow>(), "_buttons", buttons.ToArray());
     }
 
+    /// <summary>A text laid out with the sprite beside it, at its right or its left, by a formatter T on the text's parent.</summary>
+    private static T TextWithSprite<T>(TextMeshController text, GameObject sprite, bool right) where T : TextWithSpriteFormatter
+    {
+        // The text mesh is linked in the prefab: the window lays the text out in its OnEnable, before the text's Awake.
+        text.TextMesh = text.GetComponent<tk2dTextMesh>();
+        T formatter = text.transform.parent.gameObject.AddComponent<T>();
+        Scenes.Set(formatter, "_textMeshController", text);
+        Scenes.Set(formatter, "_spriteTransform", sprite.transform);
+        Scenes.Set(formatter, "_right", right);
+        return formatter;
+    }
+
     /// <summary>
     /// The inspector data of a level window (BaseLevelWindow: the start window, the win window): the version buttons
     /// Normal (its icons Stars0..Stars3 for the stars won), Jar and Time (an icon each for "not won" and "won"), 3 goal
     /// nodes, 3 seashells, and the social panel's layouts: its items (0 friends' top, 1 the invite button, 2 the login
     /// group) shown per mode (Online, Invite, Offline), the RU and EN login layouts, the RU login buttons VK and OK, the
-    /// EN one Facebook, and the reward icon.
+    /// EN one Facebook, and the reward icon. The win window's new seashell flies in (animatedSeashells).
     /// </summary>
-    public static void LevelWindow(GameObject window)
+    public static void LevelWindow(GameObject window, bool animatedSeashells = false)
     {
         GameObject types = Scenes.Child(window, "_levelTypePanel", typeof(LevelTypePanel));
         List<LevelTypeButton> typeButtons = new List<LevelTypeButton>();
@@ -82,10 +103,6 @@ public static partial class Windows
         Scenes.Set(tasks.GetComponent<TaskPanelSpecial>(), "_nodes", new[] { 1, 2, 3 }
             .Select(i => Scenes.Child<TaskPanelNode>(nodes, "Task" + i)).ToArray());
 
-        GameObject seashells = Scenes.Child(window, "_seashellPanel", typeof(SeashellPanel));
-        Scenes.Set(seashells.GetComponent<SeashellPanel>(), "_seashellsGameObject", new[] { 1, 2, 3 }
-            .Select(i => Scenes.Child(seashells, "Seashell" + i)).ToArray());
-
         GameObject social = Scenes.Child(window, "_socialPanel", typeof(LevelWindowSocialPanel));
         LevelWindowSocialPanel panel = social.GetComponent<LevelWindowSocialPanel>();
         GameObject loginGroup = Scenes.Child(social, "LoginGroup");
@@ -107,7 +124,7 @@ public static partial class Windows
         BaseLevelWindow levelWindow = window.GetComponent<BaseLevelWindow>();
         Scenes.Set(levelWindow, "_levelTypePanel", types.GetComponent<LevelTypePanel>());
         Scenes.Set(levelWindow, "_taskPanel", tasks.GetComponent<TaskPanelSpecial>());
-        Scenes.Set(levelWindow, "_seashellPanel", seashells.GetComponent<SeashellPanel>());
+        Scenes.Set(levelWindow, "_seashellPanel", Scenes.LevelSeashells(window, animatedSeashells));
         Scenes.Set(levelWindow, "_socialPanel", panel);
     }
 }

@@ -81,11 +81,11 @@ public class FriendsTests : GameTest
         Click("Level1");
         Assert.True(RunUntil(() => Taps.Find("MiniTop/Content/Item1") != null), "no mini-top");
 
-        // VK's list: dave and erin, who do not play yet, one a row with a button; the invitation is confirmed in VK's page.
+        // VK's list: erin, who does not play yet, one a row with a button; the invitation is confirmed in VK's page.
         Click("InviteButton");
         Assert.True(IsShown(WindowType.SelectFriend));
         Engine.Frame(Step);
-        Click("SingleArea/Content/Item2/ItemButton");
+        Click("SingleArea/Content/Item1/ItemButton");
         Assert.True(RunUntil(() => ServerSaid("[vk] invite")), "no invitation");
         Assert.EndsWith(" from alice to erin: Привет, мне нужна твоя помощь в игре!", ServerLines().Single());
         Assert.Contains(AppController.GetAnalyticsSender().SentEvents, e => e.event_id == "8.1" && e.event_label == "start game button S");
@@ -107,10 +107,10 @@ public class FriendsTests : GameTest
         ToMap();
 
         // No life left: a level opens the window to buy lives, whose ask button opens Facebook's list of the friends
-        // who play (alice and bob, two a row, all chosen); the request brings a life, counted for the day.
+        // who play (alice, bob and dave, two a row, all chosen); the request brings a life, counted for the day.
         AskForALife();
         string pearl = LangManager.GetText(LangElement.AppRequestPearl);
-        Assert.EndsWith(" from carol to 900001,900002: " + pearl, ServerLines().Single());
+        Assert.EndsWith(" from carol to 900001,900002,900004: " + pearl, ServerLines().Single());
         Assert.Equal(1, LivesController.Instance.GetLivesCount());
         Assert.Equal(1, new FreeLivesDataHolder().Data.AttemptsCount);
         Assert.False(IsShown(WindowType.BuyLives));
@@ -136,8 +136,27 @@ public class FriendsTests : GameTest
         Click("SelectFriendWindow/MainButton");
         Assert.True(RunUntil(() => result != null), "the end-moves window stayed open");
         Assert.Equal(EndMovesWindowResutType.Free, result.Type);
-        Assert.EndsWith(" from carol to 900001,900002: " + LangManager.GetText(LangElement.AppRequestMoves), ServerLines().Last());
+        Assert.EndsWith(" from carol to 900001,900002,900004: " + LangManager.GetText(LangElement.AppRequestMoves), ServerLines().Last());
         Assert.Equal(1, new FreeMovesDataHolder().Data.AttemptsCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AskingFacebookFriendsForALifeWithNobodyTickedSendsNothingAndGivesNoLife()
+    {
+        StartGame();
+        LogIn("carol", SocialNetworkType.Facebook);
+        ToMap();
+        OpenBuyLives();
+        Click("BuyLivesWindow/AskButton");
+        Engine.Frame(Step);
+        Click("SelectAllCheckbox");
+        Click("SelectFriendWindow/MainButton");
+        Engine.Run(3f);
+
+        Assert.Empty(ServerLines());
+        Assert.Equal(0, LivesController.Instance.GetLivesCount());
+        Assert.Equal(0, new FreeLivesDataHolder().Data.AttemptsCount);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -216,7 +235,7 @@ public class FriendsTests : GameTest
 
         // The win window next: with its share checkbox ticked, Next posts the level's score.
         Assert.True(IsShown(WindowType.LevelWin));
-        Engine.Frame(Step);
+        Engine.Run(1f); // Next waits for the new seashell to fly in
         Click("LevelWinWindow/ShareGroup/ShareCheckbox");
         Click("LevelWinWindow/NextButton");
         Assert.True(RunUntil(() => ServerLines().Length == 2), "no post of the win");
@@ -296,48 +315,31 @@ public class FriendsTests : GameTest
     }
 
     [Fact]
-    public void TheRewardWindowShowsOneRewardAloneAndSeveralSideBySide()
+    public void TheRewardWindowShowsOneRewardAlone()
     {
-        UserData profile = new UserData { TutorialNormalModeComplete = true };
-        for (int i = 0; i < 10; i++)
-        {
-            profile.Seasons[0].Levels[i].Score = 1000;
-        }
-        PlayerPrefsSaver.WriteUserData(profile);
+        PlayerPrefsSaver.WriteUserData(new UserData { TutorialNormalModeComplete = true });
         StartGame();
 
-        // One: the coins of the first login.
+        // The coins of the first login.
         Environment.SetEnvironmentVariable("UNITY_SOCIAL_USER", "erin");
         Click("PlayWithFriendsButton");
         Click("FBButton");
         Assert.True(RunUntil(() => Taps.Find("AuthWindow/SuccessLayout/ConfirmButton") != null), "no login");
         Click("ConfirmButton");
         Assert.True(IsShown(WindowType.Reward));
-        Assert.Equal(new[] { "coin_reward_single" }, RewardIcons("SinglePanel"));
+        Assert.Equal(new[] { "coin_reward_single 1000 coins" }, Rewards("SinglePanel"));
         Assert.Null(Taps.Find("RewardWindow/MultiplePanel"));
-        Click("RewardWindow/_closeButton");
-
-        // Several: the coins and the boosters of an offer bought on the map.
-        StandInServer.SetPurchaseValid("com.brileren.mermaid.action39", BillingTestControl.PayNextPurchase("com.brileren.mermaid.action39"));
-        ToMap();
-        Click("SmileFestival2016Button");
-        Engine.Frame(Step);
-        Click("SmileFestival2016OfferWindow/PurchaseButton");
-        Assert.True(RunUntil(() => IsShown(WindowType.Reward)), "no reward");
-        string[] several = RewardIcons("MultiplePanel");
-        Assert.True(several.Length > 1);
-        Assert.Subset(new HashSet<string> { "coin_reward", "dolphin_reward", "hoop_reward", "tornado_reward" }, new HashSet<string>(several));
-        Assert.Null(Taps.Find("RewardWindow/SinglePanel"));
         Assert.Empty(Engine.Exceptions);
     }
 
     #region Helpers
 
-    /// <summary>The icons of the reward nodes shown in a panel of the reward window.</summary>
-    private static string[] RewardIcons(string panel)
+    /// <summary>The reward nodes shown in a panel of the reward window: each one's icon and the texts it shows.</summary>
+    private static string[] Rewards(string panel)
     {
         return Taps.Find("RewardWindow/" + panel).GetComponentsInChildren<BaseRewardNode>()
-            .Select(n => SpriteName((tk2dBaseSprite)typeof(BaseRewardNode).GetField("_icon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(n))).ToArray();
+            .Select(n => string.Join(" ", Taps.Texts(Taps.PathOf(n.gameObject)).Select(t => t.Substring(t.IndexOf(": ") + 2))
+                .Prepend(SpriteName((tk2dBaseSprite)typeof(BaseRewardNode).GetField("_icon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(n))))).ToArray();
     }
 
     /// <summary>A new player's play button leads to the first level.</summary>

@@ -103,6 +103,20 @@ public abstract class GameTest : IDisposable
         Assert.True(Taps.Click(name), "no active object named " + name + "; can be clicked: " + string.Join(", ", Taps.Clickable()));
     }
 
+    /// <summary>From the menu to the map past the first level's tutorial, the app update already offered today; the daily bonus is taken when offered.</summary>
+    protected static void EnterMap()
+    {
+        AppUpdateController.Instance.WriteLastShowTimeForUpdateWindow();
+        UserDataHolder.ReportNormalModeTutorialComplete();
+        Click("PlayButtonIfGuest");
+        Assert.True(RunUntil(() => Engine.ActiveScene == "map", 5f));
+        Engine.Run(2f);
+        if (AppController.GetInstance().WindowsController.IsWindowActive(WindowType.DailyBonus))
+        {
+            Click("DailyBonusWindow/_takeButton");
+        }
+    }
+
     /// <summary>
     /// Sets every static field of the game's classes back to what a new process has: the values they held, after their
     /// static initializers, before the first test ran (arrays and collections copied, so no test sees another's changes).

@@ -8,7 +8,7 @@ using Xunit;
 /// A level as the player plays it: started as the level window starts it (AppController.StartBattle), tiles tapped by
 /// their names (Tile{i}_{j}: column i, row j), frames run. The boards of the levels here come as a set of levels the
 /// server sends (AppController.LoadLevelsRemote), each row of a board a string of letters: R G B Y P fish, "." a hole,
-/// Bo a boot, Tu a turtle, Ne an eel nest; refills are random, from a seed.
+/// Bo a boot, Tu a turtle, Ne an eel nest; refills are random, from a seed. Others are the shipped levels of the first season.
 /// </summary>
 public class GameplayTests : GameTest
 {
@@ -140,12 +140,39 @@ public class GameplayTests : GameTest
     }
 
     [Fact]
+    public void TheFirstSeasonBringsEachObstacleInALevelOfItsOwnAndItStaysThroughAMove()
+    {
+        StartGame();
+        // Each obstacle's level (numbered from 1, as on the map) and what shows it on the board.
+        (int, Func<bool>)[] levels =
+        {
+            (3, () => Has<Crab>()), (4, () => Fishes().Any(f => f.IsInOil())), (5, () => Has<Turtle>()), (7, () => Has<Actinia>()),
+            (8, () => Has<Eel>() && Has<EelNest>()), (10, () => Fishes().Any(f => f.IsEchinus())),
+            (12, () => Fishes().Any(f => f.IsOnSeaweed())), (15, () => Has<LilyBoss>()),
+        };
+        foreach ((int level, Func<bool> shown) in levels)
+        {
+            Play(0, level - 1, seed: 1);
+            Assert.True(shown(), "level " + level);
+            int moves = int.Parse(Field.TaskController.StepsText.text);
+            (Fish first, Fish second) = FindSwap(true);
+            Swap(Name(first), Name(second));
+            Settle();
+            Assert.True(shown(), "level " + level + " after a move");
+            Assert.Equal((moves - 1).ToString(), Field.TaskController.StepsText.text);
+        }
+        // The octopus of level 15 has tossed a bomb.
+        Assert.Contains(Fishes(), f => f.IsEchinus());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheBoostersMixTheFieldHitThePickedTileUnderACrabAndSweepAColumnWithoutSpendingAMove()
     {
         StartGame();
-        Levels(Level(FourReds, "\"red\": 60", 20, Grid("Crab", (6, 6, 3))));
         UserDataHolder.GiveAdRewardFromDailyBonusWindow(1200);
-        Play(0, 1, seed: 11);
+        // The third level, as shipped, has a crab.
+        Play(0, 2, seed: 1);
         string before = string.Concat(Board().SelectMany(row => row));
 
         Click("TornadoButton");
@@ -255,7 +282,7 @@ public class GameplayTests : GameTest
         Play(0, 1, seed: 2);
         Assert.NotEqual(string.Join(" ", NoMoves), string.Join(" ", Board().Select(row => string.Join(" ", row))));
 
-        (Fish first, Fish second) = NoLineSwap();
+        (Fish first, Fish second) = FindSwap(false);
         string before = string.Concat(Board().SelectMany(row => row));
         int points = Field.TaskController.Points;
         Swap(Name(first), Name(second));
@@ -349,6 +376,7 @@ public class GameplayTests : GameTest
         Assert.True(Taps.Find("LevelWinWindow/_levelTypePanel/NormalButton/Stars3").activeInHierarchy);
         // Not logged in: no sharing.
         Assert.Null(Taps.Find("LevelWinWindow/ShareGroup"));
+        Engine.Run(1f); // Next waits for the new seashell to fly in
         Click("LevelWinWindow/NextButton");
         Assert.True(Windows.IsWindowActive(WindowType.Rate));
         Engine.Frame(Step);
@@ -427,6 +455,11 @@ public class GameplayTests : GameTest
         return Field.FieldParent.GetComponentsInChildren<Fish>().Where(f => FieldController.IsFish(f.Type));
     }
 
+    private static bool Has<T>() where T : Component
+    {
+        return Field.FieldParent.GetComponentInChildren<T>() != null;
+    }
+
     private static Fish Fish(int i, int j)
     {
         return Fishes().Single(f => f.Coords.I == i && f.Coords.J == j);
@@ -437,23 +470,29 @@ public class GameplayTests : GameTest
         return "Tile" + fish.Coords.I + "_" + fish.Coords.J;
     }
 
-    /// <summary>Two neighbouring fish that make no line when swapped.</summary>
-    private static (Fish, Fish) NoLineSwap()
+    /// <summary>Two neighbouring fish free to be swapped that make a line when swapped (or no line); a fish in oil or under sand or the octopus is in none.</summary>
+    private static (Fish, Fish) FindSwap(bool line)
     {
-        foreach (Fish first in Fishes())
+        Fish[] free = Fishes().Where(f => f.IsSimple() && !f.IsOnSeaweed()).ToArray();
+        foreach (Fish first in free)
         {
-            foreach (Fish second in Fishes().Where(f => f.Coords.J == first.Coords.J && f.Coords.I == first.Coords.I + 1))
+            foreach (Fish second in free.Where(f => f.Coords.I + f.Coords.J == first.Coords.I + first.Coords.J + 1
+                && (f.Coords.I == first.Coords.I || f.Coords.J == first.Coords.J)))
             {
                 string[][] board = Board();
+                foreach (Fish held in Fishes().Where(f => f.IsInOil() || f.IsInConch()))
+                {
+                    board[held.Coords.J][held.Coords.I] = ".";
+                }
                 board[first.Coords.J][first.Coords.I] = board[second.Coords.J][second.Coords.I];
                 board[second.Coords.J][second.Coords.I] = first.Type.ToString().Substring(4, 1);
-                if (Lines(board).Count == 0)
+                if (Lines(board).Count > 0 == line)
                 {
                     return (first, second);
                 }
             }
         }
-        throw new InvalidOperationException("every swap makes a line");
+        throw new InvalidOperationException("no such swap");
     }
 
     /// <summary>The board as rows of cells: a fish's colour letter, "." for no fish.</summary>

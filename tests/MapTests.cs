@@ -85,8 +85,8 @@ public class MapTests : GameTest
         {
             Win(0, level);
         }
+        // alice has three friends who play (bob, carol, dave): the login reports the friends task done.
         LogIn("alice");
-        ViralController.Report3FriendsInGame();
         int coins = UserDataHolder.GetCoins();
         Click("CrabButton");
         Click("QuestWindow/GetButton");
@@ -129,7 +129,7 @@ public class MapTests : GameTest
     }
 
     [Fact]
-    public void ASeasonsBackgroundIsDownloadedOnceThenTakenFromTheCacheAndOfflineTheBundledOneShows()
+    public void ASeasonsBackgroundIsDownloadedOnceThenTakenFromTheCacheAfterARestartAndOfflineTheBundledOneShows()
     {
         StartGame();
 
@@ -148,26 +148,13 @@ public class MapTests : GameTest
         Assert.Equal("MapBackground4", Background());
         Assert.True(Caching.IsVersionCached(BackgroundHelper.GetBackgroundPath(3), 2));
 
-        // The next time it comes from the cache: no bundled one in between.
+        // After a restart it comes from the cache on disk: no bundled one in between.
+        Restart();
         OpenMap(3);
         Assert.Null(Background());
         Engine.Run(1f);
         Assert.Equal("MapBackground4", Background());
         Assert.Empty(Engine.Exceptions);
-    }
-
-    /// <summary>From the menu to the map past the first level's tutorial, the app update already offered today; the daily bonus is taken when offered.</summary>
-    private static void EnterMap()
-    {
-        AppUpdateController.Instance.WriteLastShowTimeForUpdateWindow();
-        UserDataHolder.ReportNormalModeTutorialComplete();
-        Click("PlayButtonIfGuest");
-        Assert.True(RunUntil(() => Engine.ActiveScene == "map", 5f));
-        Engine.Run(2f);
-        if (Wc.IsWindowActive(WindowType.DailyBonus))
-        {
-            Click("DailyBonusWindow/_takeButton");
-        }
     }
 
     /// <summary>Opens a season's map from the menu (the map's Escape goes back to it first), as the sea-friends screen does.</summary>

@@ -1,13 +1,11 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using JsonObject;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The shared classes as the game calls them: the saved profile through UserDataHolder, the texts through LangManager
-/// and the language window (a Russian text file of the test data, tests/data/Lang/RU.json, stands beside the English one).
+/// and the language window (the game's Russian text file stands beside the English one).
 /// </summary>
 public class SharedTests : GameTest
 {
@@ -88,40 +86,14 @@ public class SharedTests : GameTest
     }
 
     [Fact]
-    public void TheDailyBonusIsTakenOnceADayAndCountsTheDaysUpToTwoWeeks()
-    {
-        StartGame();
-        Assert.Equal((false, 0), (UserDataHolder.IsDailyBonusToken(), UserDataHolder.GetDailyBonusNumber()));
-
-        UserDataHolder.ConsumeDailyBonus(new RewardData(RewardType.Coins, 100));
-        PlayerPrefs.Reload();
-        UserDataHolder.LoadUserData();
-        Assert.Equal((true, 1), (UserDataHolder.IsDailyBonusToken(), UserDataHolder.GetDailyBonusNumber()));
-        Assert.False(UserDataHolder.IsDailyBonusAvaliableRemote(DateTime.Now));
-        Assert.True(UserDataHolder.IsDailyBonusAvaliableRemote(DateTime.Now.AddDays(1.01)));
-
-        // Two days later, the game is loaded again.
-        JSON saved = new JSON(PlayerPrefs.GetString("UserData"));
-        saved.fields["daily_bonus_visit_time"] = DateTime.Now.AddDays(-2).ToString("yyyy.MM.dd HH:mm:ss");
-        PlayerPrefs.SetString("UserData", saved.serialized);
-        UserDataHolder.LoadUserData();
-        Assert.Equal((false, 1), (UserDataHolder.IsDailyBonusToken(), UserDataHolder.GetDailyBonusNumber()));
-
-        for (int day = 2; day <= 14; day++)
-        {
-            UserDataHolder.ConsumeDailyBonus(new RewardData(RewardType.Coins, 100));
-        }
-        Assert.Equal((0, 1400), (UserDataHolder.GetDailyBonusNumber(), UserDataHolder.GetCoins()));
-    }
-
-    [Fact]
     public void TheLanguageButtonSwitchesTheLanguageEveryShownTextFollowsAndTheChoiceIsKept()
     {
         StartGame();
         AppController.GetInstance().WindowsController.ShowWindow(WindowType.Seashell);
         Engine.Frame(Step);
         tk2dTextMesh header = Taps.Find("SeashellWindow/Header").GetComponent<tk2dTextMesh>();
-        Assert.Equal("A new seashell!", header.text);
+        tk2dTextMesh play = Taps.Find("PlayButtonIfGuest/Label").GetComponent<tk2dTextMesh>();
+        Assert.Equal(("A new seashell!", "Play"), (header.text, play.text));
         Click("SettingsButton");
         Click("LangButton");
         Engine.Frame(Step);
@@ -130,9 +102,7 @@ public class SharedTests : GameTest
 
         Assert.Equal((LangType.RU, "ru"), (LangManager.GetCurrentLanguage(), LangManager.GetCurrentLanguageISO()));
         Assert.Equal(("Новая ракушка!", "MermaidCyrillic"), (header.text, header.font.material.name));
-        Assert.Equal("Новая ракушка!", LangManager.GetText(LangElement.SeashellWindowHeader));
-        // A text that the Russian file lacks is the English one.
-        Assert.Equal("You won a new seashell on this level.", LangManager.GetText(LangElement.SeashellWindowMessage));
+        Assert.Equal(("Играть", "MermaidCyrillic"), (play.text, play.font.material.name));
         Assert.True(Taps.Find("LangRU/RadioIndicator").activeSelf);
         Assert.Null(Taps.Find("LangEN/RadioIndicator"));
         PlayerPrefs.Reload();

@@ -13,8 +13,6 @@ using Xunit;
 /// </summary>
 public class SocialTests : GameTest
 {
-    private const string VkGroup = "71036477";
-
     private readonly string _signedIn;
     private readonly string _hosts;
 
@@ -55,8 +53,8 @@ public class SocialTests : GameTest
 
         Assert.True(RunUntil(() => Taps.Find("AuthWindow/SuccessLayout/ConfirmButton") != null), "no success layout");
         Assert.Equal("900001", Social.GetCurrentSocialProfile().Uid);
-        Assert.Equal(new[] { "900002", "900003" }, Social.Get50AppFriends().Select(f => f.Uid));
-        Assert.Equal(new[] { "900004", "900005" }, Social.GetInvitableFriends().Select(f => f.Uid));
+        Assert.Equal(new[] { "900002", "900003", "900004" }, Social.Get50AppFriends().Select(f => f.Uid));
+        Assert.Equal(new[] { "900005" }, Social.GetInvitableFriends().Select(f => f.Uid));
         Assert.Equal(coins + 1000, UserDataHolder.GetCoins());
         Assert.Contains("\"UserId\":\"900001\"", PlayerPrefs.GetString("SocialData"));
         Assert.Contains("Lebedeva", PlayerPrefs.GetString("SocialDataContainer"));
@@ -279,22 +277,27 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void TheVkGroupMembershipIsCheckedAndTheGroupJoined()
+    public void LoggedInWithVkTheSettingsGroupButtonJoinsTheGameGroupAndOnceAMemberOpensIt()
     {
         StartGame();
         SignIn("alice");
         Assert.Equal(10, LogIn(SocialNetworkType.VK).Code);
-        VKMobileAdapter vk = Integration.GetVkModileAdapter();
+        LangManager.ChangeLanguage(LangType.RU);
+        Click("SettingsButton");
 
-        Assert.Equal("{\"response\":0}", VkCall(callback => vk.PerformIsMember(VkGroup, callback)).www.text);
-        // VK cannot be reached: the join hands back the failed request and nothing changes.
-        WithoutHost("api.vk.com");
-        Assert.Equal(IntegrationData.HttpUtils.HttpResponseType.Error, VkCall(callback => vk.PerformJoinGroup(VkGroup, callback)).Type);
-        Environment.SetEnvironmentVariable("UNITY_HOSTS", _hosts);
-        Assert.Equal("{\"response\":0}", VkCall(callback => vk.PerformIsMember(VkGroup, callback)).www.text);
+        // alice is not in the group: the window asks VK as it opens, and its button joins.
+        Click("VKButton");
+        Engine.Run(1f);
+        Click("GroupButton");
+        Engine.Run(1f);
+        Assert.Empty(Application.OpenedUrls);
 
-        Assert.Equal("{\"response\":1}", VkCall(callback => vk.PerformJoinGroup(VkGroup, callback)).www.text);
-        Assert.Equal("{\"response\":1}", VkCall(callback => vk.PerformIsMember(VkGroup, callback)).www.text);
+        // Opened again, the window learns she is a member: the button opens the group.
+        Click("VkGroupsWindow/_closeButton");
+        Click("VKButton");
+        Engine.Run(1f);
+        Click("GroupButton");
+        Assert.Equal(new[] { "http://vk.com/mermaidgame" }, Application.OpenedUrls);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -332,14 +335,6 @@ public class SocialTests : GameTest
     private static string[] FriendScores(int season, int level)
     {
         return Social.GetCachedFriendsScore(season, level).Friends.Select(f => f.profile.Uid + ":" + f.Score).OrderBy(s => s).ToArray();
-    }
-
-    private static IntegrationData.HttpUtils.HttpResponse VkCall(Action<Action<IntegrationData.HttpUtils.HttpResponse>> call)
-    {
-        IntegrationData.HttpUtils.HttpResponse response = null;
-        call(r => response = r);
-        Assert.True(RunUntil(() => response != null), "no answer from VK");
-        return response;
     }
 
     #endregion

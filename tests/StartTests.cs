@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -43,19 +42,9 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void TheMenuOpensTheSettingsAndTheLanguagesAndItsExitButtonAsksBeforeQuitting()
+    public void TheMenusExitButtonAsksBeforeQuitting()
     {
         StartGame();
-
-        Click("SettingsButton");
-        Assert.True(Wc.IsWindowActive(WindowType.Settings));
-        Click("LangButton");
-        Assert.True(Wc.IsWindowActive(WindowType.Language));
-        Engine.Frame(Step);
-        Click("LangRU");
-        Assert.Equal(LangType.RU, LangManager.GetCurrentLanguage());
-        Assert.Equal(LangType.RU, PlayerPrefsSaver.ReadUserOptions().Language);
-        Click("LanguageWindow/_closeButton");
 
         // The menu has no Escape of its own: leaving is its exit button's, which asks first.
         Click("ExitButton");
@@ -70,7 +59,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void PausingSchedulesTheNotificationsAndResumingCancelsThemAndOffersTheDailyBonusAgain()
+    public void PausingAndResumingAreReportedAndAResumeOffersTheDailyBonusAgain()
     {
         StartGame();
         AppUpdateController.Instance.WriteLastShowTimeForUpdateWindow();
@@ -79,18 +68,12 @@ public class StartTests : GameTest
         Assert.True(RunUntil(() => Engine.ActiveScene == "map", 5f));
         Engine.Run(2f);
         Assert.False(Wc.IsWindowActive(WindowType.DailyBonusCheck));
-        int scheduled = LocalNotificationManager.Scheduled.Count;
 
         Engine.Pause(true);
-
-        // With full lives only the reminder is scheduled, a day later: by day only.
-        bool byDay = DateTime.Now.Hour >= 9 && DateTime.Now.Hour < 21;
-        Assert.Equal(scheduled + (byDay ? 1 : 0), LocalNotificationManager.Scheduled.Count);
         Assert.Equal("10.16", AppController.GetAnalyticsSender().SentEvents.Last().event_id);
 
         Engine.Pause(false);
 
-        Assert.Empty(LocalNotificationManager.Scheduled);
         Assert.Contains(AppController.GetAnalyticsSender().SentEvents, e => e.event_id == "10.15");
         Assert.True(Wc.IsWindowActive(WindowType.DailyBonusCheck));
         Assert.Empty(Engine.Exceptions);

@@ -253,31 +253,31 @@ public class WidgetsTests : GameTest
     #region Seashells
 
     [Fact]
-    public void TheSeashellPanelShowsTheCountAndFliesTheNewSeashellInThenReportsTheEnd()
+    public void TheWinWindowsNewSeashellFliesInAndOnlyThenTheVersionShowsWonAndNextGoesOn()
     {
         StartGame();
-        GameObject prefab = Scenes.Prefab("LevelWinWindow");
-        Scenes.AnimatedSeashellPanel(prefab);
-        SeashellPanelAnimated panel = UnityEngine.Object.Instantiate(prefab).GetComponentInChildren<SeashellPanelAnimated>();
-        GameObject[] seashells = new[] { 1, 2, 3 }.Select(i => panel.transform.Find("Seashell" + i).gameObject).ToArray();
-        GameObject flying = panel.transform.Find("AnimatedSeashell").gameObject;
-        int finished = 0;
-        panel.OnAnimationFinished += () => finished++;
+        UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Normal, LevelNumber = 0, Points = 1000, Stars = 1 });
+        EnterMap();
+        Click("Level1");
+        Click("LevelStartWindow/PlayButton");
+        WindowsController windows = AppController.GetInstance().WindowsController;
+        Assert.True(RunUntil(() => windows.IsWindowActive(WindowType.GameTasksPanel), 10f));
+        Assert.True(RunUntil(() => windows.GetWindowsCount() == 0 && !UnityEngine.Object.FindObjectOfType<FieldController>().GetInputLockedState(), 10f));
+        UnityEngine.Object.FindObjectOfType<TaskController>().WinButton.gameObject.SetActive(true);
+        Click("WinButton");
+        Assert.True(RunUntil(() => Taps.Find("LevelWinWindow/NextButton") != null, 30f), "no win window");
 
-        panel.Init(2);
-        Assert.Equal(new[] { true, true, false }, seashells.Select(s => s.activeSelf));
-        Assert.True(panel.IsAnimationReady());
-
-        panel.Init(3, true);
-        Assert.Equal(new[] { true, true, false }, seashells.Select(s => s.activeSelf));
-        Assert.True(flying.activeSelf && !panel.IsAnimationReady());
-        Engine.Run(0.3f);
-        Assert.Equal(0, finished);
-        Assert.True(RunUntil(() => finished == 1, 2f));
-        Assert.True(seashells[2].activeSelf && !flying.activeSelf && panel.IsAnimationReady());
-        Assert.True((flying.transform.position - seashells[2].transform.position).magnitude <= 0.1f);
-        Engine.Run(1f);
-        Assert.Equal(1, finished);
+        // The jar version's seashell flies up; until it lands the version shows not won and Next waits.
+        Assert.NotNull(Taps.Find("_seashellPanel/AnimatedSeashell"));
+        Assert.Null(Taps.Find("_seashellPanel/Seashell2"));
+        Assert.NotNull(Taps.Find("JarButton/Icon0"));
+        Click("LevelWinWindow/NextButton");
+        Assert.True(RunUntil(() => Taps.Find("_seashellPanel/Seashell2") != null, 2f), "the seashell did not land");
+        Assert.Null(Taps.Find("_seashellPanel/AnimatedSeashell"));
+        Assert.NotNull(Taps.Find("JarButton/Icon1"));
+        Assert.Equal("game", Engine.ActiveScene);
+        Click("LevelWinWindow/NextButton");
+        Assert.True(RunUntil(() => Engine.ActiveScene == "map", 5f));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -303,33 +303,30 @@ public class WidgetsTests : GameTest
     #region Text with a sprite, text input
 
     [Fact]
-    public void ATextWithASpriteIsLaidOutWithTheSpriteBesideItLeftRightCustomOrCentred()
+    public void TheQuestsGetButtonHasItsCoinAtTheRightOfTheTextAndThePaywallsPriceItsCoinAtTheLeftCentred()
     {
         StartGame();
-        // Stand-in text: half a unit a character, so "x250" is 2 wide; the sprite is 1 wide, with 1.5 half-widths beside the text.
-        Assert.Equal(-1.75f, Format<TextWithSpriteFormatter>(false, 0f).Item2, 3);
-        Assert.Equal(1.75f, Format<TextWithSpriteFormatter>(true, 0f).Item2, 3);
-        Assert.Equal(-2.5f, Format<TextWithSpriteFormatterCustom>(false, 3f).Item2, 3);
-        // Centred: the text moves half the sprite aside, from its first place however often it is laid out.
-        Assert.Equal((0.5f, -1.25f), Format<TextWithSpriteFormatterCentered>(false, 0f));
+        for (int level = 0; level < 2 * Scenes.MapLevels; level++)
+        {
+            UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Normal, Season = level / Scenes.MapLevels, LevelNumber = level % Scenes.MapLevels, Points = 1000, Stars = 1 });
+        }
+        UserDataHolder.OpenSeason(1);
+        EnterMap();
+        // Stand-in text: half a unit a character; the coin is 1 wide, 1.5 half-widths beside the text. Centred, the text
+        // moves half the coin aside.
+        Click("CrabButton");
+        Assert.Equal(("Get 300", 0f, 2.5f), TextAndCoin("QuestWindow/GetButton"));
+        Click("QuestWindow/CloseButton");
+        Click("Level1");
+        Assert.Equal(("750", 0.5f, -1f), TextAndCoin("OpenSeasonWindow/ActionButton"));
+        Assert.Empty(Engine.Exceptions);
     }
 
-    /// <summary>Lays out "x250" twice with a sprite beside it, as a window's formatter does; gives the text's and the sprite's x.</summary>
-    private static (float, float) Format<T>(bool right, float spriteOffsetFactor) where T : TextWithSpriteFormatter
+    /// <summary>A button's text, and where the text and the coin stand on it.</summary>
+    private static (string, float, float) TextAndCoin(string button)
     {
-        GameObject prefab = Scenes.Prefab(typeof(T).Name, typeof(T));
-        T formatter = prefab.GetComponent<T>();
-        Scenes.Set(formatter, "_textMeshController", Scenes.Child<TextMeshController>(prefab, "Text"));
-        Scenes.Set(formatter, "_spriteTransform", Scenes.Child<tk2dSprite>(prefab, "Icon").transform);
-        Scenes.Set(formatter, "_right", right);
-        if (formatter is TextWithSpriteFormatterCustom)
-        {
-            Scenes.Set(formatter, "_spriteOffsetFactor", spriteOffsetFactor);
-        }
-        T shown = UnityEngine.Object.Instantiate(prefab).GetComponent<T>();
-        shown.SetText("x250");
-        shown.SetText("x250");
-        return (shown.transform.Find("Text").position.x, shown.transform.Find("Icon").position.x);
+        Transform text = Taps.Find(button + "/Text").transform;
+        return (text.GetComponent<tk2dTextMesh>().text, text.localPosition.x, Taps.Find(button + "/Coin").transform.localPosition.x);
     }
 
     [Fact]

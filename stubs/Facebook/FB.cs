@@ -3,7 +3,7 @@
 // (a test may set it); nobody named: the dialog is closed and the login cancelled. App requests and feed posts go
 // through the dialogs https://www.facebook.com/dialog/apprequests and /dialog/feed in the same way. All of it is
 // sent over HTTP to the hosts the real SDK uses, which UNITY_HOSTS sends to the local stand-in server. App events
-// (ActivateApp, LogAppEvent, LogPurchase) are recorded in AppEvents.
+// (ActivateApp, LogAppEvent, LogPurchase) are recorded in AppEvents and printed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,6 +74,10 @@ namespace Facebook.Unity
             {
                 result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object> { { "request", request }, { "to", recipients } });
             }
+            else if (result.Redirect != null)
+            {
+                result.RawResult = "{\"cancelled\":true}";
+            }
             Answer(() => callback?.Invoke(result));
         }
 
@@ -106,17 +110,27 @@ namespace Facebook.Unity
 
         public static void ActivateApp()
         {
-            AppEvents.Add(new AppEvent { Name = "fb_mobile_activate_app" });
+            Record(new AppEvent { Name = "fb_mobile_activate_app" });
         }
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
-            AppEvents.Add(new AppEvent { Name = logEvent, ValueToSum = valueToSum, Parameters = parameters });
+            Record(new AppEvent { Name = logEvent, ValueToSum = valueToSum, Parameters = parameters });
         }
 
         public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
         {
-            AppEvents.Add(new AppEvent { Name = "fb_mobile_purchase", ValueToSum = logPurchase, Currency = currency, Parameters = parameters });
+            Record(new AppEvent { Name = "fb_mobile_purchase", ValueToSum = logPurchase, Currency = currency, Parameters = parameters });
+        }
+
+        /// <summary>Records the app event and prints it, as "[FB] app event fb_mobile_purchase 0.99 USD (key=value, ...)".</summary>
+        private static void Record(AppEvent appEvent)
+        {
+            AppEvents.Add(appEvent);
+            UnityEngine.Debug.Log("[FB] app event " + appEvent.Name
+                + (appEvent.ValueToSum != null ? " " + appEvent.ValueToSum.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : "")
+                + (appEvent.Currency != null ? " " + appEvent.Currency : "")
+                + (appEvent.Parameters != null && appEvent.Parameters.Count > 0 ? " (" + string.Join(", ", appEvent.Parameters.Select(p => p.Key + "=" + p.Value)) + ")" : ""));
         }
 
         /// <summary>

@@ -1,8 +1,10 @@
 // Stand-in for Google Play Games for Unity (GooglePlayGames, GooglePlayGames.BasicApi): no Google services here.
 // Activate makes it the active Social platform; signing in is the engine stand-in's LocalUser (the local player
-// named by UNITY_GAMES_PLAYER or a test); while signed in, unlocked progress and achievement increments are recorded.
+// named by UNITY_GAMES_PLAYER or a test); while signed in, unlocked progress and achievement increments are recorded;
+// each report is printed.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -70,6 +72,7 @@ namespace GooglePlayGames
             {
                 Progress[achievementID] = progress;
             }
+            Debug.Log("[PlayGames] achievement " + achievementID + " progress " + progress.ToString(CultureInfo.InvariantCulture) + (reported ? "" : ": not signed in"));
             if (callback != null)
             {
                 callback(reported);
@@ -85,6 +88,7 @@ namespace GooglePlayGames
                 Steps.TryGetValue(achievementID, out done);
                 Steps[achievementID] = done + steps;
             }
+            Debug.Log("[PlayGames] achievement " + achievementID + " incremented by " + steps + (reported ? "" : ": not signed in"));
             if (callback != null)
             {
                 callback(reported);

@@ -364,6 +364,12 @@ public static partial class StandInServer
         switch (dialog)
         {
             case "apprequests":
+                if (SocialQuery(c, "to", "").Length == 0)
+                {
+                    // Nobody ticked: the dialog sends nothing and closes as cancelled.
+                    c.Response.Redirect(redirect + "?error_code=4201&error_message=" + Uri.EscapeDataString("User canceled the Dialog flow"));
+                    break;
+                }
                 Console.WriteLine("[fb] app request " + id + " from " + session.Player.Name + " to " + SocialQuery(c, "to", "") + ": " + SocialQuery(c, "message", ""));
                 c.Response.Redirect(redirect + "?request=" + id + "&to=" + Uri.EscapeDataString(SocialQuery(c, "to", "")));
                 break;

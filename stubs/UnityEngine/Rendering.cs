@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's rendering, audio and animation components: objects that keep what is set
 // on them (texture, mesh, playing flag, trigger) and nothing else; no pixel is drawn and no sound is played.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -148,23 +147,27 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public readonly List<AudioClip> PlayedOneShots = new List<AudioClip>();
 
         public bool isPlaying { get; private set; }
 
+        /// <summary>Starts (or starts again) the clip and prints it, as "[AudioSource] TitleMusic plays".</summary>
         public void Play()
         {
             isPlaying = true;
+            Debug.Log("[AudioSource] " + name + " plays");
         }
 
         public void Stop()
         {
+            if (isPlaying)
+            {
+                Debug.Log("[AudioSource] " + name + " stops");
+            }
             isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
-            PlayedOneShots.Add(clip);
         }
     }
 

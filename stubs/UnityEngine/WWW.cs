@@ -16,7 +16,7 @@ namespace UnityEngine
     {
         private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private static readonly List<WWW> _pending = new List<WWW>();
-        private readonly Task _task;
+        private Task _task;
         private byte[] _bytes = new byte[0];
         private string _error;
         private Texture2D _texture;
@@ -99,7 +99,7 @@ namespace UnityEngine
                 return new WWW(cached, url);
             }
             WWW www = new WWW(url);
-            www._task.ContinueWith(t =>
+            www._task = www._task.ContinueWith(t =>
             {
                 if (www._error == null)
                 {
@@ -239,39 +239,61 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps what LoadFromCacheOrDownload downloaded, by address and version, for this run of the player.</summary>
+    /// <summary>
+    /// Keeps what LoadFromCacheOrDownload downloaded on disk, as Unity does: one file per address and version in the folder
+    /// UnityCache of Application.persistentDataPath, so it stays across starts of the player.
+    /// </summary>
     public static class Caching
     {
-        private static readonly Dictionary<string, byte[]> _cached = new Dictionary<string, byte[]>();
+        private static readonly object _lock = new object();
+
+        private static string Folder
+        {
+            get { return Path.Combine(Application.persistentDataPath, "UnityCache"); }
+        }
 
         public static bool IsVersionCached(string url, int version)
         {
-            return Get(url, version) != null;
+            lock (_lock)
+            {
+                return File.Exists(FilePath(url, version));
+            }
         }
 
         public static bool ClearCache()
         {
-            lock (_cached)
+            lock (_lock)
             {
-                _cached.Clear();
+                if (Directory.Exists(Folder))
+                {
+                    Directory.Delete(Folder, true);
+                }
             }
             return true;
         }
 
         internal static byte[] Get(string url, int version)
         {
-            lock (_cached)
+            lock (_lock)
             {
-                return _cached.TryGetValue(version + " " + url, out byte[] bytes) ? bytes : null;
+                string file = FilePath(url, version);
+                return File.Exists(file) ? File.ReadAllBytes(file) : null;
             }
         }
 
         internal static void Add(string url, int version, byte[] bytes)
         {
-            lock (_cached)
+            lock (_lock)
             {
-                _cached[version + " " + url] = bytes;
+                Directory.CreateDirectory(Folder);
+                File.WriteAllBytes(FilePath(url, version), bytes);
             }
+        }
+
+        /// <summary>The file of that address and version: the version, then the address escaped (so "/" and ":" are kept apart from "_").</summary>
+        private static string FilePath(string url, int version)
+        {
+            return Path.Combine(Folder, version + "_" + Uri.EscapeDataString(url));
         }
     }
 }

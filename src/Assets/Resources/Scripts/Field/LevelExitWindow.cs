@@ -1,7 +1,3 @@
-/// <summary>
-/// Asks before leaving a level (FieldGUIController: its exit button or Escape): the exit button leaves for the map,
-/// the life spent on the level staying spent; the continue or close button goes back to the level.
-/// </summary>
 public class LevelExitWindow : WindowWithClose
 {
     public tk2dUIItem ExitButton;

@@ -1,12 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// One level as the board generator and the field read it: the size of the board, the chances of the seven
-/// fish colours (red, green, blue, yellow, purple, orange, white), the items of the main and back layers and the
-/// marks on the cells, each indexed [i, j] (i the column, j the row, 8 x 8), the octopus bomb sources, the most
-/// turtles on the board, and the goals and terms. LevelLoader makes a new one on each load, as the generator
-/// changes the one it gets.
-/// </summary>
 public class LevelFieldData
 {
     public const int SIZE = 8;

@@ -5,18 +5,6 @@ using System.Text;
 using JsonObject;
 using UnityEngine;
 
-/// <summary>
-/// Loads the levels: the set shipped in Resources/levels, or the set last received from the server
-/// (LoadLevelsRemote keeps it in PlayerPrefs). The set is one JSON object:
-/// "Seasons": [ { "Normal": [40 levels], "Jar": [40 levels], "Time": [40 levels], "Bonus": [bonus levels] }, ... ],
-/// "Special": { "Lily2016": [levels], ... } (special seasons by SpecialSeasonMode name).
-/// A level: "Columns", "Rows", "Chances" (7 numbers), "MainField" and the other grids (8 strings, one a row j,
-/// of 8 numbers, one a column i, separated by spaces: ItemType values for MainField and BackField, counts for
-/// the int marks, 0 or 1 for the bool marks; a grid left out is all 0, a MainField left out all random fish),
-/// "MaxTurtles", "BombTossGenerators" (objects with the fields of BombTossGenerator), "Task" (TaskType name: count,
-/// in the order shown) and "Terms" (Moves, Time, Bronze, Silver, Gold; one left out is 0).
-/// Each Get makes a new LevelFieldData.
-/// </summary>
 public class LevelLoader
 {
     private const string LEVELS_PATH = "levels";
@@ -25,7 +13,7 @@ public class LevelLoader
     private JSON _levels = new JSON();
     private string _levelsText = string.Empty;
 
-    /// <summary>Loads the set last received from the server, or the shipped one when there is none or ignoreRemote.</summary>
+    // Loads the set last received from the server, or the shipped one when there is none or ignoreRemote.
     public void LoadLevels(bool ignoreRemote)
     {
         string remote = PlayerPrefs.GetString(REMOTE_LEVELS_KEY, string.Empty);
@@ -41,7 +29,7 @@ public class LevelLoader
         }
     }
 
-    /// <summary>Takes a set of levels sent by the server and keeps it for the next starts; a bad set is refused.</summary>
+    // Takes a set of levels sent by the server and keeps it for the next starts; a bad set is refused.
     public void LoadLevelsRemote(string text)
     {
         if (TrySetLevels(text))
@@ -55,7 +43,7 @@ public class LevelLoader
         }
     }
 
-    /// <summary>The MD5 of the set of levels in use, as lower-case hex.</summary>
+    // The MD5 of the set of levels in use, as lower-case hex.
     public string GetHash()
     {
         using (MD5 md5 = MD5.Create())

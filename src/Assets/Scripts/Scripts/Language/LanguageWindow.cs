@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The language window (WindowType.Language): its buttons show the languages in the order of LangType, the current
-/// one marked; a tap on a button switches the game to that language.
-/// </summary>
 public class LanguageWindow : WindowWithClose
 {
     [SerializeField]
@@ -45,6 +41,7 @@ public class LanguageWindow : WindowWithClose
     {
         var button = item.GetComponent<LanguageButton>();
         LangManager.ChangeLanguage(button.GetCurrentLang());
+        AppController.GetInstance().ReportLocalizationChange();
         RefreshButtons();
     }
 
