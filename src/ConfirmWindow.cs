@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Asks to confirm a switch to another social network (the player is signed in with a different one): yes closes
-/// the window and calls the given action, no or close only closes it.
-/// </summary>
 public class ConfirmWindow : WindowWithClose
 {
     [SerializeField]

@@ -145,6 +145,8 @@ public class ShopTests : GameTest
         Tap("SmileFestival2016OfferWindow/PurchaseButton");
 
         Assert.True(RunUntil(() => Windows.IsWindowActive(WindowType.Reward), 5f));
+        Assert.Equal(new[] { "8000", "x2", "x2", "x2" }, Taps.Texts("RewardWindow/MultiplePanel").Select(t => t.Substring(t.IndexOf(": ") + 2)));
+        Assert.Null(Taps.Find("RewardWindow/SinglePanel"));
         Assert.False(Windows.IsWindowActive(WindowType.SmileFestival2016));
         Assert.Equal(8000, UserDataHolder.GetCoins());
         Assert.All(new[] { BonusTypes.Dolphin, BonusTypes.Hoop, BonusTypes.Tornado }, b => Assert.Equal(2, UserDataHolder.GetBonus(b)));

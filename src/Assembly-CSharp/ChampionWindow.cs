@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using SocialArea;
 using UnityEngine;
 
-/// <summary>
-/// Shown after a win that beat the score of every friend on the level: the player's score over the friends' scores.
-/// </summary>
 public class ChampionWindow : WindowWithClose
 {
     [SerializeField]

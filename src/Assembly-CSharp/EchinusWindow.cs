@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Opens when an echinus' countdown reaches zero: five more steps for every echinus for coins, or the echinus
-/// explodes and the level is lost. Those who wait learn the outcome from GetStatus when the window closes.
-/// </summary>
 public class EchinusWindow : WindowWithClose
 {
     private const int STEPS_PRICE = 500;

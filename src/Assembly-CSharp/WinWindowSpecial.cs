@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The win window of a special season's level: its stars and score; Next goes on, the close button leaves.
-/// </summary>
 public class WinWindowSpecial : WindowWithClose
 {
     [SerializeField]

@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// At a win, turns each move left into a star that flies from the moves counter to the field and adds
-/// its score; when the last star has landed the level ends.
-/// </summary>
 public class TaskStarEmmiter : MonoBehaviour
 {
     private const int STAR_SCORE = 1000;

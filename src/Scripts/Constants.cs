@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// The game's fixed values: the board size, the current special season (and the scene that plays it) and the
-/// names of the social networks shown in texts.
-/// </summary>
 public static class Constants
 {
     public const int TILES_HORIZONTAL = 8;

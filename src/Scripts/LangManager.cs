@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using JsonObject;
 using UnityEngine;
 
-/// <summary>
-/// The game's texts in the chosen language. Each language has a file Resources/Lang/&lt;LangType&gt; with its font,
-/// its font size factor and a text for each LangElement, by name. A language without its own file, or an element
-/// without its own text, takes the English one; an element without any text shows its name.
-/// </summary>
 public static class LangManager
 {
     private const string TEXTS_PATH = "Lang/";
@@ -21,7 +16,7 @@ public static class LangManager
 
     public static event Action OnLanguageChanged;
 
-    public static LangType CurrentLanguage { get; private set; } = DEFAULT_LANGUAGE;
+    public static LangType CurrentLanguage = DEFAULT_LANGUAGE;
 
     public static void LoadData()
     {
@@ -36,9 +31,7 @@ public static class LangManager
         }
     }
 
-    /// <summary>
-    /// Shows the texts in the language from now on and keeps the choice in the user's options.
-    /// </summary>
+    // Shows the texts in the language from now on and keeps the choice in the user's options.
     public static void ChangeLanguage(LangType language)
     {
         CurrentLanguage = language;
@@ -108,9 +101,7 @@ public static class LangManager
         }
     }
 
-    /// <summary>
-    /// The font of the current language: one font data object for each font name, kept through scene loads.
-    /// </summary>
+    // The font of the current language: one font data object for each font name, kept through scene loads.
     public static tk2dFontData GetCurrentFont()
     {
         string fontName = GetLanguageData(CurrentLanguage).ToString(FONT_KEY);

@@ -1,6 +1,3 @@
-/// <summary>
-/// What a reward gives (daily bonus, purchases, scratch lottery, ads). Scratch data names it in text.
-/// </summary>
 public enum RewardType
 {
     Coins,

@@ -1,7 +1,3 @@
-/// <summary>
-/// The special season being played. The ordinary game (no special season) stands under four names in the
-/// callers: None, Disabled, Normal and Repeat all mean it, so they are one value.
-/// </summary>
 public enum SpecialSeasonMode
 {
     None = 0,

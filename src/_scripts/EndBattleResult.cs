@@ -1,6 +1,3 @@
-/// <summary>
-/// What a finished level brought (UserDataHolder.EndBattle): it decides the windows shown after a win.
-/// </summary>
 public class EndBattleResult
 {
     public LevelEndData levelWinData;

@@ -2,10 +2,6 @@ using System;
 using SelectFriend;
 using UnityEngine;
 
-/// <summary>
-/// Opens when the moves or the time run out: more moves (or time) for coins, free moves asked from friends
-/// (a few times a day), or giving up, which loses the level.
-/// </summary>
 public class EndMovesWindow : WindowWithClose
 {
     private const int MOVES_PRICE = 300;

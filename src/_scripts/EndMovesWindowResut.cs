@@ -1,6 +1,3 @@
-/// <summary>
-/// How the player left the out-of-moves window, and how many moves a purchase gave.
-/// </summary>
 public class EndMovesWindowResut
 {
     public EndMovesWindowResutType Type;

@@ -1,6 +1,3 @@
-/// <summary>
-/// The outcome of a played level as it is saved: won or lost, its mode, the score, stars, and what was used and left.
-/// </summary>
 public class LevelEndData
 {
     public bool IsWin;

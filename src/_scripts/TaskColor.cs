@@ -1,6 +1,3 @@
-/// <summary>
-/// The colour of a fish as a goal counts it (none: not a fish).
-/// </summary>
 public enum TaskColor
 {
     none = 0,

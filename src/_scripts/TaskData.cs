@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// The goals of a level (how many of each kind to collect, in the order the level names them) and its terms.
-/// </summary>
 public class TaskData
 {
     public Dictionary<TaskType, int> Tasks = new Dictionary<TaskType, int>();
@@ -13,7 +10,7 @@ public class TaskData
         return Tasks.ContainsKey(type);
     }
 
-    /// <summary>A copy whose counts can be spent while the level is played; the terms are shared.</summary>
+    // A copy whose counts can be spent while the level is played; the terms are shared.
     public TaskData CloneTaskItems()
     {
         TaskData clone = new TaskData();

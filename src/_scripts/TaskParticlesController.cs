@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Flies a goal's icon from a destroyed item's tile to the goal's place in the task panel, then reports it,
-/// so the panel counts the goal down when the icon arrives. It lies where the field's parent lies.
-/// </summary>
 public class TaskParticlesController : MonoBehaviour
 {
     private const float SPEED = 750f;
@@ -25,7 +21,7 @@ public class TaskParticlesController : MonoBehaviour
         public Action<TaskType> OnArrived;
     }
 
-    /// <summary>Prepares the particles; scale is the field camera's zoom, which the icons undo to keep their size.</summary>
+    // Prepares the particles; scale is the field camera's zoom, which the icons undo to keep their size.
     public void Init(int maxParticles, float scale)
     {
         _scale = scale;

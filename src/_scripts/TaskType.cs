@@ -1,6 +1,3 @@
-/// <summary>
-/// A goal of a level: fish of a colour (or of any colour), items to collect or break, creatures to beat.
-/// </summary>
 public enum TaskType
 {
     none = 0,

@@ -1,12 +1,9 @@
-// Stand-in for AppMetrica (Yandex), the crash and error analytics SDK: it records what it is sent and prints it.
-using System.Collections.Generic;
+// Stand-in for AppMetrica (Yandex), the crash and error analytics SDK: it prints what it is sent.
 using UnityEngine;
 
 public class AppMetrica
 {
     private static AppMetrica _instance;
-
-    private readonly List<KeyValuePair<string, string>> _errors = new List<KeyValuePair<string, string>>();
 
     public static AppMetrica Instance
     {
@@ -20,15 +17,8 @@ public class AppMetrica
         }
     }
 
-    /// <summary>The errors reported so far: condition and message.</summary>
-    public IList<KeyValuePair<string, string>> Errors
-    {
-        get { return _errors.AsReadOnly(); }
-    }
-
     public void ReportError(string condition, string stackTrace)
     {
-        _errors.Add(new KeyValuePair<string, string>(condition, stackTrace));
         Debug.Log("AppMetrica: error \"" + condition + "\": " + stackTrace);
     }
 }

@@ -1,9 +1,8 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements, the legacy Advertisement / UnityAds API): no ad network here.
 // Initialize "loads" the video on the next frame (it fails when the device is offline); a ready ad plays for
 // AdSeconds of stand-in time and then reports Finished, unless a test's own call set NextResult to Skipped or
-// Failed. Every ad shown is recorded in ShownAds.
+// Failed.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
@@ -48,9 +47,6 @@ namespace UnityEngine.Advertisements
         private static bool _isLoaded;
         private static bool _isShowing;
 
-        /// <summary>The zone of every ad shown, in order ("defaultZone" when none was named).</summary>
-        public static readonly List<string> ShownAds = new List<string>();
-
         /// <summary>How the next ad ends: Finished unless a test sets Skipped or Failed; it goes back to Finished after each ad.</summary>
         public static ShowResult NextResult { get; set; } = ShowResult.Finished;
 
@@ -63,13 +59,12 @@ namespace UnityEngine.Advertisements
             get { return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer; }
         }
 
-        /// <summary>For tests: no ad loaded, none showing, nothing shown and the next one finishing, as a new install has it.</summary>
+        /// <summary>For tests: no ad loaded, none showing, the next one finishing, as a new install has it.</summary>
         public static void Reset()
         {
             isInitialized = false;
             _isLoaded = false;
             _isShowing = false;
-            ShownAds.Clear();
             NextResult = ShowResult.Finished;
         }
 
@@ -106,7 +101,6 @@ namespace UnityEngine.Advertisements
                 return;
             }
             _isShowing = true;
-            ShownAds.Add(zoneId ?? "defaultZone");
             Debug.Log("[UnityAds] showing an ad in zone " + (zoneId ?? "defaultZone"));
             float endTime = Time.time + AdSeconds;
             Engine.AddUpdater(() =>

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A level's bomb source on an octopus (LevelFieldData.BombTossGenerators): where it sits, how often it tosses,
-/// how many bombs it allows on the field, and the colours and countdowns of its bombs (Types[k] counts Moves[k] moves).
-/// </summary>
 [System.Serializable]
 public class BombTossGenerator
 {
@@ -19,7 +15,7 @@ public class BombTossGenerator
         return new ItemCoords(I, J);
     }
 
-    /// <summary>Tosses on every Period-th move while fewer than MaxBombs are on the field.</summary>
+    // Tosses on every Period-th move while fewer than MaxBombs are on the field.
     public bool CanGenerate(int bombsOnField, int usedMoves)
     {
         return bombsOnField < MaxBombs && usedMoves % Mathf.Max(Period, 1) == 0;

@@ -1,6 +1,3 @@
-/// <summary>
-/// The state of the echinus window: waiting for the player, the extra steps bought, or refused (the echinus explodes).
-/// </summary>
 public enum EchinusLogicStatus
 {
     WaitPurhcase,

@@ -1,6 +1,3 @@
-/// <summary>
-/// Why a level is started again, as the start analytics report it.
-/// </summary>
 public enum FieldReplayReason
 {
     FromMap,

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The tutorial of the first level of each mode: after the goals window it shows a balloon that explains the move
-/// to make; hints and shuffles wait until that first move is played. A mode's tutorial is shown until its
-/// first level is won.
-/// </summary>
 public class FieldTutorialsContoller : MonoBehaviour
 {
     private static readonly TutorialLevelData[] TUTORIALS =
@@ -20,7 +15,7 @@ public class FieldTutorialsContoller : MonoBehaviour
     private TutorialLevelData _tutorial;
     private bool _isActive;
 
-    /// <summary>Finds the level's tutorial; returns whether one runs. The balloon undoes the field camera's zoom.</summary>
+    // Finds the level's tutorial; returns whether one runs. The balloon undoes the field camera's zoom.
     public bool Init(float zoomFactor, int season, int level, LevelType version, SpecialSeasonMode mode)
     {
         TutorialBalloon.transform.localScale = Vector3.one / zoomFactor;
@@ -62,7 +57,7 @@ public class FieldTutorialsContoller : MonoBehaviour
         TutorialBalloon.SetActive(false);
     }
 
-    /// <summary>True when no tutorial holds the field, so hints and shuffles run.</summary>
+    // True when no tutorial holds the field, so hints and shuffles run.
     public bool GetTutorialState()
     {
         return !_isActive;

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// The window that shows the level's goals at its start; it closes by itself and then lets the level begin.
-/// </summary>
 public class GameTasksPanel : BaseWindow
 {
     private const float SHOW_TIME = 2f;

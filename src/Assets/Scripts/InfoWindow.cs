@@ -1,6 +1,3 @@
-/// <summary>
-/// A message window: a header, a message and the close button of BaseInfoWindow.
-/// </summary>
 public class InfoWindow : BaseInfoWindow
 {
     public TextMeshController Header;

@@ -1,6 +1,5 @@
 using System;
 
-/// <summary>A local notification handed to the device: when it fires, and its title and text.</summary>
 public class LocalNotification
 {
     public DateTime FireTime;

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The device's local notifications (Pushwoosh on the phone). Here a plain stand-in for that device service:
-/// it keeps the notifications scheduled and not yet cancelled, and counts what was cancelled.
-/// </summary>
 public static class LocalNotificationManager
 {
     private static readonly List<LocalNotification> _scheduled = new List<LocalNotification>();
@@ -16,7 +12,7 @@ public static class LocalNotificationManager
 
     public static int CancelledCount { get; private set; }
 
-    /// <summary>The notifications waiting on the device.</summary>
+    // The notifications waiting on the device.
     public static IList<LocalNotification> Scheduled
     {
         get { return _scheduled.AsReadOnly(); }
@@ -28,7 +24,7 @@ public static class LocalNotificationManager
         Debug.Log("LocalNotificationManager: initialized");
     }
 
-    /// <summary>Registers the app with the push service; done once.</summary>
+    // Registers the app with the push service; done once.
     public static void PushwooshStart()
     {
         if (!IsPushwooshStarted)

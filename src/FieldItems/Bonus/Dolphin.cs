@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The dolphin bonus: given the tile the player picked (FieldController.PrepareSelectionMode), it swims down that column
-/// from above the field to below it and destroys each tile as it reaches its row (FieldController.UseDolphin,
-/// ReportDolphinCollides); when it is out and every tile is done, the field falls (ReportDolphinFinished).
-/// </summary>
 public class Dolphin : MonoBehaviour
 {
     private const float ROW_TIME = 0.1f;

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The level's booster buttons. The tornado mixes the field at once (FieldController.UseTornado); the dolphin and the
-/// hoop wait for the player to pick a tile (FieldController.PrepareSelectionMode) and then run on it. A booster is spent
-/// when it runs: one the player holds, else one paid with coins; with neither, the booster shop opens.
-/// </summary>
 public class FieldBonusPanel : MonoBehaviour
 {
     public tk2dUIItem TornadoButton;

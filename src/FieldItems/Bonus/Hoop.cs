@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The hoop bonus: given the tile the player picked (FieldController.PrepareSelectionMode), it drops onto it and destroys it
-/// (FieldController.PrepareHoop, UseHoop; a crab there is stunned); when the tile is done, the field falls (EndHoop).
-/// </summary>
 public class Hoop : MonoBehaviour
 {
     private const float DROP_TIME = 0.4f;

@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The tornado bonus (FieldController.UseTornado): it spins over the field while the field is mixed and ends as soon as
-/// the mix is done, so that nothing can be played between the mix and what the mix brings (FieldController.OnFieldMixed).
-/// </summary>
 public class Tornado : MonoBehaviour
 {
     private const float SPIN_SPEED = 720f;

@@ -6,9 +6,7 @@ public static class InviteDataController
     private const string OK_APP_LINK = "http://ok.ru/game/YOUR_APP_ID";
     private const string VK_APP_LINK = "http://vk.com/appYOUR_APP_ID";
 
-    /// <summary>
-    /// Adds the game's link for each network that has none in the set yet.
-    /// </summary>
+    // Adds the game's link for each network that has none in the set yet.
     public static void AddDefaultLinks(Dictionary<SocialNetworkType, string> linkSet)
     {
         AddLink(linkSet, SocialNetworkType.Facebook, FB_APP_LINK);

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Makes friends' profiles for the select friend window in test mode
-/// </summary>
 public static class TestProfilesGenerator
 {
     public static List<SocialProfile> GetSocialProfiles(int count)

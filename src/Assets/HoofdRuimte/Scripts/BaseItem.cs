@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// An item that stands on a tile of the 8x8 field (fish, obstacle, jar, boss ...): its tile, its type,
-/// its graphics, and what happens when a destroyer hits it. Tile (I, J) lies at (I * 80, -J * 80) under the field's parent.
-/// </summary>
 public class BaseItem : MonoBehaviour
 {
     public const float ITEM_STEP = 80f;
@@ -19,7 +15,7 @@ public class BaseItem : MonoBehaviour
 
     public FieldController MyFieldController { get; protected set; }
 
-    /// <summary>The tile lies under the octopus (Lily boss): it is hidden and a hit goes to the boss.</summary>
+    // The tile lies under the octopus (Lily boss): it is hidden and a hit goes to the boss.
     public bool IsGrinchObject { get; private set; }
 
     protected virtual void Start()
@@ -53,7 +49,7 @@ public class BaseItem : MonoBehaviour
         RefreshGraphics();
     }
 
-    /// <summary>The position of a tile under the field's parent, at the item's own depth.</summary>
+    // The position of a tile under the field's parent, at the item's own depth.
     public Vector3 GetLocalPosition(ItemCoords coords)
     {
         return new Vector3(coords.I * ITEM_STEP, -coords.J * ITEM_STEP, GetTransform().localPosition.z);

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A bomb the octopus tosses (FieldController.OctopusLogic): it flies from the boss to its target fish and turns it into
-/// a sea urchin of the given colour that counts the given moves down (the echinus logic explodes it at zero).
-/// The octopus waits for every toss to land (BombTossCounter).
-/// </summary>
 public class BombToss : BaseItem
 {
     private const float FLIGHT_TIME = 0.5f;

@@ -1,7 +1,3 @@
-/// <summary>
-/// An item that falls with the fish and is collected when it reaches the bottom of its column
-/// (boot, bottle, wheel, anchor): a hit does not break it, it only reaches the jar beneath.
-/// </summary>
 public class CollectableItem : MovingItem
 {
     public override void Damage(TilesDestroyer destroyer)

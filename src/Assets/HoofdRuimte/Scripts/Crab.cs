@@ -1,17 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A crab sits on a fish or a lifebuoy and covers it with sand. Each turn it walks (FieldController.CrabLogic),
-/// a hit on the tile under it takes a life and pushes it away from the hit, a hoop stuns it for a turn.
-/// </summary>
 public class Crab : MovingItem
 {
     private const int STUN_STEPS = 2;
 
     public tk2dSpriteAnimator MainAnimator;
 
-    /// <summary>Turns the crab still has to stand; Step counts them down before the crab may walk.</summary>
+    // Turns the crab still has to stand; Step counts them down before the crab may walk.
     public int IsStunned;
 
     int _lives;
@@ -46,7 +42,7 @@ public class Crab : MovingItem
         };
     }
 
-    /// <summary>A crab walks onto a fish or a lifebuoy that is bare or only sanded, and no other crab stands there.</summary>
+    // A crab walks onto a fish or a lifebuoy that is bare or only sanded, and no other crab stands there.
     public bool CanStepOn(BaseItem item)
     {
         if (item == null || MyFieldController.GetCrab(item.Coords) != null)
@@ -81,7 +77,7 @@ public class Crab : MovingItem
         AnimateWalk();
     }
 
-    /// <summary>Called by the fish or lifebuoy under the crab when it is hit; that item reports the hit to the destroyer.</summary>
+    // Called by the fish or lifebuoy under the crab when it is hit; that item reports the hit to the destroyer.
     public override void Damage(TilesDestroyer destroyer)
     {
         if (_isDead)
@@ -105,7 +101,7 @@ public class Crab : MovingItem
         }
     }
 
-    /// <summary>The sides (0: I+1, 1: J+1, 2: I-1, 3: J-1) away from the neighbours destroyed in this combo; all four when none is a neighbour.</summary>
+    // The sides (0: I+1, 1: J+1, 2: I-1, 3: J-1) away from the neighbours destroyed in this combo; all four when none is a neighbour.
     List<int> GetPushSides()
     {
         List<int> sides = new List<int>();

@@ -2,11 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// An eel lies on a fish and holds it: the fish cannot be moved and a hit on it goes to the eel.
-/// Each turn it jumps to a free fish around it (FieldController.EelLogic). A common eel (level 1) dies at the first hit,
-/// a royal one (level 2) at the second.
-/// </summary>
 public class Eel : BaseItem
 {
     private const float JUMP_TIME = 0.4f;
@@ -25,7 +20,7 @@ public class Eel : BaseItem
     Vector3 _jumpStart;
     Vector3 _jumpTarget;
 
-    /// <summary>A fish under conch, sand, oil, aquarium or seaweed holds its eel: the eel can neither jump nor be hit.</summary>
+    // A fish under conch, sand, oil, aquarium or seaweed holds its eel: the eel can neither jump nor be hit.
     public static bool IsBlockedBy(Fish fish)
     {
         return fish.IsInConch() || fish.IsInOil() || fish.IsInAquarium() || fish.IsOnSeaweed();
@@ -47,14 +42,14 @@ public class Eel : BaseItem
         return moves;
     }
 
-    /// <summary>An eel jumps onto a free fish: nothing on it, no crab and no other eel.</summary>
+    // An eel jumps onto a free fish: nothing on it, no crab and no other eel.
     public bool CanStepOn(BaseItem item)
     {
         Fish fish = item as Fish;
         return fish != null && fish.IsSimple() && !fish.IsOnSeaweed() && !fish.IsOnCrab();
     }
 
-    /// <summary>Jumps from where the eel is drawn to its Coords.</summary>
+    // Jumps from where the eel is drawn to its Coords.
     public void AnimateJump()
     {
         _jumpStart = transform.localPosition;
@@ -86,7 +81,7 @@ public class Eel : BaseItem
         }
     }
 
-    /// <summary>Takes the hit meant for the fish under the eel, and reports it to the destroyer in the fish's place.</summary>
+    // Takes the hit meant for the fish under the eel, and reports it to the destroyer in the fish's place.
     public override void Damage(TilesDestroyer destroyer)
     {
         if (_isDestroyed)

@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// A nest breeds an eel on itself every few turns (the level gives the number of turns); the eel then jumps off.
-/// While an eel lies on the nest, the nest waits (SkipNextTurn).
-/// </summary>
 public class EelNest : BaseItem
 {
     private const float BREED_TIME = 0.5f;
@@ -26,7 +22,7 @@ public class EelNest : BaseItem
         _isSkipNextTurn = true;
     }
 
-    /// <summary>Counts one turn down; returns true when an eel was bred.</summary>
+    // Counts one turn down; returns true when an eel was bred.
     public bool NestStep()
     {
         if (_isSkipNextTurn)

@@ -1,6 +1,3 @@
-/// <summary>
-/// An anchor on the field: it falls with the fish and counts for its goal when it reaches the bottom (CollectableItem).
-/// </summary>
 public class FieldAnchor : CollectableItem
 {
 

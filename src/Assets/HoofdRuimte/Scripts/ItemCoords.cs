@@ -1,6 +1,3 @@
-/// <summary>
-/// A tile of the field: I is the column (left to right), J the row (top to bottom).
-/// </summary>
 public class ItemCoords
 {
     public int I;

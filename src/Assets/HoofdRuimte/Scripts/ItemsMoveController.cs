@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// Moves a batch of items to their new tiles and calls back when every item in motion has arrived.
-/// A move started while another is under way joins it: all its callbacks run once everything stands still.
-/// </summary>
 public class ItemsMoveController
 {
     private readonly List<MoveInfo> _prepared = new List<MoveInfo>();

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Shows a number with one mesh per digit (the echinus countdown): the first filter holds the units,
-/// the next the tens, and so on; digits above the number's length are hidden.
-/// </summary>
 public class MeshNumbersController : MonoBehaviour
 {
     [SerializeField]

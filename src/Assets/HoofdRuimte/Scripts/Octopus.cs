@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The octopus boss: it sits on four fish, loses a life at each hit on them and tosses bombs (BombToss) onto the field.
-/// </summary>
 public class Octopus : BaseBoss
 {
     private const float DAMAGE_SCALE = 0.2f;

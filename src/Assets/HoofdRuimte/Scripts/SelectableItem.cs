@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// An item the player can pick and swap (fish, lifebuoy), or pick for a booster. A tap reaches FieldController.OnItemSelect;
-/// dragging onto a neighbour (the pointer enters it while another item is picked) reaches OnSelectableItemMouseEnter.
-/// </summary>
 public class SelectableItem : MovingItem
 {
     public GameObject SelectionIndicator;

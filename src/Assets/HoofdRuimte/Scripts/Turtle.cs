@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// A turtle dives through its column: each turn it presses the next plain fish below it (FieldController.TurtleLogic)
-/// and leaves the field at the bottom. A hit on it, or next to it, destroys it and counts for the turtle goal.
-/// </summary>
 public class Turtle : SelectableItem
 {
     private const float DESTROY_TIME = 0.3f;
@@ -16,7 +12,7 @@ public class Turtle : SelectableItem
 
     bool _isDestroyed;
 
-    /// <summary>A turtle presses a plain fish: nothing on or under it, no goal on it and no super power.</summary>
+    // A turtle presses a plain fish: nothing on or under it, no goal on it and no super power.
     public static bool CanPress(BaseItem item)
     {
         Fish fish = item as Fish;
@@ -24,7 +20,7 @@ public class Turtle : SelectableItem
                !fish.IsInPackage() && !fish.IsOnStar() && fish.GetSuperType() == FigureType.Simple;
     }
 
-    /// <summary>A turtle is never swapped; a bonus may pick it.</summary>
+    // A turtle is never swapped; a bonus may pick it.
     protected override bool IsCanSelect()
     {
         return MyFieldController.GetSelectionModeState() && !MyFieldController.GetInputLockedState();

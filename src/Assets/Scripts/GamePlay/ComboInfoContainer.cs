@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-/// <summary>
-/// The matches found on the field after a move, sorted by the figure they make.
-/// </summary>
 public class ComboInfoContainer
 {
     public List<CombinationInfo> SameColor = new List<CombinationInfo>();
@@ -45,7 +42,7 @@ public class ComboInfoContainer
         return All().Any();
     }
 
-    /// <summary>The number of matched items that are not collectable bottom items.</summary>
+    // The number of matched items that are not collectable bottom items.
     public int NoBootsLength()
     {
         int result = 0;
@@ -62,7 +59,7 @@ public class ComboInfoContainer
         return result;
     }
 
-    /// <summary>Whether a super fish that explodes (lines, crosses, stars) is among the matched items.</summary>
+    // Whether a super fish that explodes (lines, crosses, stars) is among the matched items.
     public bool IsHasExplosion()
     {
         foreach (CombinationInfo info in All())
@@ -79,7 +76,7 @@ public class ComboInfoContainer
         return false;
     }
 
-    /// <summary>Returns the tiles of every matched item; crossAndLong is refilled with the tiles of the crosses and long lines.</summary>
+    // Returns the tiles of every matched item; crossAndLong is refilled with the tiles of the crosses and long lines.
     public List<ItemCoords> GetAllItemsInComboCoords(List<ItemCoords> crossAndLong)
     {
         crossAndLong.Clear();

@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// Plays the field's effects on a tile: bubbles, jar and conch shards, the lightning of super fish
-/// and the echinus explosion. It lies where the field's parent lies, so a tile's position is that of its item.
-/// </summary>
 public class FieldParticlesController : MonoBehaviour
 {
     private const float EFFECT_TIME = 1f;
@@ -43,7 +39,7 @@ public class FieldParticlesController : MonoBehaviour
         Spawn(JarCrackPrefab, c, EFFECT_TIME);
     }
 
-    /// <summary>Shards of a conch (or sand) of the given level.</summary>
+    // Shards of a conch (or sand) of the given level.
     public void EmmitConch(ItemCoords c, int level)
     {
         GameObject effect = Spawn(ConchPrefab, c, EFFECT_TIME);
@@ -54,7 +50,7 @@ public class FieldParticlesController : MonoBehaviour
         }
     }
 
-    /// <summary>A beam for each direction of the light type, as long as the free tiles on that side.</summary>
+    // A beam for each direction of the light type, as long as the free tiles on that side.
     public void EmmitLigtning(ItemCoords c, LightType type, int[] clamp, int[] maxSize)
     {
         foreach (int direction in GetDirections(type))

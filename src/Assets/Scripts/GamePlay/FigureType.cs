@@ -1,6 +1,3 @@
-/// <summary>
-/// The shape a match makes, and so the super fish its center turns into (Simple: a plain fish).
-/// </summary>
 public enum FigureType
 {
     Simple = 0,

@@ -1,6 +1,3 @@
-/// <summary>
-/// One item of a move and the tile it goes to.
-/// </summary>
 public class MoveInfo
 {
     public MovingItem Item;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Keeps the fish tiles for reuse: destroyed fish go back to the pool, new fish come from it.
-/// </summary>
 public class TilePoolController : MonoBehaviour
 {
     public GameObject TilePrefab;

@@ -1,6 +1,3 @@
-/// <summary>
-/// The effect a TextMeshControllerTk2d draws under its text with copies of the text mesh.
-/// </summary>
 public enum TextMeshEffect
 {
     None,

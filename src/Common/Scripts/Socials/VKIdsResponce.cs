@@ -1,8 +1,5 @@
 using JsonObject;
 
-/// <summary>
-/// Ответ VK API со списком id пользователей (friends.get, friends.getAppUsers)
-/// </summary>
 public class VKIdsResponce
 {
     public string[] response;

@@ -2,9 +2,6 @@ using System;
 using System.Globalization;
 using JsonObject;
 
-/// <summary>
-/// Ответ VK API со списком профилей (users.get)
-/// </summary>
 public class VKPesonResponce
 {
     private const string BIRTHDAY_FORMAT = "d.M.yyyy";

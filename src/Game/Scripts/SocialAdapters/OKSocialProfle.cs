@@ -2,9 +2,6 @@ using System;
 using System.Globalization;
 using JsonObject;
 
-/// <summary>
-/// Профиль пользователя OK в том виде, в каком его отдаёт OK API (users.getCurrentUser, users.getInfo)
-/// </summary>
 public class OKSocialProfle : SocialProfile
 {
     private const string BIRTHDAY_FORMAT = "yyyy-MM-dd";

@@ -1,7 +1,3 @@
-/// <summary>
-/// What the player buys for real money. PaymentController casts it to ShopTypes and back:
-/// each value has the same number as its shop item in ShopTypes.
-/// </summary>
 public enum PurchaseType
 {
     CoinsPackage1 = 0,

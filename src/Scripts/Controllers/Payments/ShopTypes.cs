@@ -1,8 +1,3 @@
-/// <summary>
-/// The store's items (the "type" of each item in Payment/OpenIabConfiguration). PaymentController casts
-/// PurchaseType to ShopTypes and back, so each item has the number of its PurchaseType: Coins1..9 are the
-/// coin packages, and the offers keep the names they have in PurchaseType.
-/// </summary>
 public enum ShopTypes
 {
     Coins1 = 0,

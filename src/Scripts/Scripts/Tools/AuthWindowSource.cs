@@ -1,6 +1,3 @@
-/// <summary>
-/// Where the auth window was opened from (for the auth analytics)
-/// </summary>
 public enum AuthWindowSource
 {
     Start,

@@ -1,6 +1,3 @@
-/// <summary>
-/// The sounds SoundManager plays; the scenes give a clip for each (SoundData).
-/// </summary>
 public enum SoundType
 {
     Bug,

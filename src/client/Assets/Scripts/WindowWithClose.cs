@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// A window with a close button: the button closes it, and those who wait for the window learn of it
-/// through OnWindowDestroy.
-/// </summary>
 public class WindowWithClose : BaseWindow
 {
     [SerializeField]

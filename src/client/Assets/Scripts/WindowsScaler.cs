@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Fits a window to the screen: the interface is laid out for a screen NATIVE_WIDTH units wide, so a wider
-/// screen shows fewer units of height; a window taller than that height (less a margin) is scaled down to fit.
-/// </summary>
 public static class WindowsScaler
 {
     private const float NATIVE_WIDTH = 1280f;

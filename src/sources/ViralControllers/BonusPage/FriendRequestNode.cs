@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// One friend of the request window: the name and a checkbox that chooses the friend for the request.
-/// </summary>
 public class FriendRequestNode : MonoBehaviour
 {
     public event System.Action<FriendRequestNode, bool> OnTogglePressed;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// One event for the game's analytics server: the fields its senders fill. Fields left unset are not sent.
-/// </summary>
 public class AnalyticsEvent
 {
     public string event_id;
@@ -31,9 +28,7 @@ public class AnalyticsEvent
     public string CurrencyCode;
     public double RealPrice;
 
-    /// <summary>
-    /// The click on a buy button that starts a purchase for real money.
-    /// </summary>
+    // The click on a buy button that starts a purchase for real money.
     public static AnalyticsEvent GetClickBuy(string label, PurchaseType type, string screen, TransactionReason reason)
     {
         var ev = new AnalyticsEvent();
@@ -48,9 +43,7 @@ public class AnalyticsEvent
         return ev;
     }
 
-    /// <summary>
-    /// The fields that are set, as name=value pairs.
-    /// </summary>
+    // The fields that are set, as name=value pairs.
     public override string ToString()
     {
         var parts = new List<string>();

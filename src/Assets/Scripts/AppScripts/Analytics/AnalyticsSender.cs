@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Sends the game's analytics events. The analytics server is not part of this build: an event is recorded in
-/// SentEvents and printed with the player's context (social prefix, profile, counters). The transaction, viral and
-/// game counters are kept in PlayerPrefs.
-/// </summary>
 public class AnalyticsSender : MonoBehaviour
 {
     private const string INNER_TRANSACTION_ID_KEY = "AnalyticsInnerTransactionId";
@@ -64,9 +59,7 @@ public class AnalyticsSender : MonoBehaviour
             PlayerPrefs.GetInt(GAMES_COUNT_KEY), PlayerPrefs.GetInt(NORMAL_MODE_TRIES_KEY), level));
     }
 
-    /// <summary>
-    /// Adds the state of the level being played (moves or seconds left of the terms, season, level) to a purchase event.
-    /// </summary>
+    // Adds the state of the level being played (moves or seconds left of the terms, season, level) to a purchase event.
     public void ApplyTaskValues(AnalyticsEvent ev)
     {
         var taskController = FindObjectOfType<TaskController>();
@@ -102,9 +95,7 @@ public class AnalyticsSender : MonoBehaviour
         Increase(INNER_TRANSACTION_ID_KEY);
     }
 
-    /// <summary>
-    /// The number of the next purchase for coins.
-    /// </summary>
+    // The number of the next purchase for coins.
     public int GetConsumeId()
     {
         return GetInnerTransactionId();
@@ -173,9 +164,7 @@ public class AnalyticsSender : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Where a purchase of the type starts: the coin store, the unlimited lives button or an offer.
-    /// </summary>
+    // Where a purchase of the type starts: the coin store, the unlimited lives button or an offer.
     public static string GetTransactionStart(PurchaseType type)
     {
         switch (type)

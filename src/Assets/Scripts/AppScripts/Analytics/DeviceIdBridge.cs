@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The device id for analytics and the game server: the Android ID, asked of Android once; where Android gives
-/// none, the device's unique identifier.
-/// </summary>
 public class DeviceIdBridge
 {
     private string _androidId;

@@ -1,6 +1,3 @@
-/// <summary>
-/// Why the player went to buy something: the label of the transaction events.
-/// </summary>
 public enum TransactionReason
 {
     Simple,

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// What a reward gives: a quantity for each reward type (only those above zero).
-/// </summary>
 public class RewardData
 {
     private readonly Dictionary<RewardType, int> _rewards = new Dictionary<RewardType, int>();

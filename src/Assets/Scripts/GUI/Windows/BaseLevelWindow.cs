@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using SelectFriend;
 using UnityEngine;
 
-/// <summary>
-/// The base of the level windows (the level's start window, the win window): the level's header and goals, its
-/// versions and seashells, the friends' scores on it, and the play button that picks the version to play.
-/// </summary>
 public class BaseLevelWindow : WindowWithClose, ITestWindow
 {
     public tk2dUIItem PlayButton;
@@ -70,13 +66,13 @@ public class BaseLevelWindow : WindowWithClose, ITestWindow
         _headerText.Commit();
     }
 
-    /// <summary>Shows the goals of the version about to be played, or that all versions are done.</summary>
+    // Shows the goals of the version about to be played, or that all versions are done.
     protected void RefreshTaskPanel(bool allComplete)
     {
         _taskPanel.Init(AppController.GetInstance().LoadCurrentLevel().Task, allComplete);
     }
 
-    /// <summary>The friends' scores on the level when logged in, else the invitation to log in.</summary>
+    // The friends' scores on the level when logged in, else the invitation to log in.
     protected void RefreshGraphicsSocial(int level, int season, int score)
     {
         List<FriendProgress> friends = new List<FriendProgress>();
@@ -93,7 +89,7 @@ public class BaseLevelWindow : WindowWithClose, ITestWindow
         _socialPanel.RefreshPanel(mode, friends, _socialWorker.GetCurrentSocialProfile(), score, _socialWorker.NeverLoginedBefore());
     }
 
-    /// <summary>On the first level the tutorial explains the versions until all of them are won.</summary>
+    // On the first level the tutorial explains the versions until all of them are won.
     protected void PrepareTutorial()
     {
         _tutorial.SetActive(_season == 0 && _level == 0 && _seashells < 3);

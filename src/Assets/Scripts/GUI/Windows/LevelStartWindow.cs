@@ -1,9 +1,3 @@
-/// <summary>
-/// The window a level's button on the map opens (WindowType.LevelStart): it shows the level the map chose
-/// (AppController's current season and level) with its stars and score, its seashells, the version to play next,
-/// that version's goals, the friends' scores on it (asked of the server, shown when they come) and, on the first
-/// level, the tutorial. Its play button sets that version and starts the level, which takes a life.
-/// </summary>
 public class LevelStartWindow : BaseLevelWindow
 {
     protected override void OnEnable()

@@ -1,8 +1,5 @@
 using JsonObject;
 
-/// <summary>
-/// The player's progress on the map: a Season for each map, with its 40 levels and 6 bonus levels.
-/// </summary>
 public static class PlayerData
 {
     public const int LEVELS_COUNT = 40;
@@ -31,9 +28,7 @@ public static class PlayerData
             ReadLevels(json.ToJSON(BONUS_LEVELS_KEY), BonusLevels);
         }
 
-        /// <summary>
-        /// The season with the levels that were played, by their index.
-        /// </summary>
+        // The season with the levels that were played, by their index.
         public JSON ToJsonObject()
         {
             JSON json = new JSON();
@@ -80,10 +75,6 @@ public static class PlayerData
         }
     }
 
-    /// <summary>
-    /// A level's best results in its three modes (score and stars of the normal mode, moves left of the jar mode,
-    /// seconds left of the time mode) and the attempts in each mode.
-    /// </summary>
     public class Level
     {
         private const string SCORE_KEY = "score";

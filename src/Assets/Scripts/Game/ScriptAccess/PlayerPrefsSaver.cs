@@ -2,10 +2,6 @@ using JsonObject;
 using UnityEngine;
 using ViralDataModel;
 
-/// <summary>
-/// Keeps the game's saved data in PlayerPrefs, each kind as JSON under its own key. Reading a kind that was
-/// never written gives its data for a new player.
-/// </summary>
 public static class PlayerPrefsSaver
 {
     private const string USER_DATA_KEY = "UserData";

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using JsonObject;
 using UnityEngine;
 
-/// <summary>
-/// The offers of the special season: the coins each of its purchases gives (Resources/special_season_offers,
-/// { "SpecialLily1": coins, ... }) and which of them the player bought (kept in PlayerPrefs).
-/// </summary>
 public static class SpecialSeasonOfferDataHolder
 {
     private const string DATA_PATH = "special_season_offers";
@@ -31,7 +27,7 @@ public static class SpecialSeasonOfferDataHolder
         }
     }
 
-    /// <summary>The coins a special-season purchase gives, 0 for any other purchase.</summary>
+    // The coins a special-season purchase gives, 0 for any other purchase.
     public static int GetCoinsForPurchaseType(PurchaseType type)
     {
         int coins;

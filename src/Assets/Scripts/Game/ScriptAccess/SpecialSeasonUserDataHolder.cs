@@ -2,11 +2,6 @@ using System;
 using JsonObject;
 using UnityEngine;
 
-/// <summary>
-/// The player's progress in the special season (Constants.SPECIAL_SEASON_MODE), kept in PlayerPrefs: the best
-/// score and stars of each of its levels, when the player first played it, whether its complete window was shown
-/// and its reward taken. It also lets the motivation window (which invites to the special season) show once a session.
-/// </summary>
 public static class SpecialSeasonUserDataHolder
 {
     public const int LEVELS_COUNT = 5;
@@ -46,7 +41,7 @@ public static class SpecialSeasonUserDataHolder
         _motivationWindowShown = true;
     }
 
-    /// <summary>When the player first played the special season ("yyyy.MM.dd HH:mm:ss"), empty if never.</summary>
+    // When the player first played the special season ("yyyy.MM.dd HH:mm:ss"), empty if never.
     public static string GetVisitTime()
     {
         return _visitTime;

@@ -1,9 +1,5 @@
 using JsonObject;
 
-/// <summary>
-/// The player's saved profile: progress on the 53 maps (the first one opened), coins and boosters, tutorials,
-/// the daily bonus, offer, cross-promo and scratch ticket state. Times are kept as "yyyy.MM.dd HH:mm:ss" text.
-/// </summary>
 public class UserData
 {
     public const int SEASONS_COUNT = 53;

@@ -1,8 +1,5 @@
 using JsonObject;
 
-/// <summary>
-/// The player's settings: the language of the texts, music and sound on or off.
-/// </summary>
 public class UserOptions
 {
     private const string LANGUAGE_KEY = "language";

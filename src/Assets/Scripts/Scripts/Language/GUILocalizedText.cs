@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A label that shows the text of a LangElement in the current language, formatted with the given values,
-/// and follows every language change.
-/// </summary>
 [RequireComponent(typeof(TextMeshController))]
 public class GUILocalizedText : MonoBehaviour
 {

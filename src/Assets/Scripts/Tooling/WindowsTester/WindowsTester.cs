@@ -2,11 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The windows tester scene (the menu's test button loads it): a WindowsTestButton for each window that the
-/// WindowsController has a prefab for, named by the prefab; the button picked shows its window. The WinLister
-/// lays out the labels of the same windows in its first frame (it is an edit-mode tool that would redo it every frame).
-/// </summary>
 public class WindowsTester : MonoBehaviour
 {
     private const float BUTTON_STEP = 40f;

@@ -1,7 +1,3 @@
-/// <summary>
-/// The windows WindowsController shows; the scene gives a prefab for each. Offer windows are also named by
-/// their offer id (OffersShowController parses it).
-/// </summary>
 public enum WindowType
 {
     Action,

@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Shows the game's windows: makes a window of a WindowType from the scene's prefab for it, places it at the
-/// window point in front of the windows already open, and destroys it when it closes. The shadow lies behind
-/// the top window while any window is open.
-/// </summary>
 public class WindowsController : MonoBehaviour
 {
     [Serializable]

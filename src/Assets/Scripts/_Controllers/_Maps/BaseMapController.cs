@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The base of a map scene's controller (the sea map, the special season map): it takes the app and window
-/// controllers, puts the windows and the loading screen at the scene's points, and goes back to the menu on
-/// Escape when no window is open.
-/// </summary>
 public class BaseMapController : MonoBehaviour
 {
     public Transform WindowPoint;

@@ -1,4 +1,3 @@
-/// <summary>Analytics of the daily bonus check (event 10.77): whether the bonus was due by the saved state and by the time check.</summary>
 public static class DailyBonusCheckAnalytics
 {
     public static void SendLocalCheck(bool available)

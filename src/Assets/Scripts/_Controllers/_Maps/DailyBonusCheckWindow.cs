@@ -2,11 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// Shown while the daily bonus is checked against the time of the last bonus given (the saved state alone can be
-/// fooled by the device clock going back and forth): the check needs the internet, and offline the bonus waits.
-/// It tells the map the result, closes, then lets the map go on.
-/// </summary>
 public class DailyBonusCheckWindow : WindowWithClose
 {
     private const float CHECK_TIME = 1f;

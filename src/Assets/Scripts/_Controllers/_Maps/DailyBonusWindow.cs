@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The daily bonus: the reward of the player's day in the 14-day cycle, given when the window is closed
-/// (by its take button or its close button).
-/// </summary>
 public class DailyBonusWindow : WindowWithClose
 {
     private static readonly RewardData[] REWARDS =

@@ -20,9 +20,7 @@ public class FreeCoinsButtonController : MonoBehaviour
         _button.OnClickUIItem -= OnButtonClick;
     }
 
-    /// <summary>
-    /// Shows the button when a video for coins can be watched, hides it otherwise
-    /// </summary>
+    // Shows the button when a video for coins can be watched, hides it otherwise
     public void ChangeVisibilityNow(bool force = false)
     {
         bool visible = IsAdAvailable();

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Scrolls the map up and down: the map's content moves so that the point the map wants in view is in the middle.
-/// The position is kept in UserDataHolder.PreviousMapPosition while the player is away from the map; a zero
-/// position means none is kept, and the map then goes to the point given by ChangePrevPostition.
-/// </summary>
 public class MapScrollController : MonoBehaviour
 {
     [SerializeField]
@@ -21,7 +16,7 @@ public class MapScrollController : MonoBehaviour
         UserDataHolder.PreviousMapPosition = _content.localPosition;
     }
 
-    /// <summary>Makes the given point of the map (in the content's space) the one to show, unless a position is kept, and shows it.</summary>
+    // Makes the given point of the map (in the content's space) the one to show, unless a position is kept, and shows it.
     public void ChangePrevPostition(Vector3 point)
     {
         if (UserDataHolder.PreviousMapPosition == Vector3.zero)

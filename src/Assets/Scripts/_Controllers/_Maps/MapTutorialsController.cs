@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The map's tutorial: in the player's first session, while one of the first levels is the opened one, a hint
-/// points at the opened level and the map shows no other windows; choosing that level ends the hint.
-/// The sessions are counted in PlayerPrefs (CalculateTutoiralSession, at each start and return to the app).
-/// </summary>
 public class MapTutorialsController : MonoBehaviour
 {
     private const string SESSION_KEY = "map_tutorial_session";
@@ -24,7 +19,7 @@ public class MapTutorialsController : MonoBehaviour
         PlayerPrefs.Save();
     }
 
-    /// <summary>Shows the hint when the tutorial is due; true when it is shown.</summary>
+    // Shows the hint when the tutorial is due; true when it is shown.
     public bool Init()
     {
         OpenedLevelData data = UserDataHolder.GetOpenedLevel();

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-/// <summary>The mermaid on the map that marks the opened level; she swims to a newly opened level.</summary>
 public class MermaidIndicator : MonoBehaviour
 {
     [SerializeField]
@@ -10,7 +9,7 @@ public class MermaidIndicator : MonoBehaviour
 
     private bool _isMoving;
 
-    /// <summary>Swims to target (a local position) over the move time, then calls callback.</summary>
+    // Swims to target (a local position) over the move time, then calls callback.
     public void StartMove(Vector3 target, Action callback)
     {
         StopAllCoroutines();

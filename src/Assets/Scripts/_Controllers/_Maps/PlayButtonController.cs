@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A level's button on the map (or a bonus level's chest): its number, whether it can be played, and how it looks:
-/// passed, opened, locked or behind the paywall, with the seashells won on it.
-/// </summary>
 public class PlayButtonController : MonoBehaviour
 {
     [SerializeField]
@@ -36,7 +32,7 @@ public class PlayButtonController : MonoBehaviour
         }
     }
 
-    /// <summary>A level can be played up to the opened one; with the paywall ready the next season's first level shows the lock.</summary>
+    // A level can be played up to the opened one; with the paywall ready the next season's first level shows the lock.
     public void SetLevelActive(int openSeason, int openLevel, bool paywallReady)
     {
         _isActive = _season < openSeason || (_season == openSeason && _level <= openLevel);
@@ -69,7 +65,7 @@ public class PlayButtonController : MonoBehaviour
         }
     }
 
-    /// <summary>A bonus level opens with the seashells its chest asks for; a played chest shows open.</summary>
+    // A bonus level opens with the seashells its chest asks for; a played chest shows open.
     public void SetBonusLevelActive(int conches)
     {
         _isActive = conches >= UserDataHolder.GetConchesForBonusLevel(_level);

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using SocialArea;
 
-/// <summary>
-/// The map's panel of the player and the friends who play, in a pooled scroll list; hidden with no one to show.
-/// </summary>
 public class ScrollableFriendPanel : ScrollableAreaWithPool
 {
     private List<PersonDispalyData> _data;

@@ -1,6 +1,3 @@
-/// <summary>
-/// Shows on the map that the progress is being synchronized with the server, then its result
-/// </summary>
 public class SyncIndicator : BaseAsyncIndication
 {
     public void ShowIndicator()

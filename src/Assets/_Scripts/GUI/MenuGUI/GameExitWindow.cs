@@ -1,4 +1,3 @@
-/// <summary>Asks before leaving the game: the exit button is for the menu to act on, continue or close keeps playing.</summary>
 public class GameExitWindow : WindowWithClose
 {
     public tk2dUIItem ExitButton;

@@ -4,11 +4,6 @@ using System.Globalization;
 using JsonObject;
 using UnityEngine;
 
-/// <summary>
-/// Tells when each special season (a limited-time event map) can be played: its period is in
-/// Resources/special_seasons ({ "Lily2016": { "Start": "yyyy.MM.dd HH:mm:ss", "End": ... }, ... }).
-/// Whether a season is open now is worked out at Init and again at each RefreshSpecialSeason.
-/// </summary>
 public class SpecialSeasonChecker : MonoBehaviour
 {
     private const string DATA_PATH = "special_seasons";
@@ -39,7 +34,7 @@ public class SpecialSeasonChecker : MonoBehaviour
         }
     }
 
-    /// <summary>Works out again whether the season is open now.</summary>
+    // Works out again whether the season is open now.
     public void RefreshSpecialSeason(SpecialSeasonMode mode)
     {
         _availableNow[mode] = IsSpecialSeasonAvaliableAtTime(mode, DateTime.Now);

@@ -1,7 +1,6 @@
 using System.IO;
 using UnityEngine;
 
-/// <summary>Tells whether the device is rooted: an Android device with the su binary or the Superuser app in one of their usual places.</summary>
 public class SuperUserDetector : MonoBehaviour
 {
     private static readonly string[] SU_PATHS =

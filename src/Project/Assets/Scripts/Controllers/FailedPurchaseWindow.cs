@@ -8,9 +8,7 @@ public class FailedPurchaseWindow : WindowWithClose
 	[SerializeField]
 	private tk2dUIItem _okButton;
 
-	/// <summary>
-	/// Shows why the receipt of a paid purchase was not accepted: no answer from the check server, a purchase already used, or a purchase not confirmed.
-	/// </summary>
+	// Shows why the receipt of a paid purchase was not accepted: no answer from the check server, a purchase already used, or a purchase not confirmed.
 	public void Init(PurchaseData data)
 	{
 		LangElement message = LangElement.FailedPurchaseWindowMessage1;

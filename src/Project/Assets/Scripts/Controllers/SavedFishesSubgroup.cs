@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// One season on the sea-friends screen: its four friends, saved at the season's levels 10, 20, 30 and 40,
-/// each shown in colour once saved and as a dark silhouette until then. A season past the last is hidden.
-/// </summary>
 public class SavedFishesSubgroup : MonoBehaviour
 {
     private static readonly Color NOT_SAVED_COLOR = new Color(0f, 0f, 0f, 0.5f);

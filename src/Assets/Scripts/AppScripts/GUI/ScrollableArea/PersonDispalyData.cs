@@ -27,9 +27,7 @@ namespace SocialArea
             NetworkType = profile.NetworkType;
         }
 
-        /// <summary>
-        /// Makes a stand-in person (the mermaid) for the place index of a list with no friends.
-        /// </summary>
+        // Makes a stand-in person (the mermaid) for the place index of a list with no friends.
         public virtual void MakeDummy(int index)
         {
             Id = "dummy_" + index;

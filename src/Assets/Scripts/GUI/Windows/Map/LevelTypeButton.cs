@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A button of the level-type panel, for one version of the level (normal, jar or time). Its icons show a state:
-/// by default icon 1 when the seashell of its version is won (the versions are won in that order), icon 0 when not.
-/// </summary>
 public class LevelTypeButton : MonoBehaviour
 {
     [SerializeField]

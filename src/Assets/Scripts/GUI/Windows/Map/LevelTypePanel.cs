@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The level-type panel of a level window: a button for each version of the level (normal, jar, time) showing
-/// whether its seashell is won, and the version to play next (the first one not won yet, in that order).
-/// A seashell just won appears once its flight to the panel has ended (ReportRefreshReady).
-/// </summary>
 public class LevelTypePanel : MonoBehaviour
 {
     private const int VERSIONS_COUNT = 3;

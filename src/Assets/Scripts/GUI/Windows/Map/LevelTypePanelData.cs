@@ -1,7 +1,3 @@
-/// <summary>
-/// What the level-type panel of the win window shows: the seashells won on the level (one for each of its
-/// normal, jar and time versions passed), the stars of this win, and whether this win brought a new seashell.
-/// </summary>
 public class LevelTypePanelData
 {
     private readonly int _seashells;

@@ -36,9 +36,7 @@ public class InviteOfferWindow : PaymentOfferWindow
 		_inviteButton.OnClickUIItem -= OnInviteButtonPressed;
 	}
 
-	/// <summary>
-	/// Invite mode shows the invite button and the first purchase, shared mode the second (shared) purchase.
-	/// </summary>
+	// Invite mode shows the invite button and the first purchase, shared mode the second (shared) purchase.
 	protected virtual void RefreshLayout()
 	{
 		_inviteButton.gameObject.SetActive(_mode == InviteOfferMode.Invite);

@@ -5,9 +5,7 @@ public class MakeWord2016OfferWindow : BaseOfferWindow
 {
 	private const int SUCCESS_CODE = 10;
 
-	/// <summary>
-	/// Raised when the player connects a social network from this window (the map then syncs the progress).
-	/// </summary>
+	// Raised when the player connects a social network from this window (the map then syncs the progress).
 	public static Action OnAuth;
 
 	[SerializeField]

@@ -4,11 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-/// <summary>
-/// The game server's client: sends the messages SocialWorker builds (progress sync, friends' scores)
-/// and hands back the server's answer, or "no connection", "timeout", "another request", "error request".
-/// The server is chosen by Resources/ServerConfig (GameServerType).
-/// </summary>
 public class HttpWorker : MonoBehaviour
 {
     private const string NO_CONNECTION = "no connection";

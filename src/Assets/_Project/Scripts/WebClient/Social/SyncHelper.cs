@@ -1,9 +1,6 @@
 using ServerDataModel;
+using UnityEngine;
 
-/// <summary>
-/// Moves the player's progress between the local user data and the game server's data model:
-/// fills the sync message with the local progress and merges the progress the server answers into the local one.
-/// </summary>
 public class SyncHelper
 {
     private const int TUTORIALS_COUNT = 4;
@@ -18,25 +15,8 @@ public class SyncHelper
             message.unlocked_levels[i] = localSeason.IsOpened;
 
             Season season = new Season();
-            bool isPlayed = false;
-            for (int j = 0; j < localSeason.Levels.Length && j < season.levels.Length; j++)
-            {
-                var level = localSeason.Levels[j];
-                if (level.Score > 0 || level.Moves > 0 || level.Time > 0)
-                {
-                    season.levels[j] = new Level { score = level.Score, stars = level.Stars, moves = level.Moves, time = level.Time };
-                    isPlayed = true;
-                }
-            }
-            for (int j = 0; j < localSeason.BonusLevels.Length && j < season.bonus_levels.Length; j++)
-            {
-                var level = localSeason.BonusLevels[j];
-                if (level.Score > 0 || level.Moves > 0 || level.Time > 0)
-                {
-                    season.bonus_levels[j] = new Level { score = level.Score, stars = level.Stars, moves = level.Moves, time = level.Time };
-                    isPlayed = true;
-                }
-            }
+            bool isPlayed = WriteLevels(localSeason.Levels, season.levels);
+            isPlayed |= WriteLevels(localSeason.BonusLevels, season.bonus_levels);
             if (isPlayed)
             {
                 message.seasons[i] = season;
@@ -50,9 +30,7 @@ public class SyncHelper
         message.tutorials_complete[3] = data.TutorialTimeModeComplete;
     }
 
-    /// <summary>
-    /// Each level keeps the best of the local and the server's results; a season opened on the server opens here.
-    /// </summary>
+    // Each level keeps the best of the local and the server's results; a season opened on the server opens here.
     public void ChangeUserProgress(UserData data, SocialPlayerData remoteData)
     {
         Player player = remoteData.data.player;
@@ -68,28 +46,36 @@ public class SyncHelper
                 continue;
             }
 
-            Season season = player.seasons[i];
-            for (int j = 0; j < localSeason.Levels.Length && j < season.levels.Length; j++)
+            KeepBest(localSeason.Levels, player.seasons[i].levels);
+            KeepBest(localSeason.BonusLevels, player.seasons[i].bonus_levels);
+        }
+    }
+
+    private static bool WriteLevels(PlayerData.Level[] local, Level[] remote)
+    {
+        bool isPlayed = false;
+        for (int j = 0; j < local.Length && j < remote.Length; j++)
+        {
+            var level = local[j];
+            if (level.Score > 0 || level.Moves > 0 || level.Time > 0)
             {
-                Level remote = season.levels[j];
-                if (remote != null)
-                {
-                    localSeason.Levels[j].Score = System.Math.Max(localSeason.Levels[j].Score, remote.score);
-                    localSeason.Levels[j].Stars = System.Math.Max(localSeason.Levels[j].Stars, remote.stars);
-                    localSeason.Levels[j].Moves = System.Math.Max(localSeason.Levels[j].Moves, remote.moves);
-                    localSeason.Levels[j].Time = System.Math.Max(localSeason.Levels[j].Time, remote.time);
-                }
+                remote[j] = new Level { score = level.Score, stars = level.Stars, moves = level.Moves, time = level.Time };
+                isPlayed = true;
             }
-            for (int j = 0; j < localSeason.BonusLevels.Length && j < season.bonus_levels.Length; j++)
+        }
+        return isPlayed;
+    }
+
+    private static void KeepBest(PlayerData.Level[] local, Level[] remote)
+    {
+        for (int j = 0; j < local.Length && j < remote.Length; j++)
+        {
+            if (remote[j] != null)
             {
-                Level remote = season.bonus_levels[j];
-                if (remote != null)
-                {
-                    localSeason.BonusLevels[j].Score = System.Math.Max(localSeason.BonusLevels[j].Score, remote.score);
-                    localSeason.BonusLevels[j].Stars = System.Math.Max(localSeason.BonusLevels[j].Stars, remote.stars);
-                    localSeason.BonusLevels[j].Moves = System.Math.Max(localSeason.BonusLevels[j].Moves, remote.moves);
-                    localSeason.BonusLevels[j].Time = System.Math.Max(localSeason.BonusLevels[j].Time, remote.time);
-                }
+                local[j].Score = Mathf.Max(local[j].Score, remote[j].score);
+                local[j].Stars = Mathf.Max(local[j].Stars, remote[j].stars);
+                local[j].Moves = Mathf.Max(local[j].Moves, remote[j].moves);
+                local[j].Time = Mathf.Max(local[j].Time, remote[j].time);
             }
         }
     }

@@ -1,9 +1,5 @@
 using JsonObject;
 
-/// <summary>
-/// A person of a social network (the player or a friend) as the game keeps it, whichever network it came from.
-/// Sex: 0 unknown, 1 female, 2 male.
-/// </summary>
 public class SocialProfile
 {
     private const string UID_KEY = "uid";

@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The cross-promo popup: shows the cached banner of another game; a click on it opens the game's store page.
-/// The callback learns on closing whether the banner was clicked.
-/// </summary>
 public class CrossPromoWindow : WindowWithClose
 {
 	public string GooglePlayURL;

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-/// <summary>
-/// Sends the cross-promo show and click events (JSON) to the cross-promo statistics server.
-/// </summary>
 public class EventTracker
 {
 	public const string TrackerUrl = "http://crosspromo.example/v1/events";
