@@ -151,7 +151,7 @@ public class SocialTests : GameTest
 
         Assert.Equal(10, LogIn(SocialNetworkType.OK).Code);
 
-        // The server's newer progress: all of season 0, season 1 opened and begun; the local best is kept.
+        // The server's newer progress: all of seasons 0 and 1, season 2 opened; the local best is kept.
         Assert.Equal(3600, UserDataHolder.GetScoreForLevel(0, 14));
         Assert.Equal(9999, UserDataHolder.GetScoreForLevel(0, 20));
         Assert.True(UserDataHolder.IsSeasonOpened(1));
