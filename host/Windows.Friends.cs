@@ -87,7 +87,7 @@ public static partial class Windows
         SelectFriend.ScrollableArea twice = PersonList<ScrollableAreaItemCheckbox>(window, "DoubleArea", ScrollDirection.Vertical, 5, 400f, 2, item =>
         {
             Scenes.Set(item, "_checkboxes", Enumerable.Range(0, 2)
-                .Select(j => Scenes.Button(item.gameObject, "Checkbox" + j, typeof(tk2dUIToggleControl)).GetComponent<tk2dUIToggleControl>()).ToList());
+                .Select(j => Scenes.Button(Person(item, j), "Checkbox" + j, typeof(tk2dUIToggleControl)).GetComponent<tk2dUIToggleControl>()).ToList());
         });
         Scenes.Set(select, "_singleArea", single);
         Scenes.Set(select, "_doubleArea", twice);
@@ -95,17 +95,18 @@ public static partial class Windows
 
     /// <summary>
     /// A pooled list of persons (SelectFriend.ScrollableArea) with count rows of perRow persons each, in a drag area of
-    /// areaSize; each row shows per person a name, an avatar (the dummy sprite or the loaded picture) and a border.
+    /// areaSize; each row shows per person, under its Person{i} (which the row hides when that person has no data), a
+    /// name, an avatar (the dummy sprite or the loaded picture) and a border.
     /// </summary>
     private static SelectFriend.ScrollableArea PersonList<TItem>(GameObject window, string name, ScrollDirection direction, int count, float areaSize,
         int perRow, Action<TItem> fillItem) where TItem : SelectFriend.ScrollableAreaItem
     {
         SelectFriend.ScrollableArea area = Scenes.Child<SelectFriend.ScrollableArea>(window, name);
         Scenes.Set(area, "PerItemData", perRow);
-        TItem[] items = PoolArea<TItem>(area, direction, count, areaSize, perRow);
+        TItem[] items = PoolArea<TItem>(area, direction, count, areaSize, perRow, true);
         foreach (TItem item in items)
         {
-            Scenes.Set(item, "objects", Enumerable.Range(0, perRow).Select(i => Scenes.Child(item.gameObject, "Person" + i)).ToArray());
+            Scenes.Set(item, "objects", Enumerable.Range(0, perRow).Select(i => Person(item, i)).ToArray());
             fillItem(item);
         }
         return area;
@@ -113,9 +114,11 @@ public static partial class Windows
 
     /// <summary>
     /// The inspector data of a pooled scroll list: the drag area (a button), the content that moves, the direction, the
-    /// visible size and count pool items (of perRow persons each) under the content.
+    /// visible size and count pool items (of perRow persons each, each in its own Person{i} when persons) under the
+    /// content.
     /// </summary>
-    public static TItem[] PoolArea<TItem>(ScrollableAreaWithPool area, ScrollDirection direction, int count, float areaSize, int perRow)
+    public static TItem[] PoolArea<TItem>(ScrollableAreaWithPool area, ScrollDirection direction, int count, float areaSize, int perRow,
+        bool persons = false)
         where TItem : ScrollableAreaNamedPersonItem
     {
         GameObject content = Scenes.Child(area.gameObject, "Content");
@@ -126,6 +129,10 @@ public static partial class Windows
         TItem[] items = Enumerable.Range(1, count).Select(i =>
         {
             TItem item = Scenes.Child<TItem>(content, "Item" + i);
+            for (int j = 0; persons && j < perRow; j++)
+            {
+                Scenes.Child(item.gameObject, "Person" + j);
+            }
             Scenes.Set(item, "_nameTextMesh", PerPerson<TextMeshController>(item, "Name", perRow));
             Scenes.Set(item, "_avatarDummy", PerPerson<tk2dSprite>(item, "AvatarDummy", perRow).Cast<tk2dBaseSprite>().ToArray());
             Scenes.Set(item, "_realAvatar", PerPerson<MeshRenderer>(item, "Avatar", perRow));
@@ -138,7 +145,14 @@ public static partial class Windows
 
     private static T[] PerPerson<T>(Component item, string name, int perRow) where T : Component
     {
-        return Enumerable.Range(0, perRow).Select(i => Scenes.Child<T>(item.gameObject, name + i)).ToArray();
+        return Enumerable.Range(0, perRow).Select(i => Scenes.Child<T>(Person(item, i), name + i)).ToArray();
+    }
+
+    // The object that a row's person i is built under: its Person{i} where the row has one, else the row.
+    private static GameObject Person(Component item, int i)
+    {
+        Transform person = item.transform.Find("Person" + i);
+        return person != null ? person.gameObject : item.gameObject;
     }
 
     /// <summary>
