@@ -115,7 +115,10 @@ public class FriendsTests : GameTest
         Assert.Equal(1, new FreeLivesDataHolder().Data.AttemptsCount);
         Assert.False(IsShown(WindowType.BuyLives));
 
-        // Five asks a day: then the window has no ask button.
+        // Five asks a day, the saved login asking on after a restart: then the window has no ask button.
+        Restart();
+        Assert.True(RunUntil(() => Social.IsLogined()), "the saved login did not log in");
+        ToMap();
         for (int i = 2; i <= 5; i++)
         {
             AskForALife();

@@ -80,6 +80,9 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
         PlayerPrefs.Reload();
         ResetGameStatics();
+        // The Facebook SDK's memory goes with the process too.
+        typeof(Facebook.Unity.FB).GetProperty("IsInitialized").SetValue(null, false);
+        typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
         StartGame();
     }
 

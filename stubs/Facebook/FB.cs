@@ -3,7 +3,8 @@
 // (a test may set it); nobody named: the dialog is closed and the login cancelled. App requests and feed posts go
 // through the dialogs https://www.facebook.com/dialog/apprequests and /dialog/feed in the same way. All of it is
 // sent over HTTP to the hosts the real SDK uses, which UNITY_HOSTS sends to the local stand-in server. App events
-// (ActivateApp, LogAppEvent, LogPurchase) are recorded in AppEvents and printed.
+// (ActivateApp, LogAppEvent, LogPurchase) are recorded in AppEvents and printed. The login's token is kept in
+// PlayerPrefs and Init takes it back, as the real SDK keeps the login on the device.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,7 @@ namespace Facebook.Unity
     {
         private const string DialogUrl = "https://www.facebook.com/dialog/";
         private const string RedirectUrl = "fbconnect://success";
+        private const string TokenKey = "FacebookStandInToken";
 
         /// <summary>What the game logged as app events, in order.</summary>
         public static readonly List<AppEvent> AppEvents = new List<AppEvent>();
@@ -33,6 +35,10 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
+            if (UnityEngine.PlayerPrefs.HasKey(TokenKey))
+            {
+                AccessToken.CurrentAccessToken = new AccessToken(UnityEngine.PlayerPrefs.GetString(TokenKey));
+            }
             if (onInitComplete != null)
             {
                 onInitComplete();
@@ -47,6 +53,7 @@ namespace Facebook.Unity
             if (token.Length > 0)
             {
                 AccessToken.CurrentAccessToken = new AccessToken(token);
+                UnityEngine.PlayerPrefs.SetString(TokenKey, token);
                 result.AccessToken = AccessToken.CurrentAccessToken;
                 result.RawResult = JsonSerializer.Serialize(new Dictionary<string, string>
                 {
@@ -59,6 +66,7 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            UnityEngine.PlayerPrefs.DeleteKey(TokenKey);
         }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
