@@ -302,6 +302,18 @@ public class GameplayTests : GameTest
     public void AnEchinusLeftToExplodeLosesTheLevelAndAReplayWithoutLivesOffersLives()
     {
         StartGame();
+        // On a time level the lost level's clock stops: no end-time window and no second loss.
+        Levels(Level(FourReds, "\"red\": 30", 0, Grid("Echinus", (1, 1, 1)), time: 20));
+        Play(0, 1, seed: 5, version: LevelType.Time);
+        Swap("Tile2_3", "Tile2_4");
+        Assert.True(RunUntil(() => Windows.IsWindowActive(WindowType.EchinusWindow), 10f), "no echinus window");
+        Engine.Frame(Step);
+        Click("EchinusWindow/_closeButton");
+        Assert.True(RunUntil(() => Windows.IsWindowActive(WindowType.LooseLevel), 10f), "no loss window");
+        Engine.Run(25f);
+        Assert.False(Windows.IsWindowActive(WindowType.EndMoves));
+        Assert.Single(AppController.GetAnalyticsSender().SentEvents, e => e.event_id == "2.7");
+
         Levels(Level(FourReds, "\"red\": 30", 20, Grid("Echinus", (1, 1, 1))));
         while (LivesController.Instance.GetLivesCount() > 1)
         {
@@ -323,6 +335,27 @@ public class GameplayTests : GameTest
         Engine.Run(1f);
         Assert.True(Windows.IsWindowActive(WindowType.BuyLives));
         Assert.Same(lost, Field);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AGoalNodeWithACompleteMarkShowsItsCountUntilItsTargetIsReached()
+    {
+        StartGame();
+        GameObject goal = Scenes.Root("Goal", typeof(TaskPanelNodeComplete));
+        TaskPanelNodeComplete node = goal.GetComponent<TaskPanelNodeComplete>();
+        Scenes.Set(node, "taskIcon", Scenes.Child<tk2dSprite>(goal, "taskIcon"));
+        TextMeshController text = Scenes.Child<TextMeshController>(goal, "taskText");
+        Scenes.Set(node, "taskText", text);
+        node.CompleteMark = Scenes.Child(goal, "CompleteMark");
+
+        node.Init(TaskType.red, 3, 5);
+        Assert.False(node.CompleteMark.activeSelf);
+        Assert.True(text.gameObject.activeSelf);
+        Assert.Equal("3", text.Text);
+        node.RefreshText(5);
+        Assert.True(node.CompleteMark.activeSelf);
+        Assert.False(text.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 

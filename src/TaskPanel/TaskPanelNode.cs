@@ -16,9 +16,9 @@ public class TaskPanelNode : MonoBehaviour
     {
         gameObject.SetActive(true);
         taskIcon.SetSprite(GetTaskSpriteName(type));
+        _targetValue = targetValue;
         RefreshText(value);
         _pos = transform.position;
-        _targetValue = targetValue;
     }
 
     public void RefreshPos()

@@ -645,7 +645,10 @@ public class TaskController : MonoBehaviour
     public void ReportEchinusExplode()
     {
         if (!_isLoose)
+        {
+            _isLoose = true;
             TryLoose(true);
+        }
     }
 
     public void ReportLifebuoyDestroyed(Lifebuoy item)
@@ -758,8 +761,8 @@ public class TaskController : MonoBehaviour
         model.Task2Number = GetTermTaskNumber(1) - GetTaskNumber(1);
         model.Task3Number = GetTermTaskNumber(2) - GetTaskNumber(2);
 
-        model.UsedMoves = _currentTask.Terms.Moves - _steps;
-        model.UsedTime = _currentTask.Terms.Time - (int)_time;
+        model.UsedMoves = UsedSteps;
+        model.UsedTime = UsedTime;
 
 		int stars = 0;
 
@@ -889,12 +892,12 @@ public class TaskController : MonoBehaviour
         model.LevelNumber = AppController.GetInstance().currentLevel;
         model.Terms = _currentTask.Terms;
 
-        model.UsedMoves = _currentTask.Terms.Moves - _steps;
-        model.UsedTime = _currentTask.Terms.Time - (int)_time;
+        model.UsedMoves = UsedSteps;
+        model.UsedTime = UsedTime;
 
-        model.Task1Number = GetTermTaskNumber(0);
-        model.Task2Number = GetTermTaskNumber(1);
-        model.Task3Number = GetTermTaskNumber(2);
+        model.Task1Number = GetTermTaskNumber(0) - GetTaskNumber(0);
+        model.Task2Number = GetTermTaskNumber(1) - GetTaskNumber(1);
+        model.Task3Number = GetTermTaskNumber(2) - GetTaskNumber(2);
 
         var data = UserDataHolder.EndBattle(model);
 

@@ -438,6 +438,10 @@ public class FieldController : MonoBehaviour
                                 points.Add(new ItemCoords(crab.Coords.I + delta.I, crab.Coords.J + delta.J));
                             }
                         }
+                        else
+                        {
+                            points.Add(new ItemCoords(crab.Coords.I + delta.I, crab.Coords.J + delta.J));
+                        }
                     }
                 }
             }
@@ -2995,9 +2999,12 @@ public class FieldController : MonoBehaviour
                     Fish fish = _mainField[i, j] as Fish;
                     if (fish.IsEchinus())
                     {
-                        isEchinusExplodes |= fish.DecreaseEchinus();
-                        explodeCoords = fish.Coords;
-                        echinusToExplode = fish;
+                        if (fish.DecreaseEchinus())
+                        {
+                            isEchinusExplodes = true;
+                            explodeCoords = fish.Coords;
+                            echinusToExplode = fish;
+                        }
                         echinuses.Add(fish);
                     }
                 }

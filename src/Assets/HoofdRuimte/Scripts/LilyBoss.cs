@@ -53,7 +53,7 @@ public class LilyBoss : BaseBoss
     {
         base.Update();
 
-        if (Input.GetKeyDown(KeyCode.Space))
+        if (Application.isEditor && Input.GetKeyDown(KeyCode.Space))
         {
             DamageBoss();
         }

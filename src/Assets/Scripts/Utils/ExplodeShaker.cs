@@ -35,6 +35,7 @@ public class ExplodeShaker : MonoBehaviour
             ObjectsToShake[j].parent = _parents[j];
             ObjectsToShake[j].localPosition = _defaultPos[j];
         }
+        ShakePoint.localPosition = _defaultLocalPosition;
     }
 
     void Update()
@@ -59,7 +60,10 @@ public class ExplodeShaker : MonoBehaviour
 
     public void ShowEffect(Action callback)
     {
-        PrepareTransforms();
+        if (!_isShake)
+        {
+            PrepareTransforms();
+        }
         _isShake = true;
         _callback = callback;
     }
