@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using JsonObject;
@@ -36,13 +37,25 @@ public class EconomyTests : GameTest
     [Fact]
     public void LivesMissedWhileTheGameWasClosedComeBackAtTheStartUpToFiveButAClockSetBackGivesNone()
     {
+        // Saved under one device culture, read under another.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
         SaveLives(data =>
         {
             data.LivesCount = 2;
             data.LivesTimerStartTime = DateTime.UtcNow.AddMinutes(-61);
         });
+        CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
         StartGame();
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(4, LivesController.Instance.GetLivesCount());
+        Assert.InRange(LivesController.Instance.GetTimer(), 1730, 1740);
+
+        // A life spent while the next one is on its way keeps that countdown, over a pause too.
+        UserDataHolder.StartBattle();
+        Engine.Pause(true);
+        Engine.Pause(false);
+        Assert.Equal(3, LivesController.Instance.GetLivesCount());
         Assert.InRange(LivesController.Instance.GetTimer(), 1730, 1740);
 
         SaveLives(data => data.LivesTimerStartTime = DateTime.UtcNow.AddHours(-5));

@@ -454,7 +454,7 @@ public class FriendsTests : GameTest
     }
 
     /// <summary>The name of the sprite shown (tk2d's CurrentSprite.name; the stand-in keeps it unexposed).</summary>
-    private static string SpriteName(tk2dBaseSprite sprite)
+    internal static string SpriteName(tk2dBaseSprite sprite)
     {
         return (string)typeof(tk2dBaseSprite).GetField("_spriteName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sprite);
     }

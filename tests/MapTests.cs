@@ -25,6 +25,15 @@ public class MapTests : GameTest
         Click("Level4");
         Assert.Equal(0, Wc.GetWindowsCount());
 
+        // Level 3 has no score: the login offer takes the score's place once, however often the window is shown again.
+        Click("Level3");
+        GameObject window = Taps.Find("LevelStartWindow");
+        Vector3 login = Taps.Find("LoginGroup/LoginEN").transform.position;
+        window.SetActive(false);
+        window.SetActive(true);
+        Assert.Equal(login, Taps.Find("LoginGroup/LoginEN").transform.position);
+        Click("LevelStartWindow/_closeButton");
+
         // Level 1 is won with 2 stars: its window shows them and offers the jar version, with that version's goal.
         Click("Level1");
         Assert.True(Wc.IsWindowActive(WindowType.LevelStart));

@@ -29,6 +29,7 @@ public class WidgetsTests : GameTest
         ScratchTile[] scratched = Scratch(ScratchTileType.Lighthouse, ScratchTileType.Lighthouse, ScratchTileType.Lighthouse);
 
         Assert.All(scratched, tile => Assert.True(tile.animator.Playing));
+        Assert.All(UnityEngine.Object.FindObjectOfType<ScratchWindow>().scratchTiles.Except(scratched), tile => Assert.Equal("sand", FriendsTests.SpriteName(tile.tileSprite)));
         Assert.Equal(0, UserDataHolder.GetScratchTickets());
         Assert.True(RunUntil(() => UserDataHolder.GetBonus(BonusTypes.Tornado) == 1, 3f));
         Assert.Equal(coins + 500, UserDataHolder.GetCoins());
@@ -69,6 +70,18 @@ public class WidgetsTests : GameTest
         Assert.True(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.Bank));
         Assert.Equal(TransactionReason.ScratchTicket, AnalyticsSender.Reason);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheAnimationAdapterKeepsTheScaleOfItsSpriteAndText()
+    {
+        tk2dSprite sprite = new GameObject("Sprite").AddComponent<tk2dSprite>();
+        tk2dTextMesh text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+        sprite.scale = text.scale = new Vector3(2f, 2f, 1f);
+        sprite.gameObject.AddComponent<tk2dAnimationAdapter>();
+        text.gameObject.AddComponent<tk2dAnimationAdapter>();
+        Engine.Frame(Step);
+        Assert.Equal((new Vector3(2f, 2f, 1f), new Vector3(2f, 2f, 1f)), (sprite.scale, text.scale));
     }
 
     /// <summary>Taps a tile of each type in turn on the scratch window shown; returns the tiles tapped.</summary>
@@ -320,6 +333,18 @@ public class WidgetsTests : GameTest
         Click("Level1");
         Assert.Equal(("750", 0.5f, -1f), TextAndCoin("OpenSeasonWindow/ActionButton"));
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnUnderlinedTextWithNoUnderlineSetMakesOneAsLongAsTheText()
+    {
+        GameObject link = new GameObject("Link");
+        TextMeshController text = link.AddComponent<TextMeshController>();
+        link.AddComponent<UnderlinedTextMeshController>();
+        Engine.Frame(Step);
+        text.SetText("Link");
+        Assert.Equal("____", link.transform.Find("underline").GetComponent<tk2dTextMesh>().text);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<UnderlinedTextMeshController>());
     }
 
     /// <summary>A button's text, and where the text and the coin stand on it.</summary>

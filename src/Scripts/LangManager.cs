@@ -111,7 +111,7 @@ public static class LangManager
             var fontObject = new GameObject(fontName);
             UnityEngine.Object.DontDestroyOnLoad(fontObject);
             font = fontObject.AddComponent<tk2dFontData>();
-            font.material = new Material { name = fontName };
+            font.material = new Material(Shader.Find("tk2d/BlendVertexColor")) { name = fontName };
             _fonts[fontName] = font;
         }
 

@@ -81,8 +81,28 @@ namespace UnityEngine
         }
     }
 
+    public class Shader : Object
+    {
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
+    }
+
     public class Material : Object
     {
+        // As in the engine, a material is made from a shader: no public empty constructor.
+        internal Material()
+        {
+        }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Shader shader { get; set; }
+
         public Texture mainTexture { get; set; }
 
         public Color color { get; set; } = Color.white;

@@ -59,7 +59,7 @@ public class LivesController : MonoBehaviour
         }
         _dataHolder.Data.LivesCount--;
         _dataHolder.WriteData();
-        _timer.StartTimer(new LimitedLivesTimerParams(DateTime.UtcNow));
+        _timer.StartTimer(new LimitedLivesTimerParams(DateTime.UtcNow.AddSeconds(-(1800 - _timer.TimerValue))));
         InvokeOnLivesCountChangedEvent();
     }
 

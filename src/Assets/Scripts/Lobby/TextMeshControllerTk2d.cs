@@ -92,7 +92,7 @@ public class TextMeshControllerTk2d : MonoBehaviour
         for (int i = 0; i < inputReplace.Count; i++)
         {
             string temp = processingString + inputReplace[i];
-            if (WordWrapPixelWidth <= WidthText(temp))
+            if (processingString.Length > 0 && WordWrapPixelWidth <= WidthText(temp))
             {
                 resultSting = resultSting + processingString.Trim() + "\n";
                 processingString = inputReplace[i] + " ";

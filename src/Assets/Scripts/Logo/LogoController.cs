@@ -76,7 +76,7 @@ public class LogoController : MonoBehaviour
 
     private void ApplyBackgroundPoint(bool isEnabled, Transform point)
     {
-        if (isEnabled && _backgroundPoint != null)
+        if (isEnabled && point != null)
         {
             _backgroundTransform.position = point.position;
         }

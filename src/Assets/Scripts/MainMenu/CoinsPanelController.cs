@@ -20,6 +20,7 @@ public class CoinsPanelController : MonoBehaviour
     {
         CoinsButton.OnClickUIItem += OnCoinsButtonPressed;
         UserDataHolder.OnCoinsChanged += OnCoinsChanged;
+        RefreshCoinsText();
     }
 
     private void OnDisable()

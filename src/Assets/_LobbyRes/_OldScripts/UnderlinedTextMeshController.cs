@@ -12,8 +12,15 @@ public class UnderlinedTextMeshController : MonoBehaviour
 
     float singleWidth = -1;
 
+    static bool cloningUnderline;
+
     void Awake()
     {
+        if (cloningUnderline)
+        {
+            return;
+        }
+
         if (textMeshController == null)
         {
             textMeshController = GetComponent<TextMeshController>();
@@ -21,7 +28,10 @@ public class UnderlinedTextMeshController : MonoBehaviour
 
         if (underline == null)
         {
+            cloningUnderline = true;
             var underlineGo = Instantiate(textMeshController.gameObject, textMeshController.transform.position, textMeshController.transform.rotation) as GameObject;
+            cloningUnderline = false;
+            DestroyImmediate(underlineGo.GetComponent<UnderlinedTextMeshController>());
             underlineGo.name = "underline";
             underlineGo.transform.SetParent(textMeshController.transform, true);
             underline = underlineGo.GetComponent<TextMeshController>();

@@ -1455,6 +1455,7 @@ public class UserDataHolder
     public static void ConsumeCristmasSaleBonus()
     {
         _userData.Coins += 500;
+        FireOnCoinsChangedEvent();
         WriteUserData();
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 public class LivesData
 {
@@ -24,19 +25,19 @@ public class LivesData
 	public LivesData(JsonObject.JSON json)
 	{
 		LivesCount = json.ToInt(LIVES_COUNT_KEY);
-		LivesTimerStartTime = DateTime.Parse(json.ToString(LIVES_TIMER_START_TIME_KEY));
-		UnlimitedLivesStartTimerTime = DateTime.Parse(json.ToString(UNLIMITED_LIVES_START_TIMER_TIME_KEY));
+		LivesTimerStartTime = DateTime.Parse(json.ToString(LIVES_TIMER_START_TIME_KEY), CultureInfo.InvariantCulture);
+		UnlimitedLivesStartTimerTime = DateTime.Parse(json.ToString(UNLIMITED_LIVES_START_TIMER_TIME_KEY), CultureInfo.InvariantCulture);
 		UnlimitedLivesDuration = json.ToInt(UNLIMITED_LIVES_DURATION_KEY);
-		TimeToCheckRewind = DateTime.Parse(json.ToString(TIME_TO_CHECK_REWIND_KEY));
+		TimeToCheckRewind = DateTime.Parse(json.ToString(TIME_TO_CHECK_REWIND_KEY), CultureInfo.InvariantCulture);
 	}
 
 	public JsonObject.JSON ToJsonObject()
 	{
 		var jsonObject = new JsonObject.JSON();
 		jsonObject.fields.Add(LIVES_COUNT_KEY, LivesCount);
-		jsonObject.fields.Add(LIVES_TIMER_START_TIME_KEY, LivesTimerStartTime.ToString());
+		jsonObject.fields.Add(LIVES_TIMER_START_TIME_KEY, LivesTimerStartTime.ToString(CultureInfo.InvariantCulture));
 		jsonObject.fields.Add(UNLIMITED_LIVES_START_TIMER_TIME_KEY,
-		                      UnlimitedLivesStartTimerTime.ToString());
+		                      UnlimitedLivesStartTimerTime.ToString(CultureInfo.InvariantCulture));
 		jsonObject.fields.Add (UNLIMITED_LIVES_DURATION_KEY, UnlimitedLivesDuration);
 		jsonObject.fields.Add(TIME_TO_CHECK_REWIND_KEY, TimeToCheckRewind);
 		return jsonObject;

@@ -801,16 +801,19 @@ class MapGUIController : BaseMapController
                 {
                     actionWnd = wc.ShowWindow(WindowType.Action) as ActionWindow;
                     actionWnd.Init(PurchaseType.Action3, callback);
+                    res = true;
                 }
                 else if (UserDataHolder.GetSecondAction())
                 {
                     actionWnd = wc.ShowWindow(WindowType.Action) as ActionWindow;
                     actionWnd.Init(PurchaseType.Action4, callback);
+                    res = true;
                 }
                 else if (UserDataHolder.GetVipAction())
                 {
                     actionWnd = wc.ShowWindow(WindowType.Action) as ActionWindow;
                     actionWnd.Init(PurchaseType.ActionVip2, callback);
+                    res = true;
                 }
             }
         }

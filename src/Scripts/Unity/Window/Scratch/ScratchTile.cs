@@ -6,7 +6,7 @@ public class ScratchTile : MonoBehaviour {
     private const string SHIP_TILE_KEY = "ship_lot";
     private const string LIGHTHOUSE_TILE_KEY = "lighthouse_lot";
     private const string PALM_TILE_KEY = "palm_lot";
-    private const string SAND_TILE_KEY = "sаnd";
+    private const string SAND_TILE_KEY = "sand";
     private const string SAND_ANIMATION_KEY = "sand";
 
     public tk2dSprite tileSprite;

@@ -41,6 +41,7 @@ public class BaseAsyncIndication : MonoBehaviour
             if (ProgressGroup.activeInHierarchy)
             {
                 ProgressGroup.SetActive(false);
+                _addAlpha = false;
                 if (result)
                 {
                     Success.gameObject.SetActive(true);

@@ -49,6 +49,8 @@ public class LevelWindowSocialPanel : MonoBehaviour
 
     private LevelWindowSocialMode _mode;
 
+    private bool _localizedLayoutsShifted;
+
     public void RefreshPanel(LevelWindowSocialMode mode, List<FriendProgress> progress, SocialProfile player, int score, bool isRewardAvaliable = false)
     {
         _mode = mode;
@@ -80,6 +82,7 @@ public class LevelWindowSocialPanel : MonoBehaviour
 
             ChangeLocalizedLayout(_localizedLayouts[0], curLang == LangType.RU, score > 0);
             ChangeLocalizedLayout(_localizedLayouts[1], curLang != LangType.RU, score > 0);
+            _localizedLayoutsShifted = score <= 0;
         }
         else if (mode == LevelWindowSocialMode.Online)
         {
@@ -93,9 +96,9 @@ public class LevelWindowSocialPanel : MonoBehaviour
     {
         obj.SetActive(active);
 
-        if (!scoreEnabled)
+        if (scoreEnabled == _localizedLayoutsShifted)
         {
-            obj.GetComponent<Transform>().position += new Vector3(0f, _scoreOffset, 0f);
+            obj.GetComponent<Transform>().position += new Vector3(0f, scoreEnabled ? -_scoreOffset : _scoreOffset, 0f);
         }
     }
 
