@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Facebook.Unity;
 using OnePF;
 using UnityEngine;
@@ -160,6 +161,44 @@ public class FriendsTests : GameTest
         Assert.Empty(ServerLines());
         Assert.Equal(0, LivesController.Instance.GetLivesCount());
         Assert.Equal(0, new FreeLivesDataHolder().Data.AttemptsCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AskingVkFriendsForALifeSendsTheRequestToEachOfThem()
+    {
+        StartGame();
+        LogIn("alice", SocialNetworkType.VK);
+        ToMap();
+
+        // The session's first request is confirmed in VK's page, the next ones need no confirmation.
+        AskForALife();
+        string pearl = LangManager.GetText(LangElement.AppRequestPearl);
+        Assert.Equal(new[] { "bob", "carol", "dave" }.Select(f => "from alice to " + f + ": " + pearl),
+            ServerLines().Select(l => l.Substring(l.IndexOf("from "))).OrderBy(l => l));
+        Assert.Equal(1, LivesController.Instance.GetLivesCount());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AWallPostWithoutALinkOrAPictureOrWithAPictureToUploadIsSent()
+    {
+        StartGame();
+        LogIn("carol", SocialNetworkType.Facebook);
+        Assert.Equal(10, Post(new PostWallData("No picture", "https://apps.facebook.com/YOUR_APP_NAMESPACE/", "")));
+        Assert.Equal(10, Post(new PostWallData("No link", "", PostWallPictures.OFFER_SHARE)));
+        Assert.EndsWith(" by carol: No picture https://apps.facebook.com/YOUR_APP_NAMESPACE/", ServerLines()[0]);
+        Assert.EndsWith(" by carol: No link", ServerLines()[1]);
+
+        // On VK (a new device: no one's progress goes to bob's) a picture that is no VK photo is uploaded first, and the
+        // post carries the uploaded photo.
+        PlayerPrefs.DeleteAll();
+        Restart();
+        LogIn("bob", SocialNetworkType.VK);
+        Assert.Equal(10, Post(new PostWallData("Picture", "http://vk.com/appYOUR_APP_ID", "http://media.example/storage/social/en/A1.jpg")));
+        Match photo = Regex.Match(ServerLines()[2], @"^\[vk\] wall photo (\d+) by bob: http://media.example/storage/social/en/A1.jpg$");
+        Assert.True(photo.Success, ServerLines()[2]);
+        Assert.EndsWith(" by bob: Picture http://vk.com/appYOUR_APP_ID [photo100002_" + photo.Groups[1].Value + ",http://vk.com/appYOUR_APP_ID]", ServerLines()[3]);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -406,6 +445,15 @@ public class FriendsTests : GameTest
         Engine.Frame(Step);
         Click("SelectFriendWindow/MainButton");
         Assert.True(RunUntil(() => !IsShown(WindowType.SelectFriend)), "the picker stayed open");
+    }
+
+    /// <summary>Posts to the player's wall as the game's windows do (SocialWorker.PostWall) and returns the answer's code.</summary>
+    private static int Post(PostWallData post)
+    {
+        BaseResponse response = null;
+        Social.PostWall(post, r => response = r);
+        Assert.True(RunUntil(() => response != null), "no answer to the post");
+        return response.Code;
     }
 
     private static bool IsShown(WindowType window)

@@ -197,6 +197,10 @@ public class SocialTests : GameTest
         Environment.SetEnvironmentVariable("UNITY_HOSTS", _hosts);
         synced = null;
         Social.StartSyncroinzation();
+        // Started again while it runs: the running sync goes on and is reported once, when it ends.
+        Social.StartSyncroinzation();
+        Assert.Null(synced);
+        Assert.True(Social.IsSyncStarted());
         Assert.True(RunUntil(() => synced != null), "the sync did not end");
         Assert.True(synced);
         Assert.Empty(Engine.Exceptions);

@@ -1,12 +1,13 @@
-// Routes of the local stand-in server for the social networks the game signs in with: VK (oauth.vk.com, api.vk.com),
+// Routes of the local stand-in server for the social networks the game signs in with: VK (oauth.vk.com, api.vk.com,
+// and the game's relay wordgame.example that uploads a picture to VK's upload address for a wall post),
 // OK (www.odnoklassniki.ru, api.odnoklassniki.ru, connect.ok.ru) and Facebook (www.facebook.com dialogs,
 // graph.facebook.com), plus the avatar pictures (pp.userapi.com, i.mycdn.me, graph.facebook.com/<id>/picture).
 // The players, their ids on each network, their friends and who plays the game come from social/players.json in the
 // data folder, the avatars from social/avatars/<name>.png. Sign-in and dialog pages answer the player the browser is
 // signed in as (the cookie "user" the stand-in browser sends): a redirect to where the caller waits, carrying a token,
 // a code or the result; with nobody signed in, the login page, which the browser takes as closed. Sessions (with the
-// lifetimes of players.json), OK codes and refresh tokens, VK request confirmations and group members are kept from
-// what was sent while the server runs.
+// lifetimes of players.json), OK codes and refresh tokens, VK request confirmations, uploaded wall photos and group
+// members are kept from what was sent while the server runs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +27,7 @@ public static partial class StandInServer
     private static readonly Dictionary<string, string> _vkPendingConfirmations = new Dictionary<string, string>();
     private static readonly HashSet<string> _vkConfirmedRequests = new HashSet<string>();
     private static readonly HashSet<string> _vkGroupMembers = new HashSet<string>();
+    private static readonly Dictionary<string, string> _vkUploadedPhotos = new Dictionary<string, string>();
     private static List<SocialPlayer> _socialPlayers;
     private static JsonObject _tokenLifetimes;
     private static int _socialCounter;
@@ -35,6 +37,7 @@ public static partial class StandInServer
         Map("oauth.vk.com", "/", VkPage);
         Map("api.vk.com", "/method/", VkMethod);
         Map("pp.userapi.com", "/photo/", c => AvatarAnswer(c, SocialPlayerById("vk", Path.GetFileNameWithoutExtension(c.Request.Path.Value))));
+        Map("wordgame.example", "/PostImage.ashx", VkUploadPicture);
         Map("www.odnoklassniki.ru", "/oauth/authorize", OkAuthorize);
         Map("api.odnoklassniki.ru", "/oauth/token.do", OkToken);
         Map("api.odnoklassniki.ru", "/fb.do", OkMethod);
@@ -130,6 +133,24 @@ public static partial class StandInServer
                 Console.WriteLine("[vk] wall post " + postId + " by " + player.Name + ": " + SocialField(p, "message") + " [" + SocialField(p, "attachments") + "]");
                 await AnswerSocialJson(c, new JsonObject { ["response"] = new JsonObject { ["post_id"] = postId } });
                 break;
+            case "photos.getWallUploadServer":
+                await AnswerSocialJson(c, new JsonObject { ["response"] = new JsonObject { ["upload_url"] = "https://pu.vk.com/upload.php?act=do_add&mid=" + player.Id("vk"), ["aid"] = -14, ["mid"] = VkId(player) } });
+                break;
+            case "photos.saveWallPhoto":
+                string picture;
+                lock (_socialLock)
+                {
+                    _vkUploadedPhotos.TryGetValue(SocialField(p, "photo"), out picture);
+                }
+                if (picture == null)
+                {
+                    await AnswerSocialJson(c, VkError(100, "One of the parameters specified was missing or invalid: photo is undefined"));
+                    break;
+                }
+                int photoId = NextSocialId();
+                Console.WriteLine("[vk] wall photo " + photoId + " by " + player.Name + ": " + picture);
+                await AnswerSocialJson(c, new JsonObject { ["response"] = new JsonArray(new JsonObject { ["pid"] = photoId, ["id"] = "photo" + player.Id("vk") + "_" + photoId, ["owner_id"] = VkId(player) }) });
+                break;
             case "groups.join":
                 lock (_socialLock)
                 {
@@ -143,7 +164,10 @@ public static partial class StandInServer
         }
     }
 
-    /// <summary>A request to a friend needs the player's confirmation in the VK page first (error 17); the same call then succeeds.</summary>
+    /// <summary>
+    /// A session's first request to a friend needs the player's confirmation in the VK page (error 17); the same call then
+    /// succeeds, and so do the session's later requests.
+    /// </summary>
     private static async Task VkSendRequest(HttpContext c, Dictionary<string, string> p, SocialSession session)
     {
         SocialPlayer target = SocialPlayerById("vk", SocialField(p, "user_id"));
@@ -157,7 +181,8 @@ public static partial class StandInServer
         string confirmation = Guid.NewGuid().ToString("N");
         lock (_socialLock)
         {
-            confirmed = _vkConfirmedRequests.Remove(request);
+            confirmed = session.Validated || _vkConfirmedRequests.Remove(request);
+            session.Validated = confirmed;
             if (!confirmed)
             {
                 _vkPendingConfirmations[confirmation] = request;
@@ -173,6 +198,22 @@ public static partial class StandInServer
         int requestId = NextSocialId();
         Console.WriteLine("[vk] " + SocialField(p, "type") + " " + requestId + " from " + session.Player.Name + " to " + target.Name + ": " + SocialField(p, "text"));
         await AnswerSocialJson(c, new JsonObject { ["response"] = requestId });
+    }
+
+    /// <summary>The game's relay: uploads the picture src to VK's upload address dst and answers what VK's upload server answers.</summary>
+    private static async Task VkUploadPicture(HttpContext c)
+    {
+        if (SocialQuery(c, "src", "").Length == 0 || !SocialQuery(c, "dst", "").StartsWith("https://pu.vk.com/"))
+        {
+            c.Response.StatusCode = 400;
+            return;
+        }
+        string photo = "upload" + NextSocialId();
+        lock (_socialLock)
+        {
+            _vkUploadedPhotos[photo] = SocialQuery(c, "src", "");
+        }
+        await AnswerSocialJson(c, new JsonObject { ["server"] = 1, ["photo"] = photo, ["hash"] = "h" + photo });
     }
 
     private static JsonObject VkError(int code, string message)
@@ -629,5 +670,6 @@ public static partial class StandInServer
         public SocialPlayer Player;
         public string Token;
         public DateTime Expires;
+        public bool Validated;
     }
 }

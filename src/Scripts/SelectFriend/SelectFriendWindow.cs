@@ -256,7 +256,7 @@ public class SelectFriendWindow : WindowWithClose, ITestWindow
 
                 if (success)
                 {
-                    if (_data.Source == SelectFriendSource.Offer && _socialWorker.GetCurrentType() == SocialNetworkType.Facebook)
+                    if (_data.Source == SelectFriendSource.Offer && GetNetworkType() == SocialNetworkType.Facebook)
                     {
                         this.CloseSelectWindow();
                     }

@@ -195,7 +195,7 @@ public class VKMobileAdapter : BaseSocialAdapter
             id = invite.UserIds[0];
             Dictionary<string, string> args = new Dictionary<string, string>();
             args.Add("access_token", _accessToken);
-            args.Add("text", "Привет, мне нужна твоя помощь в игре!");
+            args.Add("text", WWW.EscapeURL("Привет, мне нужна твоя помощь в игре!"));
             args.Add("type", "invite");
             args.Add("user_id", id);
             args.Add("v", "5.37");
@@ -221,7 +221,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         JSON vkResponseRawJson = new JSON(vkResponseRaw.text);
         com.playGenesis.VkUnityPlugin.Error error = com.playGenesis.VkUnityPlugin.Error.Deserialize(vkResponseRaw.text);
 
-        if ( error.error_code == "17")
+        if (error != null && error.error_code == "17")
         {
             var responceUrl = vkResponseRawJson.ToJSON("error").ToString("redirect_uri");
             CreateWebView(responceUrl, "https://oauth.vk.com/blank.html", SocialNetworkType.VK, (s) => {
@@ -253,7 +253,7 @@ public class VKMobileAdapter : BaseSocialAdapter
             });
         }
         else
-        if (string.IsNullOrEmpty(error.error_code))
+        if (error == null || string.IsNullOrEmpty(error.error_code))
         {
             result.Code = 10;
             callback(result);
@@ -367,7 +367,7 @@ public class VKMobileAdapter : BaseSocialAdapter
 
         Dictionary<string, string> args = new Dictionary<string, string>();
         args.Add("access_token", _accessToken);
-        args.Add("text", message);
+        args.Add("text", WWW.EscapeURL(message));
         args.Add("type", "request");
         args.Add("user_id", id);
         args.Add("v", "5.37");
@@ -377,14 +377,14 @@ public class VKMobileAdapter : BaseSocialAdapter
     }
 
     //пробует отправить приглашения друзьям пользователя
-    //если приходит ошибка, открывает webview и ждёт ответа пользователя. При подтверждении повторяет запрос и переходит к следующему другу.
-    //Если пользователь не подтвердил - возвращает коллбек
+    //если приходит ошибка 17, открывает webview и ждёт ответа пользователя. При подтверждении повторяет запрос и переходит к следующему другу.
+    //Без ошибки сразу переходит к следующему другу. Если пользователь не подтвердил или пришла другая ошибка - возвращает коллбек
     private void OnRequestCallback(VkResponseRaw vkResponseRaw, object[] objects)
     {
         JSON vkResponseRawJson = new JSON(vkResponseRaw.text);
         var err = com.playGenesis.VkUnityPlugin.Error.Deserialize(vkResponseRaw.text);
 
-        if (err.error_code == "17" || err != null)
+        if (err != null && err.error_code == "17")
         {
             Debug.Log("Need to approve, open redirect:");
             var responceUrl = vkResponseRawJson.ToJSON("error").ToString("redirect_uri");
@@ -405,7 +405,12 @@ public class VKMobileAdapter : BaseSocialAdapter
             });
         }
         else
-            if (CALLBACK_REQUEST != null)
+            if (err == null || string.IsNullOrEmpty(err.error_code))
+            {
+                IS_ONE_SUCCESS_REQUEST = true;
+                AppCicleRequset(CALLBACK_REQUEST);
+            }
+            else if (CALLBACK_REQUEST != null)
             {
                 CALLBACK_REQUEST(!IS_ONE_SUCCESS_REQUEST ? new BaseResponse() { Code = -11 } : new BaseResponse() { Code = 10 });
             }
@@ -535,7 +540,7 @@ public class VKMobileAdapter : BaseSocialAdapter
     {
         BaseResponse result = new BaseResponse();
         result.Code = 0;
-        if (!string.IsNullOrEmpty(httpResponse.www.text) && CheckIsIllegalTokenError(httpResponse.www.text))
+        if (httpResponse.www != null && !string.IsNullOrEmpty(httpResponse.www.text) && CheckIsIllegalTokenError(httpResponse.www.text))
         {
             result.Text = httpResponse.www.text;
             result.Code = -14;
@@ -619,7 +624,7 @@ public class VKMobileAdapter : BaseSocialAdapter
                     int end = count;
                     if (count > 250)
                     {
-                        end = UnityEngine.Random.Range(250, count);
+                        end = UnityEngine.Random.Range(250, count + 1);
                         start = end - 250;
                     }
                     for (int i = start; i < end; i++)
@@ -756,7 +761,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         HttpRequest request = new HttpRequest();
         request.Url = PrepareRequest("photos.getWallUploadServer", args);
         StartWebRequest(request, (httpResponseUploadServer) => {
-            OnUploadFinished(httpResponseUploadServer, callback);
+            OnGetUploadServerFinised(httpResponseUploadServer, pictureUrl, callback);
         });
     }
 
@@ -770,14 +775,14 @@ public class VKMobileAdapter : BaseSocialAdapter
                 root.ReadFromJson(new JSON(httpResponse.www.text));
 
                 StringBuilder sbCut = new StringBuilder("http://wordgame.example/PostImage.ashx?src=");
-                sbCut.Append(pictureUrl);
+                sbCut.Append(WWW.EscapeURL(pictureUrl));
                 sbCut.Append("&dst=");
                 sbCut.Append(WWW.EscapeURL(root.response.upload_url));
 
                 HttpRequest requestCut = new HttpRequest();
                 requestCut.Url = sbCut.ToString();
                 StartWebRequest(requestCut, (httpResponseCut) => {
-
+                    OnCutImageFinised(httpResponseCut, callback);
                 });
                 break;
             case HttpResponseType.Timeout:
@@ -815,7 +820,7 @@ public class VKMobileAdapter : BaseSocialAdapter
                 HttpRequest httpRequestUpload = new HttpRequest();
                 httpRequestUpload.Url = url;
                 StartWebRequest(httpRequestUpload, (httpResponseUpload) => {
-
+                    OnUploadFinished(httpResponseUpload, callback);
                 });
                 return;
             case HttpResponseType.Timeout:

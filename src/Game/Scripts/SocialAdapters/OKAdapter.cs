@@ -284,7 +284,7 @@ public class OKMobileAdapter : BaseSocialAdapter
                     int start = 0, end = friends.Length;
                     if (friends.Length > 100)//api limitation to 100 uids
                     {
-                        end = UnityEngine.Random.Range(100, friends.Length);
+                        end = UnityEngine.Random.Range(100, friends.Length + 1);
                         start = end - 100;
                     }
                         
@@ -407,7 +407,7 @@ public class OKMobileAdapter : BaseSocialAdapter
     private void OnCheckTokenRequestFinished(HttpResponse httpResponse, string id, Action<BaseResponse> callback)
     {
         BaseResponse response = new BaseResponse();
-        if (!string.IsNullOrEmpty(httpResponse.www.text) && CheckIsIllegalTokenError(httpResponse.www.text))
+        if (httpResponse.www != null && !string.IsNullOrEmpty(httpResponse.www.text) && CheckIsIllegalTokenError(httpResponse.www.text))
         {
             RefreshToken(callback);
             return;

@@ -17,10 +17,14 @@ public class AuthWindowAnalyticsController {
                 return "start game-minitop"; 
             case AuthWindowSource.WinWindowMiniTop:
                 return "win game-minitop";
+            case AuthWindowSource.WinWindowShare:
+                return "level win";
             case AuthWindowSource.MapInviteButton:
                 return "join friends from map";
             case AuthWindowSource.FriendPanel:
                 return "friends panel";
+            case AuthWindowSource.Quest:
+                return "app task";
             case AuthWindowSource.SpecialOffer:
                 return "special offer";
             case AuthWindowSource.RequestLives:

@@ -87,6 +87,7 @@ public class ShareIndication : MonoBehaviour
 			_animationCounter = 0;
 			_isFailedAnimation = true;
 		}
+		_addAlpha = false;
 		ProgressGroup.SetActive(false);
 	}
 

@@ -127,6 +127,7 @@ namespace ServerDataModel {
 			friends = jsonObject.ToArray<string>(FRIENDS_KEY);
 			current_season = jsonObject.ToInt(CURRENT_SEASON_KEY);
 			current_level = jsonObject.ToInt(CURRENT_LEVEL_KEY);
+			current_level_section = jsonObject.ToString(CURRENT_LEVEL_SECTION_KEY);
 			current_level_isBonus = jsonObject.ToBoolean(CURRENT_LEVEL_ISBONUS_KEY);
 			sex = jsonObject.ToInt(SEX_KEY);
 			age = jsonObject.ToInt(AGE_KEY);
@@ -138,6 +139,7 @@ namespace ServerDataModel {
 			first_referral = jsonObject.ToString(FIRST_REFERRAL_KEY);
 			session_refferer = new object();
 			packages = new Packages();
+			weekly = jsonObject.ToInt(WEEKLY_KEY);
 			app_version = jsonObject.ToInt(APP_VERSION_KEY);
 			enviroment = jsonObject.ToString(ENVIROMENT_KEY);
 

@@ -45,6 +45,7 @@ namespace ServerDataModel {
 		public JSON ToJsonObject() {
 			JSON obj = new JSON();
 			obj.fields.Add(FRIENDS_KEY, friends);
+			obj.fields.Add(POINTS_KEY, points);
 
 			JSON levelsObj = new JSON();
 			for (int i = 0; i < levels.Length; i++) {

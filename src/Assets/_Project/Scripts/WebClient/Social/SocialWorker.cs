@@ -147,9 +147,9 @@ public class SocialWorker : MonoBehaviour
         e.screen = AuthWindowAnalyticsController.GetSourceSceen();
         e.text3 = AuthWindowAnalyticsController.GetSourceText3();
 
-        e.user_friends_app = _friendsProgress.Count;
+        e.user_friends_app = _appFriends.Count;
         e.user_friends_invitable = _invitableFriends.Count;
-        e.user_friends_total = _friendsProgress.Count + _invitableFriends.Count;
+        e.user_friends_total = _appFriends.Count + _invitableFriends.Count;
 
         if (_userProfile != null && !string.IsNullOrEmpty(_userProfile.Uid))
         {
@@ -237,7 +237,7 @@ public class SocialWorker : MonoBehaviour
                 LoginResponse response = new LoginResponse();
                 response.Text = "syncronization already started";
                 response.Code = CODE_NO_INTERNET;
-                OnQueryFailed(SyncroinizationFinishedCallback, response, true,
+                OnQueryFailed(EmptyLoginCallback, response, true,
                     OnQueryFailedCallReason.SyncAlreadyStarted);
             }
         }
@@ -455,7 +455,7 @@ public class SocialWorker : MonoBehaviour
             ViralController.Report3FriendsInGame();
         }
 
-        AppController.GetInstance().AnalyticsSender.AddSocialData(_userProfile, _friendsProgress.Count,
+        AppController.GetInstance().AnalyticsSender.AddSocialData(_userProfile, _appFriends.Count,
             _invitableFriends.Count);
 
         PlayerPrefsSaver.WriteSocialData(_socialData);

@@ -122,14 +122,14 @@ public class FacebookMobileAdapter : BaseSocialAdapter {
             caption = post.CaptionSet[SocialNetworkType.Facebook];
         }
 
-        Uri pictureUri = new Uri(link);
+        Uri pictureUri = string.IsNullOrEmpty(link) ? null : new Uri(link);
         FB.FeedShare(
             string.Empty,
             pictureUri,
             caption,
             caption,
             message,
-            new Uri(pictureUrl),
+            string.IsNullOrEmpty(pictureUrl) ? null : new Uri(pictureUrl),
             string.Empty,
             (fbResult) => {
                 BaseResponse result = new BaseResponse();
@@ -293,7 +293,7 @@ public class FacebookMobileAdapter : BaseSocialAdapter {
 
     private void OnCheckTokenFinished(HttpResponse response, string id, Action<BaseResponse> callback) {
         BaseResponse result = new BaseResponse();
-        if(!string.IsNullOrEmpty(response.www.text) && CheckIsIllegalTokenError(response.www.text)) {
+        if(response.www != null && !string.IsNullOrEmpty(response.www.text) && CheckIsIllegalTokenError(response.www.text)) {
             result.Text = response.www.text;
             result.Code = LoginResponse.CODE_ILLEGAL_TOKEN;
         } else {
@@ -362,7 +362,7 @@ public class FacebookMobileAdapter : BaseSocialAdapter {
                 foreach(FacebookSocialProfile profile in profileList.data) {
                     if(reqInstalled && profile.installed) {
                         appFriends.Add(profile);
-                    } else {
+                    } else if(!reqInstalled) {
                         appFriends.Add(profile);
                     }
                 }

@@ -33,8 +33,8 @@ public class FacebookSocialProfile : SocialProfile {
             if(!string.IsNullOrEmpty(location)) {
                 string[] locationArray =  location.Split(',');
                 if(locationArray.Length > 1) {
-                    city = locationArray[0];
-                    country = locationArray[1];
+                    city = locationArray[0].Trim();
+                    country = locationArray[locationArray.Length - 1].Trim();
                 }
             }
         }
