@@ -61,6 +61,13 @@ public class ServicesTests : GameTest
         StartGame();
         Assert.True(AppUpdateController.Instance.IsUpdateAvailable);
         Assert.Contains("MenuGUI/AppUpdateButton", Taps.Clickable());
+        // The server's 2.0.0 compares part by part: newer than 1.10.0, not newer than 2.0.0 or 2.0.10.
+        AnalyticsSender sender = AppController.GetAnalyticsSender();
+        foreach (string version in new[] { "1.10.0", "2.0.0", "2.0.10", "1.0.0" })
+        {
+            sender.bundle_version = version;
+            Assert.Equal(version == "1.10.0" || version == "1.0.0", AppUpdateController.Instance.IsUpdateAvailable);
+        }
         WinLevels(5);
 
         GoToMap();

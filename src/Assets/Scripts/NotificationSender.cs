@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class NotificationSender
@@ -13,7 +14,7 @@ public class NotificationSender
 
         if (!string.IsNullOrEmpty(lastNotificationStatus) && prevSpan > 0)
         {
-            var lastNotificationTime = DateTime.Parse(lastNotificationStatus);
+            var lastNotificationTime = DateTime.ParseExact(lastNotificationStatus, "yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture);
 
             var changeTime = DateTime.Now - lastNotificationTime;
             if (changeTime.TotalHours < 24)
@@ -46,7 +47,7 @@ public class NotificationSender
                         var botName = LangManager.GetText(LangElement.FriendHelperDefaultName);
                         var message = LangManager.GetText(LangElement.NotificationLives);
                         LocalNotificationManager.SendOnShotNotification(livesNotificationSpan, botName, message);
-                        PlayerPrefs.SetString("LastNotification", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"));
+                        PlayerPrefs.SetString("LastNotification", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
                         PlayerPrefs.SetInt("prevSpan", livesNotificationSpan);
                     }
                     else

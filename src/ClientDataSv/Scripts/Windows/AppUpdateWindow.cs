@@ -35,6 +35,7 @@ public class AppUpdateWindow : BaseWindow
 
     private void DownloadButtonOnClick(tk2dUIItem tk2dUiItem)
     {
+        SendUpdateWindowClickEvent();
         AppUpdateController.Instance.OpenMarket(_callReason);
     }
 

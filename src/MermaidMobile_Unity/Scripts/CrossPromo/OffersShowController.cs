@@ -50,6 +50,7 @@ public class OffersShowController : MonoBehaviour
                 catch (Exception e)
                 {
                     Debug.LogException(e);
+                    needShow = false;
                 }
             }
 

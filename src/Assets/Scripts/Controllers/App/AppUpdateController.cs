@@ -29,7 +29,7 @@ public class AppUpdateController : MonoBehaviour
                 return false;
             }
 
-            return (ParseVersion(_dataHolder.Data.NewVersion) - ParseVersion(CurrentVersion)) > 0 ;
+            return new Version(_dataHolder.Data.NewVersion) > new Version(CurrentVersion);
         }
     }
 
@@ -98,6 +98,7 @@ public class AppUpdateController : MonoBehaviour
         _instance = this;
         _serverConfig = Resources.Load("ServerConfig", typeof(ServerConfig)) as ServerConfig;
         _dataHolder = new ApplicationUpdateDataHolder();
+        SendEventIfUpdatedFromApplication();
         TryToGetDataFromServer();
     }
 
@@ -113,11 +114,12 @@ public class AppUpdateController : MonoBehaviour
 
     public void SendEventIfUpdatedFromApplication()
     {
-        if (_dataHolder.Data == null || !_dataHolder.Data.WasMarketOpened)
+        if (_dataHolder.Data == null || !_dataHolder.Data.WasMarketOpened || _dataHolder.Data.AppVersionWhenMarketWasOpened == CurrentVersion)
         {
             return;
         }
 
+        SendUpdateCompletedSystemEvent();
         ResetSavedMarketData();
     }
 
@@ -231,7 +233,7 @@ public class AppUpdateController : MonoBehaviour
             case ServerType.Release:
                 return "http://updates.example:3071?";
             case ServerType.Test:
-                return "203.0.113.10:3071?";
+                return "http://203.0.113.10:3071?";
             default:
                 Debug.Log("No app update url for this server type");
                 return "http://updates.example:3071?";

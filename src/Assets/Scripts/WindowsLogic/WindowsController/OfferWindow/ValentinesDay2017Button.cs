@@ -29,7 +29,7 @@ public class ValentinesDay2017Button : MonoBehaviour
 	private void OnDisable()
 	{
 		uiItem.OnClick -= TryOpenWindow;
-		StopCoroutine(CheckVisible());
+		StopAllCoroutines();
 	}
 
 	private void TryOpenWindow()

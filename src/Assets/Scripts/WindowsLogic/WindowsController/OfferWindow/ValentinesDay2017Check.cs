@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public static class ValentinesDay2017Check
@@ -14,7 +15,7 @@ public static class ValentinesDay2017Check
 	    if (PlayerPrefs.HasKey(LAST_DAILY_OPEN_DATE))
 	    {
 			string dateString = PlayerPrefs.GetString(LAST_DAILY_OPEN_DATE);
-	        lastDailyOpen = DateTime.Parse(dateString);
+	        lastDailyOpen = DateTime.ParseExact(dateString, "yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture);
 	    }
 	    else
 	    {
@@ -52,7 +53,7 @@ public static class ValentinesDay2017Check
 	private static void UpdateLastDailyDate(DateTime newDateTime)
 	{
 	    lastDailyOpen = newDateTime;
-	    PlayerPrefs.SetString(LAST_DAILY_OPEN_DATE, lastDailyOpen.ToString("yyyy.MM.dd HH:mm:ss"));
+	    PlayerPrefs.SetString(LAST_DAILY_OPEN_DATE, lastDailyOpen.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
 	}
 	
 	public static bool IsCanShow()

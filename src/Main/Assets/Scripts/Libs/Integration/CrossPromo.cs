@@ -186,8 +186,7 @@ public class CrossPromo : MonoBehaviour
 					file.Read(buffer, 0, (int)file.Length);
 				}
 				tmptex = new Texture2D(cachedBanner.ToJSON("Format").ToInt("Width"), cachedBanner.ToJSON("Format").ToInt("Height"), TextureFormat.RGB24, false);
-				tmptex.LoadImage(buffer);
-				fileReaded = true;
+				fileReaded = tmptex.LoadImage(buffer);
 			}
 			catch (Exception exc)
 			{
@@ -373,7 +372,7 @@ public class CrossPromo : MonoBehaviour
 	private void LoadPrefs()
 	{
 		_crosspromoLastDay = PlayerPrefs.GetString("CrossPromoLastDay", DateTime.Today.ToString("d"));
-		if (DateTime.Parse(_crosspromoLastDay).Equals(DateTime.Today))
+		if (_crosspromoLastDay == DateTime.Today.ToString("d"))
 		{
 			string @string = PlayerPrefs.GetString("ShowedBannersToday", "{\"list\": []}");
 			JsonObject.JSON jSON = new JsonObject.JSON(@string);

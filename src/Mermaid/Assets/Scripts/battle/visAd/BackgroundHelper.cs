@@ -86,7 +86,7 @@ public class BackgroundHelper
 
             if (STREAMING_ASSETS_MODE)
             {
-                for (var i = BACKGROUND_IN_BUILD + 1; i < 53; i++)
+                for (var i = BACKGROUND_IN_BUILD; i < 53; i++)
                 {
                     candidate = i;
                     candidatePath = GetBackgroundPath(i);
@@ -102,7 +102,7 @@ public class BackgroundHelper
             {
                 candidate = (seasonIndex + 1);
                 candidatePath = GetBackgroundPath(candidate);
-                if (candidate > BACKGROUND_IN_BUILD && candidate < 53 &&
+                if (candidate >= BACKGROUND_IN_BUILD && candidate < 53 &&
                     !Caching.IsVersionCached(candidatePath, ASSET_VERSION))
                 {
                     additionalCacheIndex = candidate;
