@@ -110,7 +110,7 @@ public class GameplayTests : GameTest
             "\"BombTossGenerators\": [{\"I\": 5, \"J\": 1, \"Period\": 1, \"MaxBombs\": 2, \"Types\": [3], \"Moves\": [4]}]")));
         UserDataHolder.GiveAdRewardFromDailyBonusWindow(600);
         Play(0, 1, seed: 5);
-        Assert.Equal(4, Fishes().Count(f => f.IsGrinchObject));
+        Assert.Equal(4, Fishes().Count(f => f.IsUnderOctopus));
         Fish echinus = Fish(1, 1);
 
         Swap("Tile2_3", "Tile2_4");

@@ -16,7 +16,7 @@ public class BaseItem : MonoBehaviour
     public FieldController MyFieldController { get; protected set; }
 
     // The tile lies under the octopus (Lily boss): it is hidden and a hit goes to the boss.
-    public bool IsGrinchObject { get; private set; }
+    public bool IsUnderOctopus { get; private set; }
 
     protected virtual void Start()
     {
@@ -63,7 +63,7 @@ public class BaseItem : MonoBehaviour
 
     public void SetOctopus(bool isUnderOctopus)
     {
-        IsGrinchObject = isUnderOctopus;
+        IsUnderOctopus = isUnderOctopus;
         RefreshGraphics();
     }
 

@@ -52,7 +52,7 @@ public class Crab : MovingItem
         if (item is Fish)
         {
             Fish fish = item as Fish;
-            return !(fish.IsInAquarium() || fish.IsInOil() || fish.IsOnEel() || fish.IsGrinchObject || (fish.IsInConch() && !fish.IsOnSand()));
+            return !(fish.IsInAquarium() || fish.IsInOil() || fish.IsOnEel() || fish.IsUnderOctopus || (fish.IsInConch() && !fish.IsOnSand()));
         }
         if (item is Lifebuoy)
         {

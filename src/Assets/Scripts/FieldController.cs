@@ -800,11 +800,11 @@ public class FieldController : MonoBehaviour
         return null;
     }
 
-    public void DestroyEel(Eel locust)
+    public void DestroyEel(Eel eel)
     {
-        (_mainField[locust.Coords.I, locust.Coords.J] as Fish).SetEelState(false);
-        _eels.Remove(locust);
-        GameObject.Destroy(locust.gameObject);
+        (_mainField[eel.Coords.I, eel.Coords.J] as Fish).SetEelState(false);
+        _eels.Remove(eel);
+        GameObject.Destroy(eel.gameObject);
     }
 
     private void InitEels()
@@ -940,8 +940,8 @@ public class FieldController : MonoBehaviour
         float result = DEFAULT_CAMERA_FACTOR;
         if (season == 0 && level < 5 && version != LevelType.Bonus && mode == SpecialSeasonMode.Disabled)
         {
-            int adjustments = Mathf.Max(data.Columns, data.Rows);
-            float requiredSize = (640f / (adjustments * 80));
+            int maxSide = Mathf.Max(data.Columns, data.Rows);
+            float requiredSize = (640f / (maxSide * 80));
             float requiredFactor = Mathf.Clamp(requiredSize * DEFAULT_CAMERA_FACTOR, DEFAULT_CAMERA_FACTOR, MAX_CAMERA_FACTOR);
             result = requiredFactor;
         }
@@ -1476,20 +1476,20 @@ public class FieldController : MonoBehaviour
     {
         if (comboItems.NoBootsLength() > 0)
         {
-            bool anySoundPlayed = true;
+            bool playComboSound = true;
 
             if (comboItems.SameColor.Count > 0)
             {
                 SoundManager.PlaySound(SoundType.Buttterfly);
-                anySoundPlayed = false;
+                playComboSound = false;
             }
             if (comboItems.IsHasExplosion())
             {
                 SoundManager.PlaySound(SoundType.Explosion);
-                anySoundPlayed = false;
+                playComboSound = false;
             }
 
-            if (anySoundPlayed)
+            if (playComboSound)
                 SoundManager.PlayComboSound();
         }
 
@@ -1834,7 +1834,7 @@ public class FieldController : MonoBehaviour
         {
             if (!HremoversFinal.Contains(comboH))
             {
-                bool isLong = false;
+                bool isCross = false;
                 BaseItem center = null;
                 foreach (BaseItem item in comboH)
                 {
@@ -1855,7 +1855,7 @@ public class FieldController : MonoBehaviour
                                     }
                                 }
                             }
-                            isLong = true;
+                            isCross = true;
                             center = item;
                             if (!removers.Contains(comboV))
                             {
@@ -1872,7 +1872,7 @@ public class FieldController : MonoBehaviour
                         combosV.Remove(remove);
                     }
                 }
-                if (isLong)
+                if (isCross)
                 {
                     CombinationInfo item = new CombinationInfo();
                     item.Center = center;
@@ -2323,19 +2323,19 @@ public class FieldController : MonoBehaviour
                 {
                     if (IsBottomItem(_mainField[i, j].Type))
                     {
-                        bool emptyBotton = false;
+                        bool isBlockedBelow = false;
                         for (int m = j + 1; m < 8; ++m)
                         {
                             if (_mainField[i, m] != null)
                             {
                                 if (IsBottomItemNotEmpty(i, m))
                                 {
-                                    emptyBotton = true;
+                                    isBlockedBelow = true;
                                     break;
                                 }
                             }
                         }
-                        if (!emptyBotton)
+                        if (!isBlockedBelow)
                         {
                             (_mainField[i, j] as CollectableItem).Collect();
                             _mainField[i, j] = null;
@@ -3067,14 +3067,14 @@ public class FieldController : MonoBehaviour
         {
             Fish fish = item;
             bool correctType = false;
-            bool isInConch = false;
+            bool isInAquarium = false;
             if (fish != null)
             {
                 correctType = fromSeaweed ? fish.GetSuperType() != FigureType.SuperLong : fish.GetSuperType() == FigureType.Simple;
 
                 if (fish.IsInAquarium())
                 {
-                    isInConch = true;
+                    isInAquarium = true;
                 }
             }
             bool isOnSeaweed = false;
@@ -3082,7 +3082,7 @@ public class FieldController : MonoBehaviour
             {
                 isOnSeaweed = fish.IsOnSeaweed();
             }
-            if (CheckCanMakeCombo(item.Coords.I, item.Coords.J) && correctType && !isInConch && !fish.IsOnSand() && !isOnSeaweed)
+            if (CheckCanMakeCombo(item.Coords.I, item.Coords.J) && correctType && !isInAquarium && !fish.IsOnSand() && !isOnSeaweed)
             {
                 listToAdd.Add(item);
             }

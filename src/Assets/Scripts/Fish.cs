@@ -235,7 +235,7 @@ public class Fish : SelectableItem
         }
         else if (IsInConch())
         {
-            if (IsGrinchObject)
+            if (IsUnderOctopus)
             {
                 MyFieldController.DamageOctopus(Coords);
             }
@@ -376,7 +376,7 @@ public class Fish : SelectableItem
         }
         else if (IsInConch())
         {
-            if (IsGrinchObject)
+            if (IsUnderOctopus)
             {
                 MyFieldController.DamageOctopus(Coords);
             }
@@ -434,16 +434,16 @@ public class Fish : SelectableItem
             starIndication.SetActive(false);
         }
 
-        Transform starRectTransform = starIndication.GetComponent<Transform>();
+        Transform starTransform = starIndication.GetComponent<Transform>();
         
  
         if (Type == ItemType.FishRed || Type == ItemType.FishBlue || Type == ItemType.FishOrange || Type == ItemType.FishWhite)
         {
-            starRectTransform.localPosition = starIndictaionPositions[0];
+            starTransform.localPosition = starIndictaionPositions[0];
         }
         else
         {
-            starRectTransform.localPosition = starIndictaionPositions[1];
+            starTransform.localPosition = starIndictaionPositions[1];
         }
     
     }
@@ -562,7 +562,7 @@ public class Fish : SelectableItem
     {
         if (IsInConch())
         {
-            if (!IsGrinchObject)
+            if (!IsUnderOctopus)
             {
                 ConchGraphics.gameObject.SetActive(true);
             }
@@ -614,7 +614,7 @@ public class Fish : SelectableItem
      
     public bool IsInConch()
     {
-        return _conchLevel > 0 || IsGrinchObject;
+        return _conchLevel > 0 || IsUnderOctopus;
     }
 
     public bool IsInOil()

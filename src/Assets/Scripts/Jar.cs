@@ -54,12 +54,12 @@ public class Jar : BaseItem
 
         if (isDestroy)
         {
-            MyFieldController.ParticlesController.EmmitJar1(Coords);
+            MyFieldController.ParticlesController.EmmitJarBreak(Coords);
             MainSprite.GetComponent<Renderer>().enabled = false;
         }
         else
         {
-            MyFieldController.ParticlesController.EmmitJar2(Coords);
+            MyFieldController.ParticlesController.EmmitJarCrack(Coords);
             RefreshGraphics();
         }
 

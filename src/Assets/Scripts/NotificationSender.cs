@@ -129,8 +129,8 @@ public class NotificationSender
                 foreach (var day in notificationDays)
                 {
                     // визит + кол-во суток
-                    var notificationMelFeatiDate = new TimeSpan(day, 0, 0, 0);
-                    var notificationDate = specialVisitDate + notificationMelFeatiDate;
+                    var daysAfterVisit = new TimeSpan(day, 0, 0, 0);
+                    var notificationDate = specialVisitDate + daysAfterVisit;
 
                     // расчитываем сколько осталось до появления нотификации
                     var notificationTimeSpan = notificationDate - DateTime.Now;

@@ -29,12 +29,12 @@ public class FieldParticlesController : MonoBehaviour
         Spawn(BubblesPrefab, c, EFFECT_TIME);
     }
 
-    public void EmmitJar1(ItemCoords c)
+    public void EmmitJarBreak(ItemCoords c)
     {
         Spawn(JarBreakPrefab, c, EFFECT_TIME);
     }
 
-    public void EmmitJar2(ItemCoords c)
+    public void EmmitJarCrack(ItemCoords c)
     {
         Spawn(JarCrackPrefab, c, EFFECT_TIME);
     }

@@ -496,7 +496,7 @@ public class TilesDestroyer
         List<BaseItem> nearItems, bool asCenter = false, bool getNear = true)
     {
 
-        bool specialAlgorhitm = false;
+        bool isAdded = false;
 
         if (!asCenter)
         {
@@ -504,12 +504,12 @@ public class TilesDestroyer
             {
                 _tilesToDestoy++;
                 listToDamage.Add(item);
-                specialAlgorhitm = true;                                          
+                isAdded = true;                                          
             }
         }
         else
         {
-            specialAlgorhitm = true;
+            isAdded = true;
             centers.Add(item);
             _tilesToDestoy++;
         }
@@ -627,7 +627,7 @@ public class TilesDestroyer
                     break;
             }
 
-            if (specialAlgorhitm)
+            if (isAdded)
             {
                 AddBackField(listToDamage, item.Coords);
             }

@@ -42,8 +42,8 @@ public class SpecialOfferPackageButton : BasePackageButton {
 		var time = 3600f - UserDataHolder.GetOfferTimer();
 		var minutes = (int)time/ 60;
 		var seconds = (int)time % 60;
-		var tutorStroke = LangManager.GetText(LangElement.BankWindowOfferTimer);
-		var label = string.Format(tutorStroke, minutes.ToString("D2"), seconds.ToString("D2"));
+		var timerFormat = LangManager.GetText(LangElement.BankWindowOfferTimer);
+		var label = string.Format(timerFormat, minutes.ToString("D2"), seconds.ToString("D2"));
 		timeLeft.Text = label;
 		timeLeft.ChangeFont (LangManager.GetCurrentFont ());
 		timeLeft.Commit ();
