@@ -94,12 +94,11 @@ public class TaskPanelController : MonoBehaviour
 
     public Vector3 GetTargetPos(TaskType type)
     {
-        Vector3 pos = Vector3.zero;
         if (_indexes.ContainsKey(type))
         {
             return nodes[_indexes[type]].GetPos();
         }
-        return pos;
+        return Vector3.zero;
     }
 
     public void ReportActionEnabled(bool isActionEnabled)

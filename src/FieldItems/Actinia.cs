@@ -23,7 +23,7 @@ public class Actinia : BaseItem
 		_toStars = new List<Fish>();
 		for (var i = 0; i < 5; i++)
 		{
-			var particle = Instantiate(StarParticlePrefab) as GameObject;
+			var particle = Instantiate(StarParticlePrefab);
 			_pool.Add(particle.GetComponent<ActiniaParticle>());
 			particle.SetActive(false);
 			particle.transform.parent = this.transform;
@@ -96,9 +96,7 @@ public class Actinia : BaseItem
 
 	protected bool IsCanSelectByBonus()
 	{
-		bool result = true;
-
-		return result;
+		return true;
 	}
 
 	private void OnParticleMoveEnds(Fish fish)

@@ -687,8 +687,6 @@ public class TaskController : MonoBehaviour
 		string starName_Full = star + "full";
 		string starName_Empty = star + "empty";
 
-		List<string> starNames = new List<string>();
-		
 		StarsSprites[0].SetSprite((_points < _currentTask.Terms.Bronze) ? starName_Empty : starName_Full);
 		StarsSprites[1].SetSprite((_points < _currentTask.Terms.Silver) ? starName_Empty : starName_Full);
 		StarsSprites[2].SetSprite((_points < _currentTask.Terms.Gold) ? starName_Empty : starName_Full);
@@ -705,8 +703,6 @@ public class TaskController : MonoBehaviour
 		    return;
 
 		bool res = true;
-
-		string key = string.Empty;
 
 		foreach (KeyValuePair<TaskType, int> val in _taskValues.Tasks)
 		{
@@ -797,7 +793,7 @@ public class TaskController : MonoBehaviour
             if (openedlevel.OpenedSeason == model.Season &&
                 openedlevel.OpenedLevel == model.LevelNumber)
             {
-                FBAnalyticsController.Instance.SendAchievedLevel(model.Season*40 +
+                FBAnalyticsController.Instance.SendAchievedLevel(model.Season*PlayerData.LEVELS_COUNT +
                                                                  model.LevelNumber + 1);
             }
         }

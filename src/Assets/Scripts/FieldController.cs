@@ -247,11 +247,11 @@ public class FieldController : MonoBehaviour
 
     private void AddCrab(ItemCoords coords, int lives)
     {
-        BaseItem crab = FieldGenerator.GenerateCrab();
-        (crab as Crab).SetLives(lives);
+        Crab crab = FieldGenerator.GenerateCrab();
+        crab.SetLives(lives);
         Vector3 localPosition = crab.GetLocalPosition(coords);
         crab.InitAtPosition(coords, new Vector3(localPosition.x, localPosition.y, -2f), FieldParent, ItemType.Crab, this); //-2 for draw over fish 
-        _crabs.Add(crab as Crab);
+        _crabs.Add(crab);
         if (_mainField[coords.I, coords.J] is Fish)
         {
             (_mainField[coords.I, coords.J] as Fish).SetCrabState(true);
@@ -784,17 +784,17 @@ public class FieldController : MonoBehaviour
     {
         if (GetEel(coords) == null)
         {
-            BaseItem eel = FieldGenerator.GenerateEel();
-            (eel as Eel).EelLevel = level;
-            Vector3 localPosition = (eel as Eel).GetLocalPosition(coords);
-            (eel as Eel).InitAtPosition(coords, new Vector3(localPosition.x, localPosition.y, -2f), FieldParent, ItemType.Eel, this); //-2f for draw over fish
-            _eels.Add(eel as Eel);
+            Eel eel = FieldGenerator.GenerateEel();
+            eel.EelLevel = level;
+            Vector3 localPosition = eel.GetLocalPosition(coords);
+            eel.InitAtPosition(coords, new Vector3(localPosition.x, localPosition.y, -2f), FieldParent, ItemType.Eel, this); //-2f for draw over fish
+            _eels.Add(eel);
             if (_mainField[coords.I, coords.J] is Fish)
             {
                 (_mainField[coords.I, coords.J] as Fish).SetEelState(true);
             }
 
-            return (eel as Eel);
+            return eel;
         }
 
         return null;
@@ -864,7 +864,7 @@ public class FieldController : MonoBehaviour
         var ac = AppController.GetInstance();
         Debug.Log(string.Format("season: {0}, level: {1}", ac.currentSeason, ac.currentLevel));
         yield return null;
-        if (ac.currentLevel + 1 >= 40)
+        if (ac.currentLevel + 1 >= PlayerData.LEVELS_COUNT)
         {
             ac.currentSeason++;
             ac.currentLevel = 0;
@@ -941,7 +941,7 @@ public class FieldController : MonoBehaviour
         if (season == 0 && level < 5 && version != LevelType.Bonus && mode == SpecialSeasonMode.Disabled)
         {
             int maxSide = Mathf.Max(data.Columns, data.Rows);
-            float requiredSize = (640f / (maxSide * 80));
+            float requiredSize = (640f / (maxSide * BaseItem.ITEM_STEP));
             float requiredFactor = Mathf.Clamp(requiredSize * DEFAULT_CAMERA_FACTOR, DEFAULT_CAMERA_FACTOR, MAX_CAMERA_FACTOR);
             result = requiredFactor;
         }
@@ -1555,7 +1555,7 @@ public class FieldController : MonoBehaviour
                 if (generateIndex[i, j])
                 {
                     BaseItem item = PoolController.GetFreeItem();
-                    item.InitAtPosition(new ItemCoords(i, j), new Vector3(item.GetLocalPosition(new ItemCoords(i, j)).x, (newTilesCount[i] + 1 - j) * 80, 0), FieldParent, FieldGenerator.GetRandomizedItem(), this);
+                    item.InitAtPosition(new ItemCoords(i, j), new Vector3(item.GetLocalPosition(new ItemCoords(i, j)).x, (newTilesCount[i] + 1 - j) * BaseItem.ITEM_STEP, 0), FieldParent, FieldGenerator.GetRandomizedItem(), this);
                     _mainField[i, j] = item;
                     _itemsMoveController.AddItemToMove(new MoveInfo(item as MovingItem, new ItemCoords(i, j)));
                 }
@@ -2813,11 +2813,11 @@ public class FieldController : MonoBehaviour
             {
                 if (generateIndex[i, j])
                 {
-                    BaseItem item = FieldGenerator.GenerateTurtle();
-                    (item as Turtle).WasUpdate = true;
-                    item.InitAtPosition(new ItemCoords(i, j), new Vector3(item.GetLocalPosition(new ItemCoords(i, j)).x, (newTilesCount[i] + 1 - j) * 80, 0), FieldParent, ItemType.Turtle, this);
+                    Turtle item = FieldGenerator.GenerateTurtle();
+                    item.WasUpdate = true;
+                    item.InitAtPosition(new ItemCoords(i, j), new Vector3(item.GetLocalPosition(new ItemCoords(i, j)).x, (newTilesCount[i] + 1 - j) * BaseItem.ITEM_STEP, 0), FieldParent, ItemType.Turtle, this);
                     _mainField[i, j] = item;
-                    _itemsMoveController.AddItemToMove(new MoveInfo(item as MovingItem, new ItemCoords(i, j)));
+                    _itemsMoveController.AddItemToMove(new MoveInfo(item, new ItemCoords(i, j)));
                 }
             }
         }
@@ -3063,9 +3063,8 @@ public class FieldController : MonoBehaviour
     {
         List<Fish> nearFish = new List<Fish>();
         _tilesDestroyer.GetLittleCrossFish(center, nearFish);
-        foreach (var item in nearFish)
+        foreach (Fish fish in nearFish)
         {
-            Fish fish = item;
             bool correctType = false;
             bool isInAquarium = false;
             if (fish != null)
@@ -3082,9 +3081,9 @@ public class FieldController : MonoBehaviour
             {
                 isOnSeaweed = fish.IsOnSeaweed();
             }
-            if (CheckCanMakeCombo(item.Coords.I, item.Coords.J) && correctType && !isInAquarium && !fish.IsOnSand() && !isOnSeaweed)
+            if (CheckCanMakeCombo(fish.Coords.I, fish.Coords.J) && correctType && !isInAquarium && !fish.IsOnSand() && !isOnSeaweed)
             {
-                listToAdd.Add(item);
+                listToAdd.Add(fish);
             }
         }
     }

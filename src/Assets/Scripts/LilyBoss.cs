@@ -66,7 +66,7 @@ public class LilyBoss : BaseBoss
     void RefreshMeshWithHP()
     {
 
-        float hp = (float)CurLives / (float)MaxLives;
+        float hp = (float)CurLives / MaxLives;
         int state = 0;
         if (hp > 0.7f)
         {

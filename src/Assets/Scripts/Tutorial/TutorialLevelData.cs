@@ -11,8 +11,8 @@ public class TutorialLevelData
     public TutorialLevelData(int readableLevelNumber, FieldTutorialType type, LevelType typeLevel = LevelType.Normal, 
                              SpecialSeasonMode mode = SpecialSeasonMode.None)
     {
-        _season = (readableLevelNumber - 1) / 40;
-        _level = (readableLevelNumber - 1) % 40;
+        _season = (readableLevelNumber - 1) / PlayerData.LEVELS_COUNT;
+        _level = (readableLevelNumber - 1) % PlayerData.LEVELS_COUNT;
         _sublevel = typeLevel;
         _type = type;
         _mode = mode;

@@ -52,8 +52,8 @@ public class FieldGenerator : MonoBehaviour
 
     public LevelFieldData PrepareGeneration(LevelFieldData loadedField)
     {
-        _rangesMax = new float[7];
-        _rangesMin = new float[7];
+        _rangesMax = new float[LevelFieldData.COLORS];
+        _rangesMin = new float[LevelFieldData.COLORS];
         _maxRange = 0;
 
         _chances = loadedField.Chances;
@@ -190,7 +190,6 @@ public class FieldGenerator : MonoBehaviour
 
     public void RandomizeField(LevelFieldData loadedField)
     {
-        System.DateTime startTime = System.DateTime.Now;
         ItemType[,] tempField = new ItemType[8, 8];
 
         for (int k = 0; k < RANDOM_ITERATIONS; k++)

@@ -46,7 +46,7 @@ public class TaskPanelSpecial : MonoBehaviour {
 				index++;
 			}
 		}
-		var offsetFactor = ((float)_nodes.Length - (float)index)/2f;
+		var offsetFactor = (_nodes.Length - index)/2f;
 		_nodesParent.localPosition = _defaultParentPosition + _nodeOffset * offsetFactor;
 	}
 }
