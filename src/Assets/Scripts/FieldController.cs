@@ -233,9 +233,9 @@ public class FieldController : MonoBehaviour
     {
         _crabs = new List<Crab>();
 
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
             {
                 if (data.Crab[i, j] > 0)
                 {
@@ -279,7 +279,7 @@ public class FieldController : MonoBehaviour
             foreach (ItemCoords delta in deltaCoords)
             {
                 ItemCoords newCoords = new ItemCoords(crab.Coords.I + delta.I, crab.Coords.J + delta.J);
-                if (newCoords.I >= 0 && newCoords.I < 8 && newCoords.J >= 0 && newCoords.J < 8 && crab.CanStepOn(_mainField[newCoords.I, newCoords.J]))
+                if (newCoords.I >= 0 && newCoords.I < Constants.TILES_HORIZONTAL && newCoords.J >= 0 && newCoords.J < Constants.TILES_VERTICAL && crab.CanStepOn(_mainField[newCoords.I, newCoords.J]))
                 {
                     possibleMoves.Add(newCoords);
                 }
@@ -347,9 +347,9 @@ public class FieldController : MonoBehaviour
         yield return StartCoroutine(WaitField(0.1f));
         List<Actinia> actinias = new List<Actinia>();
         List<Fish> candidates = new List<Fish>();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -523,9 +523,9 @@ public class FieldController : MonoBehaviour
     {
         _isCanDamageOctopus = true;
         _bosses = new List<BaseBoss>();
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
             {
                 if (data.OctopusHP[i, j] > 0)
                 {
@@ -666,11 +666,11 @@ public class FieldController : MonoBehaviour
 
     private Fish GetRandomFreeFish()
     {
-        List<Fish> candidates = new List<Fish>(8 * 8);
+        List<Fish> candidates = new List<Fish>(Constants.TILES_HORIZONTAL * Constants.TILES_VERTICAL);
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -695,9 +695,9 @@ public class FieldController : MonoBehaviour
     public int GetBombsOnField()
     {
         int result = 0;
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -733,7 +733,7 @@ public class FieldController : MonoBehaviour
             foreach (ItemCoords delta in deltaCoords)
             {
                 ItemCoords newCoords = new ItemCoords(eel.Coords.I + delta.I, eel.Coords.J + delta.J);
-                if (newCoords.I >= 0 && newCoords.I < 8 && newCoords.J >= 0 && newCoords.J < 8 && eel.CanStepOn(_mainField[newCoords.I, newCoords.J]))
+                if (newCoords.I >= 0 && newCoords.I < Constants.TILES_HORIZONTAL && newCoords.J >= 0 && newCoords.J < Constants.TILES_VERTICAL && eel.CanStepOn(_mainField[newCoords.I, newCoords.J]))
                 {
                     possibleMoves.Add(newCoords);
                 }
@@ -810,9 +810,9 @@ public class FieldController : MonoBehaviour
     private void InitEels()
     {
         _eels = new List<Eel>();
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
             {
                 if (data.Eel[i, j] > 0)
                 {
@@ -827,9 +827,9 @@ public class FieldController : MonoBehaviour
     private IEnumerator EelNestLogic()
     {
         List<EelNest> activeNests = new List<EelNest>();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField[i, j] is EelNest)
                 {
@@ -1015,9 +1015,9 @@ public class FieldController : MonoBehaviour
         _itemsMoveController.Prepare();
         List<MovingItem> possibleItems = new List<MovingItem>();
         List<ItemCoords> possibleCoords = new List<ItemCoords>();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (CheckCanMove(i, j))
                 {
@@ -1188,9 +1188,9 @@ public class FieldController : MonoBehaviour
             {
                 Dictionary<ItemType, List<Fish>> animatedFishes = new Dictionary<ItemType, List<Fish>>();
 
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
                 {
-                    for (int j = 0; j < 8; j++)
+                    for (int j = 0; j < Constants.TILES_VERTICAL; j++)
                     {
                         if (_mainField[i, j] != null && IsFish(_mainField[i, j].Type))
                         {
@@ -1239,8 +1239,8 @@ public class FieldController : MonoBehaviour
     #region Generation
     private LevelFieldData GenerateField()
     {
-        _mainField = new BaseItem[8, 8];
-        _backField = new BaseItem[8, 8];
+        _mainField = new BaseItem[Constants.TILES_HORIZONTAL, Constants.TILES_VERTICAL];
+        _backField = new BaseItem[Constants.TILES_HORIZONTAL, Constants.TILES_VERTICAL];
         LevelFieldData data = FieldGenerator.GenerateField(_mainField, _backField);
         return data;
     }
@@ -1507,14 +1507,14 @@ public class FieldController : MonoBehaviour
         _itemsMoveController.Prepare();
         for (int j = 7; j >= 0; --j)
         {
-            for (int i = 0; i < 8; ++i)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
             {
                 if (_mainField[i, j] != null)
                 {
                     if (CheckCanMove(i, j))
                     {
                         int freeJ = j;
-                        for (int k = j; k < 8; ++k)
+                        for (int k = j; k < Constants.TILES_VERTICAL; ++k)
                         {
                             if (_mainField[i, k] == null)
                             {
@@ -1535,11 +1535,11 @@ public class FieldController : MonoBehaviour
             }
         }
         //fill free tiles
-        int[] newTilesCount = new int[8];
+        int[] newTilesCount = new int[Constants.TILES_HORIZONTAL];
         bool[,] generateIndex = new bool[Constants.TILES_VERTICAL, Constants.TILES_HORIZONTAL];
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
             {
                 if (_mainField[i, j] == null)
                 {
@@ -1548,9 +1548,9 @@ public class FieldController : MonoBehaviour
                 }
             }
         }
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
             {
                 if (generateIndex[i, j])
                 {
@@ -1600,7 +1600,7 @@ public class FieldController : MonoBehaviour
     {
         for (int j = 7; j >= 0; --j)
         {
-            for (int i = 0; i < 8; ++i)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -1718,9 +1718,9 @@ public class FieldController : MonoBehaviour
     {
         List<List<BaseItem>> combosH = new List<List<BaseItem>>();
         List<List<BaseItem>> combosV = new List<List<BaseItem>>();
-        for (int j = 0; j < 8; j++)
+        for (int j = 0; j < Constants.TILES_VERTICAL; j++)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
             {
                 List<BaseItem> currentList = new List<BaseItem>();
                 if (_mainField[i, j] != null)
@@ -2022,9 +2022,9 @@ public class FieldController : MonoBehaviour
         info.Center = superItem;
         info.Items.Add(item);
         bool first = true;
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField[i, j] != item && _mainField[i, j] != superItem && CheckCanMakeCombo(i, j) && _mainField[i, j].Type == item.Type)
                 {
@@ -2050,9 +2050,9 @@ public class FieldController : MonoBehaviour
         CombinationInfo info = new CombinationInfo();
         info.Center = superItem;
         ItemType type = GetAvaliableRandomItem(ItemType.Hole);
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (CheckCanMakeCombo(i, j) && _mainField[i, j].Type == type)
                 {
@@ -2067,9 +2067,9 @@ public class FieldController : MonoBehaviour
     {
         int result = 0;
         var type = GetAvaliableRandomItem(ItemType.Hole);
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if ((_mainField[i, j] != null) && IsFish(_mainField[i, j].Type) && _mainField[i, j].Type == type)
                 {
@@ -2117,9 +2117,9 @@ public class FieldController : MonoBehaviour
         CombinationInfo info = new CombinationInfo();
         info.Center = firstItem;
         info.Items.Add(secondItem);
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField[i, j] != null && _mainField[i, j] != firstItem && _mainField[i, j] != secondItem && CheckCanMakeCombo(i, j))
                 {
@@ -2213,9 +2213,9 @@ public class FieldController : MonoBehaviour
     private ComboInfoContainer GetSuperItems()
     {
         ComboInfoContainer container = new ComboInfoContainer();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -2315,16 +2315,16 @@ public class FieldController : MonoBehaviour
     private void CollectBottomItems()
     {
         bool soundPlayed = false;
-        for (int j = 0; j < 8; ++j)
+        for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
         {
-            for (int i = 0; i < 8; ++i)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
             {
                 if (_mainField[i, j] != null)
                 {
                     if (IsBottomItem(_mainField[i, j].Type))
                     {
                         bool isBlockedBelow = false;
-                        for (int m = j + 1; m < 8; ++m)
+                        for (int m = j + 1; m < Constants.TILES_VERTICAL; ++m)
                         {
                             if (_mainField[i, m] != null)
                             {
@@ -2368,9 +2368,9 @@ public class FieldController : MonoBehaviour
     {
         int i = 0;
         int j = 0;
-        for (i = 0; i < 8; i++)
+        for (i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (j = 0; j < 8; j++)
+            for (j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (i < 7)
                 {
@@ -2454,7 +2454,7 @@ public class FieldController : MonoBehaviour
     public bool CheckSuperLong(int i, int j, int sI, int sJ)
     {
         List<BaseItem> items = new List<BaseItem>();
-        if (sI >= 0 && sJ >= 0 && sI < 8 && sJ < 8)
+        if (sI >= 0 && sJ >= 0 && sI < Constants.TILES_HORIZONTAL && sJ < Constants.TILES_VERTICAL)
         {
             if (_mainField[i, j] != null)
             {
@@ -2673,7 +2673,7 @@ public class FieldController : MonoBehaviour
         List<BaseItem> items = new List<BaseItem>();
         for (int j = 7; j >= 0; --j)
         {
-            for (int i = 0; i < 8; ++i)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -2682,7 +2682,7 @@ public class FieldController : MonoBehaviour
                         Turtle turtle = _mainField[i, j] as Turtle;
                         if (turtle.WasUpdate == false)
                         {
-                            for (int m = j; m < 8; m++)
+                            for (int m = j; m < Constants.TILES_VERTICAL; m++)
                             {
                                 if (j == m) continue;
                                 if (_mainField[i, m] != null && Turtle.CanPress(_mainField[i, m]))
@@ -2726,7 +2726,7 @@ public class FieldController : MonoBehaviour
 
         for (int j = 7; j >= 0; --j)
         {
-            for (int i = 0; i < 8; ++i)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -2757,7 +2757,7 @@ public class FieldController : MonoBehaviour
     private void GenerateNewTurtles()
     {
         List<int> freeCols = new List<int>();
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
             if (CanSpawnTurtleAtCol(i))
             {
@@ -2794,11 +2794,11 @@ public class FieldController : MonoBehaviour
     private void FillFreeTilesWithTurtles()
     {
         _itemsMoveController.Prepare();
-        int[] newTilesCount = new int[8];
+        int[] newTilesCount = new int[Constants.TILES_HORIZONTAL];
         bool[,] generateIndex = new bool[Constants.TILES_VERTICAL, Constants.TILES_HORIZONTAL];
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
             {
                 if (_mainField[i, j] == null)
                 {
@@ -2807,9 +2807,9 @@ public class FieldController : MonoBehaviour
                 }
             }
         }
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; ++i)
         {
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < Constants.TILES_VERTICAL; ++j)
             {
                 if (generateIndex[i, j])
                 {
@@ -2830,9 +2830,9 @@ public class FieldController : MonoBehaviour
     private int GetTileCount(ItemType type)
     {
         int result = 0;
-        for (int j = 0; j < 8; j++)
+        for (int j = 0; j < Constants.TILES_VERTICAL; j++)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
             {
                 if (_mainField[i, j] != null)
                 {
@@ -2849,7 +2849,7 @@ public class FieldController : MonoBehaviour
     public bool IsOnBottom(int I, int J)
     {
         bool value = true;
-        for (int j = J + 1; j < 8; ++j)
+        for (int j = J + 1; j < Constants.TILES_VERTICAL; ++j)
         {
             if (_mainField[I, j] != null)
             {
@@ -2865,7 +2865,7 @@ public class FieldController : MonoBehaviour
         bool value = true;
 
         //Check for no turtles on the one col!
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_VERTICAL; ++i)
         {
             if (_mainField[col, i] != null)
             {
@@ -2874,7 +2874,7 @@ public class FieldController : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_VERTICAL; ++i)
         {
             if (_mainField[col, i] != null)
             {
@@ -2891,7 +2891,7 @@ public class FieldController : MonoBehaviour
 
     private BaseItem GetTopItemInCol(int col)
     {
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < Constants.TILES_VERTICAL; ++i)
         {
             if (_mainField[col, i] != null)
             {
@@ -2907,9 +2907,9 @@ public class FieldController : MonoBehaviour
     private void CreateOil()
     {
         List<Fish> candidates = new List<Fish>();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField != null && _mainField[i, j] is Fish)
                 {
@@ -2937,9 +2937,9 @@ public class FieldController : MonoBehaviour
         List<Fish> candidates = new List<Fish>();
         List<BaseItem> sheafs = new List<BaseItem>();
         List<Fish> candidatesToSpawnFromSheaf = new List<Fish>();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField != null)
                 {
@@ -2990,9 +2990,9 @@ public class FieldController : MonoBehaviour
         Fish echinusToExplode = null;
         ItemCoords explodeCoords = new ItemCoords(3, 3);
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (_mainField != null && _mainField[i, j] is Fish)
                 {
@@ -3137,7 +3137,7 @@ public class FieldController : MonoBehaviour
         }
 
         //R - 1
-        for (int i = c.I; i < 8; ++i)
+        for (int i = c.I; i < Constants.TILES_HORIZONTAL; ++i)
         {
             if (_mainField[i, c.J] != null)
             {
@@ -3148,7 +3148,7 @@ public class FieldController : MonoBehaviour
         }
 
         //D - 2
-        for (int j = c.J; j < 8; ++j)
+        for (int j = c.J; j < Constants.TILES_VERTICAL; ++j)
         {
             if (_mainField[c.I, j] != null)
             {
@@ -3173,7 +3173,7 @@ public class FieldController : MonoBehaviour
         int locatedI = c.I;
         int locatedJ = c.J;
         int iter = 0;
-        while ((locatedI = c.I + iter) < 8 && (locatedJ = c.J - iter) >= 0)
+        while ((locatedI = c.I + iter) < Constants.TILES_HORIZONTAL && (locatedJ = c.J - iter) >= 0)
         {
             if (_mainField[locatedI, locatedJ] != null)
             {
@@ -3187,7 +3187,7 @@ public class FieldController : MonoBehaviour
         locatedI = c.I;
         locatedJ = c.J;
         iter = 0;
-        while ((locatedI = c.I + iter) < 8 && (locatedJ = c.J + iter) < 8)
+        while ((locatedI = c.I + iter) < Constants.TILES_HORIZONTAL && (locatedJ = c.J + iter) < Constants.TILES_VERTICAL)
         {
             if (_mainField[locatedI, locatedJ] != null)
             {
@@ -3201,7 +3201,7 @@ public class FieldController : MonoBehaviour
         locatedI = c.I;
         locatedJ = c.J;
         iter = 0;
-        while ((locatedI = c.I - iter) >= 0 && (locatedJ = c.J + iter) < 8)
+        while ((locatedI = c.I - iter) >= 0 && (locatedJ = c.J + iter) < Constants.TILES_VERTICAL)
         {
             if (_mainField[locatedI, locatedJ] != null)
             {

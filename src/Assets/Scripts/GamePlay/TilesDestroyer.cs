@@ -262,7 +262,7 @@ public class TilesDestroyer
     public int GetVerticalAndRun(ItemCoords centerCoords, List<BaseItem> listToAdd, bool isCoralCalc = true)
     {
         int counter = 0;
-        for (int j = centerCoords.J; j < 8; j++)
+        for (int j = centerCoords.J; j < Constants.TILES_VERTICAL; j++)
         {
             if (isCoralCalc && _mainField[centerCoords.I, j] != null && _mainField[centerCoords.I, j].Type == ItemType.Coral)
             {
@@ -300,7 +300,7 @@ public class TilesDestroyer
     public int GetHorizontalAndRun(ItemCoords centerCoords, List<BaseItem> listToAdd, bool isCoralCalc = true)
     {
         int counter = 0;
-        for (int i = centerCoords.I; i < 8; i++)
+        for (int i = centerCoords.I; i < Constants.TILES_HORIZONTAL; i++)
         {
             if (isCoralCalc && _mainField[i, centerCoords.J] != null && _mainField[i, centerCoords.J].Type == ItemType.Coral)
             {
@@ -341,7 +341,7 @@ public class TilesDestroyer
         int i = centerCoords.I;
         int j = centerCoords.J;
         int delta = 0;
-        while ((i = centerCoords.I + delta) < 8 && (j = centerCoords.J + delta) < 8)
+        while ((i = centerCoords.I + delta) < Constants.TILES_HORIZONTAL && (j = centerCoords.J + delta) < Constants.TILES_VERTICAL)
         {
             if (isCoralCalc && _mainField[i, j] != null && _mainField[i, j].Type == ItemType.Coral)
             {
@@ -381,7 +381,7 @@ public class TilesDestroyer
         i = centerCoords.I;
         j = centerCoords.J;
         int delta3 = 1;
-        while ((i = centerCoords.I + delta3) < 8 && (j = centerCoords.J - delta3) >= 0)
+        while ((i = centerCoords.I + delta3) < Constants.TILES_HORIZONTAL && (j = centerCoords.J - delta3) >= 0)
         {
             if (isCoralCalc && _mainField[i, j] != null && _mainField[i, j].Type == ItemType.Coral)
             {
@@ -401,7 +401,7 @@ public class TilesDestroyer
         i = centerCoords.I;
         j = centerCoords.J;
         int delta4 = 1;
-        while ((i = centerCoords.I - delta4) >= 0 && (j = centerCoords.J + delta4) < 8)
+        while ((i = centerCoords.I - delta4) >= 0 && (j = centerCoords.J + delta4) < Constants.TILES_VERTICAL)
         {
             if (isCoralCalc && _mainField[i, j] != null && _mainField[i, j].Type == ItemType.Coral)
             {
@@ -444,7 +444,7 @@ public class TilesDestroyer
         int newI = center.I + iDelta;
         int newJ = center.J + jDelta;
         int counter = 0;
-        if (newI >= 0 && newI < 8 && newJ >= 0 && newJ < 8 && _mainField[newI, newJ] != null)
+        if (newI >= 0 && newI < Constants.TILES_HORIZONTAL && newJ >= 0 && newJ < Constants.TILES_VERTICAL && _mainField[newI, newJ] != null)
         {
             if (IsFish(_mainField[newI, newJ].Type) || IsTurtle(_mainField[newI, newJ].Type) ||
                 _mainField[newI, newJ].Type == ItemType.RunFish || _mainField[newI, newJ].Type == ItemType.Actinia
@@ -461,7 +461,7 @@ public class TilesDestroyer
     {
         int newI = center.I + iDelta;
         int newJ = center.J + jDelta;
-        if (newI >= 0 && newI < 8 && newJ >= 0 && newJ < 8 && _mainField[newI, newJ] != null)
+        if (newI >= 0 && newI < Constants.TILES_HORIZONTAL && newJ >= 0 && newJ < Constants.TILES_VERTICAL && _mainField[newI, newJ] != null)
         {
             if (_mainField[newI, newJ] is Fish)
             {

@@ -82,8 +82,8 @@ public class FieldGenerator : MonoBehaviour
     {        
         LevelFieldData loadedField = AppController.GetInstance().LoadCurrentLevel();
                 
-        int delta = (8 - loadedField.Columns) * ITEM_STEP / 2;
-        int height = (8 - loadedField.Rows) * ITEM_STEP;
+        int delta = (Constants.TILES_HORIZONTAL - loadedField.Columns) * ITEM_STEP / 2;
+        int height = (Constants.TILES_VERTICAL - loadedField.Rows) * ITEM_STEP;
         FieldParent.transform.localPosition += new Vector3(delta, -height / 2);
         FieldTaskParticlesParent.transform.localPosition += new Vector3(delta, -height / 2);
 
@@ -190,13 +190,13 @@ public class FieldGenerator : MonoBehaviour
 
     public void RandomizeField(LevelFieldData loadedField)
     {
-        ItemType[,] tempField = new ItemType[8, 8];
+        ItemType[,] tempField = new ItemType[Constants.TILES_HORIZONTAL, Constants.TILES_VERTICAL];
 
         for (int k = 0; k < RANDOM_ITERATIONS; k++)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < Constants.TILES_VERTICAL; j++)
                 {
                     tempField[i, j] = loadedField.MainField[i, j];
                     if (loadedField.MainField[i, j] == ItemType.RandomFish)
@@ -219,9 +219,9 @@ public class FieldGenerator : MonoBehaviour
 
     public bool CheckGeneration(ItemType[,] field)
     {
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 if (CheckFieldGeneration(i, j, field[i, j], field))
                 {
@@ -235,9 +235,9 @@ public class FieldGenerator : MonoBehaviour
 
     private void GeneratePrefabs(LevelFieldData loadedField, BaseItem[,] mainField, BaseItem[,] backField)
     {
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Constants.TILES_HORIZONTAL; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Constants.TILES_VERTICAL; j++)
             {
                 switch (loadedField.MainField[i, j])
                 {
