@@ -75,31 +75,31 @@ public class SettingsWindow : BaseWindow
 
     private void RefreshButton()
     {
-        List<Transform> list = new List<Transform>();
-        list.Add(this.MusicButton.transform);
-        list.Add(this.SoundButton.transform);
-        list.Add(this.LangButton.transform);
-        float num = 108f;
+        List<Transform> buttons = new List<Transform>();
+        buttons.Add(this.MusicButton.transform);
+        buttons.Add(this.SoundButton.transform);
+        buttons.Add(this.LangButton.transform);
+        float buttonStep = 108f;
         if (GameCenterInitailzer.IsGameCenterAvaliabeOnPlatform())
         {
             this.GameCenterButton.gameObject.SetActive(true);
-            list.Add(this.GameCenterButton.transform);
+            buttons.Add(this.GameCenterButton.transform);
         }
         else
         {
             this.GameCenterButton.gameObject.SetActive(false);
         }
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < buttons.Count; i++)
         {
-            list[i].localPosition = new Vector3((float)i * num, 0f, list[i].localPosition.z);
+            buttons[i].localPosition = new Vector3((float)i * buttonStep, 0f, buttons[i].localPosition.z);
         }
-        this.SettingsPanelTransform.localPosition = new Vector3((float)(list.Count - 1) * -num / 2f, this.SettingsPanelTransform.localPosition.y, this.SettingsPanelTransform.localPosition.z);
+        this.SettingsPanelTransform.localPosition = new Vector3((float)(buttons.Count - 1) * -buttonStep / 2f, this.SettingsPanelTransform.localPosition.y, this.SettingsPanelTransform.localPosition.z);
         if (this._pc == null)
         {
             this._pc = AppController.GetInstance().PaymentController;
         }
-        bool flag = this._pc.IsRestoreAvaliable();
-        this.RestorePurchasesButton.gameObject.SetActive(flag);
+        bool restoreAvailable = this._pc.IsRestoreAvaliable();
+        this.RestorePurchasesButton.gameObject.SetActive(restoreAvailable);
         this._layoutHelper.OnLayoutChanged();
     }
 

@@ -22,24 +22,24 @@ public class SettingsWindowLayoutHelper : MonoBehaviour
 
     public void OnLayoutChanged()
     {
-        float num = this._defaultSize;
+        float height = this._defaultSize;
         Vector3 defaultPosition = this._defaultPosition;
         for (int i = 0; i < this._groups.Length; i++)
         {
             float verticalSize = this._groups[i].GetVerticalSize();
             this._groups[i].ChangeLocalPosition(defaultPosition);
-            num += verticalSize;
+            height += verticalSize;
             defaultPosition += new Vector3(0f, -verticalSize, 0f);
         }
-        Vector3 vector = this._defaultPosition;
-        vector.y -= num;
+        Vector3 bottomPosition = this._defaultPosition;
+        bottomPosition.y -= height;
         for (int j = 0; j < this._bottomGroups.Length; j++)
         {
-            float verticalSize2 = this._bottomGroups[j].GetVerticalSize();
-            vector += new Vector3(0f, verticalSize2, 0f);
-            this._bottomGroups[j].ChangeLocalPosition(vector);
+            float bottomVerticalSize = this._bottomGroups[j].GetVerticalSize();
+            bottomPosition += new Vector3(0f, bottomVerticalSize, 0f);
+            this._bottomGroups[j].ChangeLocalPosition(bottomPosition);
         }
-        this._sprite.dimensions = new Vector2(this._sprite.dimensions.x, num);
+        this._sprite.dimensions = new Vector2(this._sprite.dimensions.x, height);
         this._layout.localPosition = new Vector3(this._layout.localPosition.x, -defaultPosition.y / 2f, this._layout.localPosition.z);
     }
 }

@@ -36,18 +36,18 @@ public class UIStateController : MonoBehaviour
                     {
                         this.ClickHandler.enabled = false;
                     }
-                    foreach (tk2dSprite current in this.Sprites)
+                    foreach (tk2dSprite sprite in this.Sprites)
                     {
-                        if (current != null)
+                        if (sprite != null)
                         {
-                            current.color = UIStateController.SetInactive(current.color);
+                            sprite.color = UIStateController.SetInactive(sprite.color);
                         }
                     }
-                    foreach (tk2dSlicedSprite current2 in this.SlicedSprites)
+                    foreach (tk2dSlicedSprite slicedSprite in this.SlicedSprites)
                     {
-                        if (current2 != null)
+                        if (slicedSprite != null)
                         {
-                            current2.color = UIStateController.SetInactive(current2.color);
+                            slicedSprite.color = UIStateController.SetInactive(slicedSprite.color);
                         }
                     }
                     if (this.TextController != null)
@@ -63,18 +63,18 @@ public class UIStateController : MonoBehaviour
                     {
                         this.ClickHandler.enabled = true;
                     }
-                    foreach (tk2dSprite current3 in this.Sprites)
+                    foreach (tk2dSprite sprite in this.Sprites)
                     {
-                        if (current3 != null)
+                        if (sprite != null)
                         {
-                            current3.color = UIStateController.SetActive(current3.color);
+                            sprite.color = UIStateController.SetActive(sprite.color);
                         }
                     }
-                    foreach (tk2dSlicedSprite current4 in this.SlicedSprites)
+                    foreach (tk2dSlicedSprite slicedSprite in this.SlicedSprites)
                     {
-                        if (current4 != null)
+                        if (slicedSprite != null)
                         {
-                            current4.color = UIStateController.SetActive(current4.color);
+                            slicedSprite.color = UIStateController.SetActive(slicedSprite.color);
                         }
                     }
                     if (this.TextController != null)

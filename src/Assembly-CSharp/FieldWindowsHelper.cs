@@ -50,8 +50,8 @@ public class FieldWindowsHelper : MonoBehaviour
         if (crossPromoShowData.IsAllReady())
         {
             UserDataHolder.ReportPopUpShowed();
-            CrossPromo component = GameObject.FindGameObjectWithTag("CrossPromo").GetComponent<CrossPromo>();
-            if (component != null && component.ShowCachedBanner((bool clickPlay, string projectSlug) =>
+            CrossPromo crossPromo = GameObject.FindGameObjectWithTag("CrossPromo").GetComponent<CrossPromo>();
+            if (crossPromo != null && crossPromo.ShowCachedBanner((bool clickPlay, string projectSlug) =>
             {
                 callback();
                 CrossPromoAnalytics.SendPopup(clickPlay, projectSlug, CrossPromoSource.Default);
@@ -85,7 +85,7 @@ public class FieldWindowsHelper : MonoBehaviour
     {
         SocialWorker socialWorker = AppController.GetInstance().SocialWorker;
         SocialProfile currentSocialProfile = socialWorker.GetCurrentSocialProfile();
-        SocialArea.MiniTopPersonData top0Person = new SocialArea.MiniTopPersonData(currentSocialProfile, _endBattleResult.levelWinData.Points);
+        SocialArea.MiniTopPersonData player = new SocialArea.MiniTopPersonData(currentSocialProfile, _endBattleResult.levelWinData.Points);
         SocialArea.MiniTopPersonData[] friends = new SocialArea.MiniTopPersonData[_friendScore.Count];
         for (int i = 0; i < _friendScore.Count; i++)
         {
@@ -95,7 +95,7 @@ public class FieldWindowsHelper : MonoBehaviour
         championWindow.Init(delegate
         {
             OnChampionWindowClosed();
-        }, top0Person, friends);
+        }, player, friends);
     }
 
     private void OnChampionWindowClosed()
@@ -189,8 +189,8 @@ public class FieldWindowsHelper : MonoBehaviour
     {
         int currentLevel = AppController.GetInstance().currentLevel;
         _isGameNextScene = isGameNextScene;
-        bool flag = currentLevel == 9 || currentLevel == 19 || currentLevel == 29 || currentLevel == 39;
-        if (flag && _endBattleResult.IsFirstWin && ViralController.AppRateAvaliable())
+        bool isSeafriendLevel = currentLevel == 9 || currentLevel == 19 || currentLevel == 29 || currentLevel == 39;
+        if (isSeafriendLevel && _endBattleResult.IsFirstWin && ViralController.AppRateAvaliable())
         {
             ShowAppRateWindow();
         }

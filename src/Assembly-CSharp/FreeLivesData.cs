@@ -22,9 +22,9 @@ public class FreeLivesData
 
     public JSON ToJsonObject()
     {
-        JSON jSON = new JSON();
-        jSON.fields.Add(CHECK_TIME_KEY, CheckTime);
-        jSON.fields.Add(ATTEMPTS_COUNT_KEY, AttemptsCount);
-        return jSON;
+        JSON json = new JSON();
+        json.fields.Add(CHECK_TIME_KEY, CheckTime);
+        json.fields.Add(ATTEMPTS_COUNT_KEY, AttemptsCount);
+        return json;
     }
 }

@@ -42,8 +42,8 @@ public class ExplodeShaker : MonoBehaviour
     {
         if (_isShake)
         {
-            Vector3 vector = _defaultLocalPosition + new Vector3(UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50));
-            ShakePoint.transform.localPosition = Vector3.MoveTowards(_defaultLocalPosition, vector, Time.deltaTime * 500f);
+            Vector3 shakeTarget = _defaultLocalPosition + new Vector3(UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50));
+            ShakePoint.transform.localPosition = Vector3.MoveTowards(_defaultLocalPosition, shakeTarget, Time.deltaTime * 500f);
             if (_timer < SHAKE_TIME)
             {
                 _timer += Time.deltaTime;

@@ -287,7 +287,7 @@ public class UserDataHolder
     /// <returns>The opened level.</returns>
     public static OpenedLevelData GetOpenedLevel()
     {
-        int score = 0;
+        int conches = 0;
 
         int openedLevel = 0;
         int openedSeason = 0;
@@ -300,7 +300,7 @@ public class UserDataHolder
             {
                 if (_userData.Seasons[season].IsOpened)
                 {
-                    score = 0;
+                    conches = 0;
                     for (int level = 0; level < _userData.Seasons[season].Levels.Length; level++)
                     {
                         if (_userData.Seasons[season].Levels[level].Score != 0)
@@ -335,22 +335,22 @@ public class UserDataHolder
                                 }                            
                             }
                             
-                            score++;
+                            conches++;
                         }
 
                         if (_userData.Seasons[season].Levels[level].Moves > 0)
                         {
-                            score++;
+                            conches++;
                         }
 
 
                         if (_userData.Seasons[season].Levels[level].Time > 0)
                         {
-						    score++;
+						    conches++;
                         }
                     }
 
-                    data.Conches[season] = score;
+                    data.Conches[season] = conches;
                 }
 
             }
@@ -599,21 +599,21 @@ public class UserDataHolder
 
     public static void ConsumeScratchReward(ScratchRewardInfo[] data)
     {
-        foreach (var i in data)
+        foreach (var reward in data)
         {
-            switch (i.rewardType)
+            switch (reward.rewardType)
             {
                 case RewardType.Coins:
-                    _userData.Coins += i.amount;
+                    _userData.Coins += reward.amount;
                     break;
                 case RewardType.Hoop:
-                    _userData.Hoops += i.amount;
+                    _userData.Hoops += reward.amount;
                     break;
                 case RewardType.Dolphin:
-                    _userData.Dolphins += i.amount;
+                    _userData.Dolphins += reward.amount;
                     break;
                 case RewardType.Tornado:
-                    _userData.Tornados += i.amount;
+                    _userData.Tornados += reward.amount;
                     break;
             }
         }
@@ -711,20 +711,20 @@ public class UserDataHolder
     public static void BuyBonusPackage(BonusPackageType type)
     {
         var data = BonusPackageDataHolder.GetDataForPackage(type);
-        foreach (var i in data.Rewards)
+        foreach (var booster in data.Rewards)
         {
-            switch (i.Key)
+            switch (booster.Key)
             {
                 case BonusTypes.Dolphin:
-                    _userData.Dolphins += i.Value;
+                    _userData.Dolphins += booster.Value;
                     break;
 
                 case BonusTypes.Hoop:
-                    _userData.Hoops += i.Value;
+                    _userData.Hoops += booster.Value;
                     break;
 
                 case BonusTypes.Tornado:
-                    _userData.Tornados += i.Value;
+                    _userData.Tornados += booster.Value;
                     break;
             }
         }
@@ -741,20 +741,20 @@ public class UserDataHolder
     	var data = OfferUserDataHolder.GetOfferDataForPurchaseName(type.ToString());
     
 		var boosters = data.GetBoostersForItemName(type.ToString());
-		foreach (var i in boosters)
+		foreach (var booster in boosters)
 		{
-			switch (i.Key)
+			switch (booster.Key)
 			{
 				case BonusTypes.Dolphin:
-					_userData.Dolphins += i.Value;
+					_userData.Dolphins += booster.Value;
 					break;
 
 				case BonusTypes.Hoop:
-					_userData.Hoops += i.Value;
+					_userData.Hoops += booster.Value;
 					break;
 
 				case BonusTypes.Tornado:
-					_userData.Tornados += i.Value;
+					_userData.Tornados += booster.Value;
 					break;
 			}
 		}
@@ -1071,17 +1071,17 @@ public class UserDataHolder
 
 	public static void IncreaseAttemtps()
 	{
-		var levelData = AppController.GetInstance();
-		switch (levelData.currentLevelVersion)
+		var app = AppController.GetInstance();
+		switch (app.currentLevelVersion)
 		{
 			case LevelType.Normal:
-				_userData.Seasons[levelData.currentSeason].Levels[levelData.currentLevel].NormalAttempts++;
+				_userData.Seasons[app.currentSeason].Levels[app.currentLevel].NormalAttempts++;
 				break;
 			case LevelType.Jar:
-				_userData.Seasons[levelData.currentSeason].Levels[levelData.currentLevel].JarAttempts++;
+				_userData.Seasons[app.currentSeason].Levels[app.currentLevel].JarAttempts++;
 				break;
 			case LevelType.Time:
-				_userData.Seasons[levelData.currentSeason].Levels[levelData.currentLevel].TimeAttempts++;
+				_userData.Seasons[app.currentSeason].Levels[app.currentLevel].TimeAttempts++;
 				break;
 		}
         
@@ -1426,10 +1426,10 @@ public class UserDataHolder
         WriteUserData();
 	}
 
-    public static void PrepareMessage(SyncHelper sh, UserChangeType changeType, AuthenticationMessage message)
+    public static void PrepareMessage(SyncHelper helper, UserChangeType changeType, AuthenticationMessage message)
     {
         var data = _userData;
-        sh.PrepareMessage(data, message.@params);
+        helper.PrepareMessage(data, message.@params);
     }
 
     public static void ResetProgress()

@@ -95,9 +95,9 @@ class MapGUIController : BaseMapController
         }
         for (int i = 0; i < BonusButtons.Length; i++)
         {
-            PlayButtonController tmpButton = BonusButtons[i].GetComponent<PlayButtonController>();
-            tmpButton.SetBonusLevelNumber(_seasonIndex, i);
-            tmpButton.SetBonusLevelActive(_conches);
+            PlayButtonController bonusButton = BonusButtons[i].GetComponent<PlayButtonController>();
+            bonusButton.SetBonusLevelNumber(_seasonIndex, i);
+            bonusButton.SetBonusLevelActive(_conches);
         }
 
         if (_seasonIndex == 0)
@@ -627,9 +627,9 @@ class MapGUIController : BaseMapController
         }
         for (int i = 0; i < BonusButtons.Length; i++)
         {
-            PlayButtonController tmpButton = BonusButtons[i].GetComponent<PlayButtonController>();
-            tmpButton.SetBonusLevelNumber(_seasonIndex, i);
-            tmpButton.SetBonusLevelActive(_conches);
+            PlayButtonController bonusButton = BonusButtons[i].GetComponent<PlayButtonController>();
+            bonusButton.SetBonusLevelNumber(_seasonIndex, i);
+            bonusButton.SetBonusLevelActive(_conches);
         }
     }
 
@@ -883,8 +883,8 @@ class MapGUIController : BaseMapController
 
     private void OnOpenSeasonWindowClose(WindowWithClose obj)
     {
-        OpenSeasonWindow os = obj as OpenSeasonWindow;
-        if (os.GetPurchasedState())
+        OpenSeasonWindow openSeasonWindow = obj as OpenSeasonWindow;
+        if (openSeasonWindow.GetPurchasedState())
         {
             RefreshAfterSeasonUnlock();
             AppController.GetInstance().currentSeason = _seasonIndex;
@@ -895,7 +895,7 @@ class MapGUIController : BaseMapController
         {
             int coins = UserDataHolder.GetCoins();
             int lastOpenSeason = _openSeason;
-            bool bankWasOpened = os.IsBankWasOpened;
+            bool bankWasOpened = openSeasonWindow.IsBankWasOpened;
             if (coins < 1000)
             {
                 if (AppController.GetInstance().SocialWorker.NeverLoginedBefore())
