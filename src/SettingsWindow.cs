@@ -91,9 +91,9 @@ public class SettingsWindow : BaseWindow
         }
         for (int i = 0; i < buttons.Count; i++)
         {
-            buttons[i].localPosition = new Vector3((float)i * buttonStep, 0f, buttons[i].localPosition.z);
+            buttons[i].localPosition = new Vector3(i * buttonStep, 0f, buttons[i].localPosition.z);
         }
-        this.SettingsPanelTransform.localPosition = new Vector3((float)(buttons.Count - 1) * -buttonStep / 2f, this.SettingsPanelTransform.localPosition.y, this.SettingsPanelTransform.localPosition.z);
+        this.SettingsPanelTransform.localPosition = new Vector3((buttons.Count - 1) * -buttonStep / 2f, this.SettingsPanelTransform.localPosition.y, this.SettingsPanelTransform.localPosition.z);
         if (this._pc == null)
         {
             this._pc = AppController.GetInstance().PaymentController;
@@ -105,20 +105,20 @@ public class SettingsWindow : BaseWindow
 
     private void OnEnable()
     {
-        this._menuGuiController = UnityEngine.Object.FindObjectOfType(typeof(MenuGUIController)) as MenuGUIController;
+        this._menuGuiController = FindObjectOfType<MenuGUIController>();
         this._socialWorker = AppController.GetInstance().SocialWorker;
-        this.CloseButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnCloseButtonClick);
-        this.MusicButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnMusicButtonPressed);
-        this.SoundButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnSoundButtonPressed);
-        this.ExitButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnExitButtonPressed);
-        this.LangButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnLangButtonPressed);
-        this.FBButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnFacebookButtonPressed);
-        this.FBBigButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnFacebookButtonPressed);
-        this.OKButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnOKButtonPressed);
-        this.VKButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnVKButtonPressed);
-        AppController.GetInstance().AvatarLoader.OnAvatarLoaded += new Action<LoadedAvatarData>(this.OnUserAvatarLoaded);
-        this.GameCenterButton.OnClickUIItem += new Action<tk2dUIItem>(this.GameCenterButton_OnClickUIItem);
-        this.RestorePurchasesButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnRestoreButtonPressed);
+        this.CloseButton.OnClickUIItem += this.OnCloseButtonClick;
+        this.MusicButton.OnClickUIItem += this.OnMusicButtonPressed;
+        this.SoundButton.OnClickUIItem += this.OnSoundButtonPressed;
+        this.ExitButton.OnClickUIItem += this.OnExitButtonPressed;
+        this.LangButton.OnClickUIItem += this.OnLangButtonPressed;
+        this.FBButton.OnClickUIItem += this.OnFacebookButtonPressed;
+        this.FBBigButton.OnClickUIItem += this.OnFacebookButtonPressed;
+        this.OKButton.OnClickUIItem += this.OnOKButtonPressed;
+        this.VKButton.OnClickUIItem += this.OnVKButtonPressed;
+        AppController.GetInstance().AvatarLoader.OnAvatarLoaded += this.OnUserAvatarLoaded;
+        this.GameCenterButton.OnClickUIItem += this.GameCenterButton_OnClickUIItem;
+        this.RestorePurchasesButton.OnClickUIItem += this.OnRestoreButtonPressed;
         if (this._pc == null)
         {
             this._pc = AppController.GetInstance().PaymentController;
@@ -128,18 +128,18 @@ public class SettingsWindow : BaseWindow
 
     private void OnDisable()
     {
-        this.CloseButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnCloseButtonClick);
-        this.MusicButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnMusicButtonPressed);
-        this.SoundButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnSoundButtonPressed);
-        this.ExitButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnExitButtonPressed);
-        this.LangButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnLangButtonPressed);
-        this.FBButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnFacebookButtonPressed);
-        this.FBBigButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnFacebookButtonPressed);
-        this.OKButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnOKButtonPressed);
-        this.VKButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnVKButtonPressed);
-        AppController.GetInstance().AvatarLoader.OnAvatarLoaded -= new Action<LoadedAvatarData>(this.OnUserAvatarLoaded);
-        this.GameCenterButton.OnClickUIItem -= new Action<tk2dUIItem>(this.GameCenterButton_OnClickUIItem);
-        this.RestorePurchasesButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnRestoreButtonPressed);
+        this.CloseButton.OnClickUIItem -= this.OnCloseButtonClick;
+        this.MusicButton.OnClickUIItem -= this.OnMusicButtonPressed;
+        this.SoundButton.OnClickUIItem -= this.OnSoundButtonPressed;
+        this.ExitButton.OnClickUIItem -= this.OnExitButtonPressed;
+        this.LangButton.OnClickUIItem -= this.OnLangButtonPressed;
+        this.FBButton.OnClickUIItem -= this.OnFacebookButtonPressed;
+        this.FBBigButton.OnClickUIItem -= this.OnFacebookButtonPressed;
+        this.OKButton.OnClickUIItem -= this.OnOKButtonPressed;
+        this.VKButton.OnClickUIItem -= this.OnVKButtonPressed;
+        AppController.GetInstance().AvatarLoader.OnAvatarLoaded -= this.OnUserAvatarLoaded;
+        this.GameCenterButton.OnClickUIItem -= this.GameCenterButton_OnClickUIItem;
+        this.RestorePurchasesButton.OnClickUIItem -= this.OnRestoreButtonPressed;
     }
 
     private void OnRestoreButtonPressed(tk2dUIItem obj)
@@ -190,7 +190,7 @@ public class SettingsWindow : BaseWindow
     {
         if (this._socialWorker.WasLoginedBefore())
         {
-            this._socialWorker.Logout(new Action(this.OnLogoutFinished));
+            this._socialWorker.Logout(this.OnLogoutFinished);
         }
         this.RefreshIsAuthed();
         this._menuGuiController.RefreshFacebookButton();
@@ -415,9 +415,8 @@ public class SettingsWindow : BaseWindow
 
     private IEnumerator StartLogoutTimeout(int seconds)
     {
-        yield return new WaitForSeconds((float)seconds);
+        yield return new WaitForSeconds(seconds);
         this.OnLogoutFinished();
-        yield break;
     }
 
     private void OnUserAvatarLoaded(LoadedAvatarData data)

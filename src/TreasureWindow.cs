@@ -51,17 +51,17 @@ public class TreasureWindow : WindowWithClose, ITestWindow
     {
         base.OnEnable();
         this.FindSocialWorker();
-        this._socialWorker.OnPostFinished += new Action<bool, PostWallData>(this.OnShareFinished);
-        this._takeButton.OnClickUIItem += new Action<tk2dUIItem>(this.OnTakeButtonPressed);
-        this._indication.OnAnimationFinished += new Action<bool>(this.OnIndicationAnimationFinished);
+        this._socialWorker.OnPostFinished += this.OnShareFinished;
+        this._takeButton.OnClickUIItem += this.OnTakeButtonPressed;
+        this._indication.OnAnimationFinished += this.OnIndicationAnimationFinished;
     }
 
     protected override void OnDisable()
     {
         base.OnDisable();
-        this._socialWorker.OnPostFinished -= new Action<bool, PostWallData>(this.OnShareFinished);
-        this._takeButton.OnClickUIItem -= new Action<tk2dUIItem>(this.OnTakeButtonPressed);
-        this._indication.OnAnimationFinished -= new Action<bool>(this.OnIndicationAnimationFinished);
+        this._socialWorker.OnPostFinished -= this.OnShareFinished;
+        this._takeButton.OnClickUIItem -= this.OnTakeButtonPressed;
+        this._indication.OnAnimationFinished -= this.OnIndicationAnimationFinished;
     }
 
     private void OnIndicationAnimationFinished(bool success)
@@ -131,7 +131,6 @@ public class TreasureWindow : WindowWithClose, ITestWindow
     {
         yield return new WaitForSeconds(1f);
         this.OnShareFinished(this._testSuccess, this._postWallData);
-        yield break;
     }
 
     private void SendStartData()

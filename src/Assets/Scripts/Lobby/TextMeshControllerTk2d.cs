@@ -163,7 +163,7 @@ public class TextMeshControllerTk2d : MonoBehaviour
     void CreateShadow()
     {
         EffectsCopies = new tk2dTextMesh[1];
-        var copy = Instantiate(gameObject) as GameObject;
+        var copy = Instantiate(gameObject);
         EffectsCopies[0] = copy.GetComponent<tk2dTextMesh>();
         var textController = EffectsCopies[0].GetComponent<TextMeshControllerTk2d>();
         DestroyImmediate(textController);
@@ -177,7 +177,7 @@ public class TextMeshControllerTk2d : MonoBehaviour
         EffectsCopies = new tk2dTextMesh[8];
         for (int i = 0; i < EffectsCopies.Length; i++)
         {
-            var copy = Instantiate(gameObject) as GameObject;
+            var copy = Instantiate(gameObject);
             EffectsCopies[i] = copy.GetComponent<tk2dTextMesh>();
             var textController = EffectsCopies[i].GetComponent<TextMeshControllerTk2d>();
             DestroyImmediate(textController);

@@ -29,7 +29,7 @@ public class UnderlinedTextMeshController : MonoBehaviour
         if (underline == null)
         {
             cloningUnderline = true;
-            var underlineGo = Instantiate(textMeshController.gameObject, textMeshController.transform.position, textMeshController.transform.rotation) as GameObject;
+            var underlineGo = Instantiate(textMeshController.gameObject, textMeshController.transform.position, textMeshController.transform.rotation);
             cloningUnderline = false;
             DestroyImmediate(underlineGo.GetComponent<UnderlinedTextMeshController>());
             underlineGo.name = "underline";

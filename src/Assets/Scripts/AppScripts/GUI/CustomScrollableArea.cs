@@ -184,7 +184,6 @@ public class CustomScrollableArea : MonoBehaviour
     private Vector3 RecalculateMousePosition()
     {
         Vector2 mousePosition = Input.mousePosition;
-        Vector3 computeCurrentMousePosition = _viewCamera.ScreenToWorldPoint(mousePosition);
-        return computeCurrentMousePosition;
+        return _viewCamera.ScreenToWorldPoint(mousePosition);
     }
 }

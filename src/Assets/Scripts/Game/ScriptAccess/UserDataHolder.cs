@@ -1428,8 +1428,7 @@ public class UserDataHolder
 
     public static void PrepareMessage(SyncHelper helper, UserChangeType changeType, AuthenticationMessage message)
     {
-        var data = _userData;
-        helper.PrepareMessage(data, message.@params);
+        helper.PrepareMessage(_userData, message.@params);
     }
 
     public static void ResetProgress()
