@@ -292,7 +292,7 @@ public class SettingsWindow : BaseWindow
             SocialNetworkType currentType = this._socialWorker.GetCurrentType();
             if (Integration.IsLogined() && currentType == SocialNetworkType.Facebook)
             {
-                Application.OpenURL("https://www.facebook.com/mermaidgame");
+                Application.OpenURL(FB_GAME_LINK);
             }
             else if (Integration.IsLogined() && this._socialWorker.GetCurrentType() != SocialNetworkType.Facebook)
             {
@@ -306,7 +306,7 @@ public class SettingsWindow : BaseWindow
                         this.AuthBy(SocialNetworkType.Facebook, delegate
                         {
                             this.OnLoginFinished(new LoginResponse());
-                            Application.OpenURL("https://www.facebook.com/mermaidgame");
+                            Application.OpenURL(FB_GAME_LINK);
                         });
                     });
                 });
@@ -316,7 +316,7 @@ public class SettingsWindow : BaseWindow
                 this.AuthBy(SocialNetworkType.Facebook, delegate
                 {
                     this.RefreshGraphics();
-                    Application.OpenURL("https://www.facebook.com/mermaidgame");
+                    Application.OpenURL(FB_GAME_LINK);
                 });
             }
         }
@@ -333,7 +333,7 @@ public class SettingsWindow : BaseWindow
             SocialNetworkType currentType = this._socialWorker.GetCurrentType();
             if (Integration.IsLogined() && currentType == SocialNetworkType.OK)
             {
-                Application.OpenURL("http://ok.ru/group52227258253477");
+                Application.OpenURL(OK_GAME_LINK);
             }
             else if (Integration.IsLogined() && this._socialWorker.GetCurrentType() != SocialNetworkType.OK)
             {
@@ -347,7 +347,7 @@ public class SettingsWindow : BaseWindow
                         this.AuthBy(SocialNetworkType.OK, delegate
                         {
                             this.OnLoginFinished(new LoginResponse());
-                            Application.OpenURL("http://ok.ru/group52227258253477");
+                            Application.OpenURL(OK_GAME_LINK);
                         });
                     });
                 });
@@ -357,7 +357,7 @@ public class SettingsWindow : BaseWindow
                 this.AuthBy(SocialNetworkType.OK, delegate
                 {
                     this.RefreshGraphics();
-                    Application.OpenURL("http://ok.ru/group52227258253477");
+                    Application.OpenURL(OK_GAME_LINK);
                 });
             }
         }

@@ -295,7 +295,7 @@ public class FieldWindowsHelper : MonoBehaviour
 
     private void ReturnToMap(WindowWithClose window)
     {
-        AppController.GetInstance().LoadSceneAsync("map");
+        AppController.GetInstance().LoadSceneAsync(AppController.MAP_SCENE_NAME);
     }
 
     private void LoadGame()
@@ -307,11 +307,11 @@ public class FieldWindowsHelper : MonoBehaviour
     {
         if (AppController.GetInstance().SpecialMode != SpecialSeasonMode.None)
         {
-            AppController.GetInstance().LoadSceneAsync("special_season");
+            AppController.GetInstance().LoadSceneAsync(AppController.SPECIAL_SCENE_NAME);
         }
         else
         {
-            AppController.GetInstance().LoadSceneAsync("map");
+            AppController.GetInstance().LoadSceneAsync(AppController.MAP_SCENE_NAME);
         }
     }
 }

@@ -27,8 +27,8 @@ public class SavedFishesController : MonoBehaviour {
 		SetCommonPointsAndDisableLoading();
 		int curSeason = UserDataHolder.PreviousSeason;
 		if(curSeason >= 0){
-			_screenIndex = curSeason / 4;
-			Debug.Log(curSeason / 4);
+			_screenIndex = curSeason / SEASON_PER_SCREEN;
+			Debug.Log(curSeason / SEASON_PER_SCREEN);
 		}
 		foreach(var group in groups)
 		{
@@ -76,7 +76,7 @@ public class SavedFishesController : MonoBehaviour {
 		{
 			int season = _screenIndex * SEASON_PER_SCREEN + i;
 			SavedFishButtonMode mode = SavedFishButtonMode.Disabled;
-			if(season < 53)
+			if(season < UserData.SEASONS_COUNT)
 			{
 				if(UserDataHolder.IsSeasonOpened(season))
 				{
@@ -120,7 +120,7 @@ public class SavedFishesController : MonoBehaviour {
 
 	private void OnExitButtonPressed(tk2dUIItem obj)
 	{
-		AppController.GetInstance().LoadSceneAsync("map");
+		AppController.GetInstance().LoadSceneAsync(AppController.MAP_SCENE_NAME);
 	}
 
 	private void OnRightButtonPressed(tk2dUIItem obj)

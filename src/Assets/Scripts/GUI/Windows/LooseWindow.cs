@@ -18,7 +18,7 @@ public class LooseWindow : BaseWindow
     private void OnBackButtonClick(tk2dUIItem obj)
     {
         OnWindowClose();
-        AppController.GetInstance().LoadSceneAsync("map");
+        AppController.GetInstance().LoadSceneAsync(AppController.MAP_SCENE_NAME);
     }
 
     private void OnReplayButtonClick(tk2dUIItem obj)

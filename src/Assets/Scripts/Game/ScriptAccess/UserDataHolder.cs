@@ -375,7 +375,7 @@ public class UserDataHolder
 
     public static int GetSeasonNumberFromLevel(int levelNumber)
     {
-        return levelNumber / 40;
+        return levelNumber / PlayerData.LEVELS_COUNT;
     }
 
     public static LevelType GetOpenedLevelType(int season, int level)
@@ -1433,7 +1433,7 @@ public class UserDataHolder
 
     public static void ResetProgress()
     {
-        _userData.Seasons = new PlayerData.Season[53];
+        _userData.Seasons = new PlayerData.Season[UserData.SEASONS_COUNT];
         for (int i = 0; i < _userData.Seasons.Length; i++)
         {
             _userData.Seasons[i] = new PlayerData.Season();

@@ -323,7 +323,7 @@ class MapGUIController : BaseMapController
             isOldOfferWindowShowed = ShowActionsWindows(autoshowOptional, callback);
         }
 
-        if (PrevSeneName != "special_season")
+        if (PrevSeneName != AppController.SPECIAL_SCENE_NAME)
         {
             ShowMotivationWindow();
         }
@@ -479,7 +479,7 @@ class MapGUIController : BaseMapController
 
     private void OnLoginFinished(LoginResponse loginResponse)
     {
-        OnSyncFinished(loginResponse.Code == 10);
+        OnSyncFinished(loginResponse.Code == BaseResponse.CODE_SUCCESS);
     }
 
     #region button methods
@@ -620,7 +620,7 @@ class MapGUIController : BaseMapController
     private void RefreshButtonsGraphics()
     {
         RefreshListButtons();
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < PlayerData.LEVELS_COUNT; i++)
         {
             _bController[i].SetLevelNumber(_seasonIndex, i);
             _bController[i].SetLevelActive(_openSeason, _openLevel, _paywallReady);
@@ -652,7 +652,7 @@ class MapGUIController : BaseMapController
     {
         if (AppController.GetInstance().WindowsController.GetWindowsCount() == 0)
         {
-            AppController.GetInstance().LoadSceneAsync("menu"); //Переходим в меню
+            AppController.GetInstance().LoadSceneAsync(AppController.MENU_SCENE_NAME); //Переходим в меню
         }
     }
 
@@ -720,7 +720,7 @@ class MapGUIController : BaseMapController
         NextSeasonToOpen = -1;
         ShowMapWindow = false;
         AuthInMenu = false;
-        PrevSeneName = "map";
+        PrevSeneName = AppController.MAP_SCENE_NAME;
     }
 
     private bool CheckDailyBonus(System.Action callback)
@@ -823,7 +823,7 @@ class MapGUIController : BaseMapController
     private void ShowOpenSeasonWindow()
     {
         int seasonToOpen = _openSeason + 1;
-        bool needOpenWindow = seasonToOpen < 53 && !UserDataHolder.IsSeasonOpened(seasonToOpen);
+        bool needOpenWindow = seasonToOpen < UserData.SEASONS_COUNT && !UserDataHolder.IsSeasonOpened(seasonToOpen);
         if (!needOpenWindow)
         {
             return;
@@ -1005,7 +1005,7 @@ class MapGUIController : BaseMapController
 
     private void OnSeafriendsButtonPressed(tk2dUIItem obj)
     {
-        AppController.GetInstance().LoadSceneAsync("seafriends");
+        AppController.GetInstance().LoadSceneAsync(AppController.FISH_SCENE_NAME);
     }
 
     private void LaunchSync()

@@ -53,7 +53,7 @@ public class MenuGUIController : MonoBehaviour
 
         FindSocialWorker();
         _windowsController = AppController.GetInstance().WindowsController;
-        MapGUIController.PrevSeneName = "menu";
+        MapGUIController.PrevSeneName = AppController.MENU_SCENE_NAME;
 
         if (firstLaunch) {
             AppController.GetInstance().GameCenterInitailzer.TryAuth();
@@ -121,13 +121,13 @@ public class MenuGUIController : MonoBehaviour
 
     private void OnLoginRefreshFinished(LoginResponse response)
     {
-        if (response.Code == 10) {
+        if (response.Code == BaseResponse.CODE_SUCCESS) {
             if (_socialWorker.GetCurrentType() != SocialNetworkType.None) {
                 PlayWithFriendsButton.gameObject.SetActive(false);
                 PlayButtonIfGuest.gameObject.SetActive(false);
                 PlayButtonIfLogined.gameObject.SetActive(true);
             }
-        } else if (response.Code == -14) {
+        } else if (response.Code == LoginResponse.CODE_ILLEGAL_TOKEN) {
             if (_socialWorker.GetCurrentType() != SocialNetworkType.None) {
                 PlayWithFriendsButton.gameObject.SetActive(true);
                 PlayButtonIfGuest.gameObject.SetActive(true);
@@ -179,7 +179,7 @@ public class MenuGUIController : MonoBehaviour
             AC.currentSeason = 0;
             AC.StartBattle();
         } else {
-            AppController.GetInstance().LoadSceneAsync("map");
+            AppController.GetInstance().LoadSceneAsync(AppController.MAP_SCENE_NAME);
         }
         SendStartEvent("play", "1.8", "click");
     }
@@ -207,7 +207,7 @@ public class MenuGUIController : MonoBehaviour
 
     private void OnAuthWindowClosed(LoginResponse response)
     {
-        if (response.Code == 10) {
+        if (response.Code == BaseResponse.CODE_SUCCESS) {
             PlayWithFriendsButton.gameObject.SetActive(false);
             PlayButtonIfGuest.gameObject.SetActive(false);
             PlayButtonIfLogined.gameObject.SetActive(true);

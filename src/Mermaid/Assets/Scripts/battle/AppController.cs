@@ -238,12 +238,12 @@ public class AppController : MonoBehaviour
 
     public int GetCurrentLevelEnumeration()
     {
-        return currentSeason*40 + currentLevel;
+        return currentSeason*PlayerData.LEVELS_COUNT + currentLevel;
     }
 
     public int GetReadableLevelNubmer(int season, int level)
     {
-        return season * 40 + level + 1;
+        return season * PlayerData.LEVELS_COUNT + level + 1;
     }
 
     public int GetCurrentReadableLevelNubmer()

@@ -47,7 +47,7 @@ public class QuestWindow : BaseInfoWindow
 
         OpenedLevelData data = UserDataHolder.GetOpenedLevel();
 
-        int openedLevel = data.OpenedSeason * 40 + data.OpenedLevel;
+        int openedLevel = data.OpenedSeason * PlayerData.LEVELS_COUNT + data.OpenedLevel;
 
 		int openedLevelCount = Mathf.Min(openedLevel, OPENED_LEVEL_MAX);
 
