@@ -13,7 +13,6 @@ public class LayoutGroupParent : LayoutGroup
 
         if (result > 0)
         {
-            var rectTransform = this.GetComponent<Transform>();
             for (int i = 0; i < _targetChilds.Length; i++)
             {
                 if (!_targetChilds[i].gameObject.activeInHierarchy)

@@ -39,7 +39,7 @@ public class WinLister : MonoBehaviour {
 			string name = window.name;
 
             //add to text parent
-            GameObject textObj = GameObject.Instantiate(TextPrefab) as GameObject;
+            GameObject textObj = GameObject.Instantiate(TextPrefab);
 			textObj.transform.parent = txtParent.transform;
 			textObj.transform.name = name;
 

@@ -38,26 +38,26 @@ public class ServiceGroup : MonoBehaviour
     {
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            string email = null;
+            string mailText = null;
             string mailTitle = null;
             switch (LangManager.GetCurrentLanguage())
             {
                 case LangType.RU:
                     {
-                        email = "Опишите вашу проблему: ";
+                        mailText = "Опишите вашу проблему: ";
                         mailTitle = "Mermaid - Техническая поддержка";
                         break;
                     }
                 case LangType.EN:
                 default:
                     {
-                        email = "Describe your problem: ";
+                        mailText = "Describe your problem: ";
                         mailTitle = "Mermaid - Technical support";
                         break;
                     }
             }
 
-            EmailHelper.SendEmail(mailTitle, email);
+            EmailHelper.SendEmail(mailTitle, mailText);
         }
         else 
         {

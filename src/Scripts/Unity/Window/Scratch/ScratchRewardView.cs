@@ -28,8 +28,8 @@ public class ScratchRewardView : MonoBehaviour {
     }
 
     public void Init() {
-        var scratchInfoTextAsset = Resources.Load<TextAsset>(SCRATCH_INFO_PATH).text;
-        var json = new JSON(scratchInfoTextAsset);
+        var scratchInfoText = Resources.Load<TextAsset>(SCRATCH_INFO_PATH).text;
+        var json = new JSON(scratchInfoText);
         var infoList = json.ToArray<JSON>("ScratchInfo");
         var combinationData = new ScratchCombinationData[infoList.Length];
         for (int i = 0; i < infoList.Length; ++i) {
