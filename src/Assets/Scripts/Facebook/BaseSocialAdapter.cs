@@ -173,15 +173,15 @@ public class BaseSocialAdapter: MonoBehaviour
         switch(httpResponse.Type)
         {
             case HttpUtils.HttpResponseType.Success:
-                baseResponse.Code = 10;
+                baseResponse.Code = BaseResponse.CODE_SUCCESS;
                 baseResponse.Text = httpResponse.www.text;
                 break;
             case HttpUtils.HttpResponseType.Timeout:
-                baseResponse.Code = -12;
+                baseResponse.Code = BaseResponse.CODE_TIMEOUT;
                 baseResponse.Text = "Timeout";
                 break;
             case HttpUtils.HttpResponseType.Error:
-                baseResponse.Code = -11;
+                baseResponse.Code = BaseResponse.CODE_HTTP_ERROR;
                 baseResponse.Text = httpResponse.www.error;
                 break;
         }

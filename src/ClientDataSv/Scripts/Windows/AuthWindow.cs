@@ -99,7 +99,7 @@ public class AuthWindow : WindowWithClose
 
     private void OnLoginFinished(LoginResponse result)
     {
-        if (result.Code == 10)
+        if (result.Code == BaseResponse.CODE_SUCCESS)
         {
 
             if (result.IsFirstAuth)
@@ -160,7 +160,7 @@ public class AuthWindow : WindowWithClose
         if (_response == null)
         {
             _response = new LoginResponse();
-            _response.Code = -13;
+            _response.Code = LoginResponse.CODE_CANCEL;
             _response.Text = "cancel";
         }
 

@@ -86,8 +86,8 @@ public class VKMobileAdapter : BaseSocialAdapter
                     response.IsTryRefreshSession = true;
                     switch (checkTokenResult.Code)
                     {
-                        case 10:
-                            response.Code = 10;
+                        case BaseResponse.CODE_SUCCESS:
+                            response.Code = BaseResponse.CODE_SUCCESS;
                             IsLogined = true;
                             _accessToken = authData.access_token;
                             _userID = authData.user_id;
@@ -96,16 +96,16 @@ public class VKMobileAdapter : BaseSocialAdapter
                             response.Type = SocialNetworkType.VK;
                             response.Text = "Restored session";
                             break;
-                        case -12:
-                            response.Code = -12;
+                        case BaseResponse.CODE_TIMEOUT:
+                            response.Code = BaseResponse.CODE_TIMEOUT;
                             response.Text = "Timeout";
                             break;
-                        case -14:
-                            response.Code = -14;
+                        case LoginResponse.CODE_ILLEGAL_TOKEN:
+                            response.Code = LoginResponse.CODE_ILLEGAL_TOKEN;
                             response.Text = "Wrong Token";
                             break;
-                        case -11:
-                            response.Code = -11;
+                        case BaseResponse.CODE_HTTP_ERROR:
+                            response.Code = BaseResponse.CODE_HTTP_ERROR;
                             response.Text = checkTokenResult.Text;
                             break;
                     }
@@ -127,7 +127,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         ClearLoginData();
 
         BaseResponse response = new BaseResponse();
-        response.Code = 10;
+        response.Code = BaseResponse.CODE_SUCCESS;
         StartCoroutine(LogoutWithSdkDelay(callback, response));
     }
 
@@ -162,7 +162,7 @@ public class VKMobileAdapter : BaseSocialAdapter
                 {
                     switch (uploadResult.Code)
                     {
-                        case 10:
+                        case BaseResponse.CODE_SUCCESS:
                             PerformWallPost(message, linkUrl, uploadResult.Text, callback);
                             break;
                         default:
@@ -237,11 +237,11 @@ public class VKMobileAdapter : BaseSocialAdapter
                         if (responceError != null)
                         {
                             if (string.IsNullOrEmpty(responceError.error_code))
-                                result.Code = 10;
+                                result.Code = BaseResponse.CODE_SUCCESS;
                         }
                         else
                         {
-                            result.Code = 10;
+                            result.Code = BaseResponse.CODE_SUCCESS;
                         }
                         callback(result);
                     }, null);
@@ -255,7 +255,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         else
         if (error == null || string.IsNullOrEmpty(error.error_code))
         {
-            result.Code = 10;
+            result.Code = BaseResponse.CODE_SUCCESS;
             callback(result);
         }
         else
@@ -332,7 +332,7 @@ public class VKMobileAdapter : BaseSocialAdapter
     public override void AppRequset(InviteData requestData, Action<BaseResponse> callback)
     {
         BaseResponse result = new BaseResponse();
-        result.Code = 0;
+        result.Code = BaseResponse.UNKNOWN_ERROR;
         REQUEST_DATA = requestData;
         REQUEST_INDEX = -1;
         IS_ONE_SUCCESS_REQUEST = false;
@@ -356,12 +356,12 @@ public class VKMobileAdapter : BaseSocialAdapter
         }
         else if (REQUEST_DATA.UserIds.Length > 0 && REQUEST_INDEX >= REQUEST_DATA.UserIds.Length)
         {
-            callback(new BaseResponse() { Code = 10 } );
+            callback(new BaseResponse() { Code = BaseResponse.CODE_SUCCESS } );
             return;
         }
         else
         {
-            callback(new BaseResponse() { Code = 0 });
+            callback(new BaseResponse() { Code = BaseResponse.UNKNOWN_ERROR });
             return;
         }
 
@@ -400,7 +400,7 @@ public class VKMobileAdapter : BaseSocialAdapter
                 }
                 else
                 {
-                    CALLBACK_REQUEST(!IS_ONE_SUCCESS_REQUEST ? new BaseResponse() { Code = -11 } : new BaseResponse() { Code = 10 });
+                    CALLBACK_REQUEST(!IS_ONE_SUCCESS_REQUEST ? new BaseResponse() { Code = BaseResponse.CODE_HTTP_ERROR } : new BaseResponse() { Code = BaseResponse.CODE_SUCCESS });
                 }
             });
         }
@@ -412,7 +412,7 @@ public class VKMobileAdapter : BaseSocialAdapter
             }
             else if (CALLBACK_REQUEST != null)
             {
-                CALLBACK_REQUEST(!IS_ONE_SUCCESS_REQUEST ? new BaseResponse() { Code = -11 } : new BaseResponse() { Code = 10 });
+                CALLBACK_REQUEST(!IS_ONE_SUCCESS_REQUEST ? new BaseResponse() { Code = BaseResponse.CODE_HTTP_ERROR } : new BaseResponse() { Code = BaseResponse.CODE_SUCCESS });
             }
     }
 
@@ -444,7 +444,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         {
             case HttpResponseType.Success:
                 //если запрос успешный, пытаемся разобрать 
-                response.Code = 10;
+                response.Code = BaseResponse.CODE_SUCCESS;
                 VKPesonResponce profileResponce = new VKPesonResponce();
                 JSON json = new JSON(httpResponse.www.text);
                 Debug.Log(httpResponse.www.text);
@@ -456,11 +456,11 @@ public class VKMobileAdapter : BaseSocialAdapter
                 }
                 break;
             case HttpResponseType.Error:
-                response.Code = -11;
+                response.Code = BaseResponse.CODE_HTTP_ERROR;
                 response.Text = httpResponse.www.error;
                 break;
             case HttpResponseType.Timeout:
-                response.Code = -12;
+                response.Code = BaseResponse.CODE_TIMEOUT;
                 break;
         }
         callback(response);
@@ -472,7 +472,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         LoginResponse result = new LoginResponse();
         if (string.IsNullOrEmpty(webViewString))
         {
-            result.Code = -13;
+            result.Code = LoginResponse.CODE_CANCEL;
             result.Text = "Cancel";
             callback(result);
             return;
@@ -503,10 +503,10 @@ public class VKMobileAdapter : BaseSocialAdapter
         LoginResponse result = new LoginResponse();
         switch (profileResponse.Code)
         {
-            case 10:
+            case BaseResponse.CODE_SUCCESS:
                 if (profileResponse.Profile == null)
                 {
-                    result.Code = -11;
+                    result.Code = BaseResponse.CODE_HTTP_ERROR;
                 }
                 else
                 {
@@ -515,7 +515,7 @@ public class VKMobileAdapter : BaseSocialAdapter
                     data.user_id = profileResponse.Profile.Uid;
                     _userID = profileResponse.Profile.Uid;
                     SaveLoginData(data);
-                    result.Code = 10;
+                    result.Code = BaseResponse.CODE_SUCCESS;
                     result.AccessToken = _accessToken;
                     result.UserId = _userID;
                     result.Type = SocialNetworkType.VK;
@@ -524,11 +524,11 @@ public class VKMobileAdapter : BaseSocialAdapter
                     _userProfile.IsPlayer = true;
                 }
                 break;
-            case -11:
-                result.Code = -11;
+            case BaseResponse.CODE_HTTP_ERROR:
+                result.Code = BaseResponse.CODE_HTTP_ERROR;
                 break;
-            case -12:
-                result.Code = -12;
+            case BaseResponse.CODE_TIMEOUT:
+                result.Code = BaseResponse.CODE_TIMEOUT;
                 result.Text = "Timeout";
                 break;
         }
@@ -539,11 +539,11 @@ public class VKMobileAdapter : BaseSocialAdapter
     private void OnCheckTokenFinished(IntegrationData.HttpUtils.HttpResponse httpResponse, string id, Action<BaseResponse> callback)
     {
         BaseResponse result = new BaseResponse();
-        result.Code = 0;
+        result.Code = BaseResponse.UNKNOWN_ERROR;
         if (httpResponse.www != null && !string.IsNullOrEmpty(httpResponse.www.text) && CheckIsIllegalTokenError(httpResponse.www.text))
         {
             result.Text = httpResponse.www.text;
-            result.Code = -14;
+            result.Code = LoginResponse.CODE_ILLEGAL_TOKEN;
         }
         else
         {
@@ -556,28 +556,28 @@ public class VKMobileAdapter : BaseSocialAdapter
                         JSON json = new JSON(httpResponse.www.text);
                         if (json.ToJSON("error").ToInt("error_code") > 0)
                         {
-                            result.Code = -11;
+                            result.Code = BaseResponse.CODE_HTTP_ERROR;
                             result.Text = httpResponse.www.text;
                             break;
                         }
                         response.ReadFromJson(json);
-                        result.Code = 10;
+                        result.Code = BaseResponse.CODE_SUCCESS;
                         result.Text = httpResponse.www.text;
                         _userProfile = response.response[0];
                         _userProfile.IsPlayer = true;
                     }
                     catch (IndexOutOfRangeException)
                     {
-                        result.Code = -11;
+                        result.Code = BaseResponse.CODE_HTTP_ERROR;
                         result.Text = httpResponse.www.error;
                     }
                     break;
                 case IntegrationData.HttpUtils.HttpResponseType.Timeout:
-                    result.Code = -12;
+                    result.Code = BaseResponse.CODE_TIMEOUT;
                     result.Text = "Timeout";
                     break;
                 case IntegrationData.HttpUtils.HttpResponseType.Error:
-                    result.Code = -11;
+                    result.Code = BaseResponse.CODE_HTTP_ERROR;
                     result.Text = httpResponse.www.text;
                     break;
             }
@@ -647,7 +647,7 @@ public class VKMobileAdapter : BaseSocialAdapter
                 }
                 else
                 {
-                    response.Code = 10;
+                    response.Code = BaseResponse.CODE_SUCCESS;
                     response.Text = "no friends";
                     VKPesonResponce profileResponce = new VKPesonResponce();
                     profileResponce.ReadFromJson(json);
@@ -657,12 +657,12 @@ public class VKMobileAdapter : BaseSocialAdapter
                 }
                 break;
             case HttpResponseType.Timeout:
-                response.Code = -12;
+                response.Code = BaseResponse.CODE_TIMEOUT;
                 response.Text = "Timeout";
                 callback(response);
                 break;
             case HttpResponseType.Error:
-                response.Code = -11;
+                response.Code = BaseResponse.CODE_HTTP_ERROR;
                 response.Text = httpResponse.www.text;
                 callback(response);
                 break;
@@ -676,7 +676,7 @@ public class VKMobileAdapter : BaseSocialAdapter
         switch (httpResponse.Type)
         {
             case HttpResponseType.Success:
-                response.Code = 10;
+                response.Code = BaseResponse.CODE_SUCCESS;
                 response.Text = httpResponse.www.text;
                 VKPesonResponce profileResponce = new VKPesonResponce();
                 JSON json = new JSON(httpResponse.www.text);
@@ -690,12 +690,12 @@ public class VKMobileAdapter : BaseSocialAdapter
                 response.FriendsList = friends;
                 break;
             case HttpResponseType.Error:
-                response.Code = -11;
+                response.Code = BaseResponse.CODE_HTTP_ERROR;
                 response.Text = httpResponse.www.text;
                 SendGetFriendsFailEvent(inApp, response.Text);
                 break;
             case HttpResponseType.Timeout:
-                response.Code = -12;
+                response.Code = BaseResponse.CODE_TIMEOUT;
                 response.Text = "Timeout";
                 SendGetFriendsFailEvent(inApp, response.Text);
                 break;
@@ -786,11 +786,11 @@ public class VKMobileAdapter : BaseSocialAdapter
                 });
                 break;
             case HttpResponseType.Timeout:
-                result.Code = -12;
+                result.Code = BaseResponse.CODE_TIMEOUT;
                 callback(result);
                 break;
             case HttpResponseType.Error:
-                result.Code = -11;
+                result.Code = BaseResponse.CODE_HTTP_ERROR;
                 result.Text = httpResponse.www.error;
                 callback(result);
                 break;
@@ -824,11 +824,11 @@ public class VKMobileAdapter : BaseSocialAdapter
                 });
                 return;
             case HttpResponseType.Timeout:
-                result.Code = -12;
+                result.Code = BaseResponse.CODE_TIMEOUT;
                 result.Text = "Timeout";
                 break;
             case HttpResponseType.Error:
-                result.Code = -11;
+                result.Code = BaseResponse.CODE_HTTP_ERROR;
                 result.Text = httpResponse.www.error;
                 break;
         }
@@ -842,17 +842,17 @@ public class VKMobileAdapter : BaseSocialAdapter
         switch (httpResponse.Type)
         {
             case HttpResponseType.Success:
-                result.Code = 10;
+                result.Code = BaseResponse.CODE_SUCCESS;
                 VKPhotoRoot root = new VKPhotoRoot();
                 root.ReadFromJson(new JSON(httpResponse.www.text));
                 result.Text = root.response[0].id;
                 break;
             case HttpResponseType.Timeout:
-                result.Code = -12;
+                result.Code = BaseResponse.CODE_TIMEOUT;
                 result.Text = "Timeout";
                 break;
             case HttpResponseType.Error:
-                result.Code = -11;
+                result.Code = BaseResponse.CODE_HTTP_ERROR;
                 result.Text = httpResponse.www.error;
                 break;
         }

@@ -50,7 +50,7 @@ public class OKMobileAdapter : BaseSocialAdapter
                 loginResult.IsTryRefreshSession = true;
                 switch (result.Code)
                 {
-                    case 10:
+                    case BaseResponse.CODE_SUCCESS:
                         _accessToken = data.access_token;
 				        if (result is OKRefreshTokenResponse)
 				        {
@@ -62,21 +62,21 @@ public class OKMobileAdapter : BaseSocialAdapter
 
                         loginResult.Text = "RestoreSession";
 				        IsLogined = true;
-				        loginResult.Code = 10;
+				        loginResult.Code = BaseResponse.CODE_SUCCESS;
 				        loginResult.AccessToken = _accessToken;
 				        loginResult.UserId = _userID;
                         loginResult.Type = SocialNetworkType.OK;
                     break;
-                    case -12:
+                    case BaseResponse.CODE_TIMEOUT:
                         loginResult.Code = result.Code;
                         loginResult.Text = result.Text;
                     break;
-					case -14:
-						loginResult.Code = -14;
+					case LoginResponse.CODE_ILLEGAL_TOKEN:
+						loginResult.Code = LoginResponse.CODE_ILLEGAL_TOKEN;
 						loginResult.Text = "Wrong Token";
 					break;
-                    case -11:
-                        loginResult.Code = -11;
+                    case BaseResponse.CODE_HTTP_ERROR:
+                        loginResult.Code = BaseResponse.CODE_HTTP_ERROR;
                         loginResult.Text = result.Text;
                     break;
                 }
@@ -93,7 +93,7 @@ public class OKMobileAdapter : BaseSocialAdapter
         _refreshToken = string.Empty;
         ClearLoginData();
         BaseResponse result = new BaseResponse();
-        result.Code = 10;
+        result.Code = BaseResponse.CODE_SUCCESS;
 
         ResetCookes(() => callback(result));
     }
@@ -220,7 +220,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 
         if (resp.type == "success")
         {
-            response.Code = 10;
+            response.Code = BaseResponse.CODE_SUCCESS;
         }
         callback(response);
     }
@@ -233,19 +233,19 @@ public class OKMobileAdapter : BaseSocialAdapter
         {
             case HttpResponseType.Success:
                 {
-                    response.Code = 10;
+                    response.Code = BaseResponse.CODE_SUCCESS;
                     response.Text = httpResponse.www.text;
                     break;
                 }
             case HttpResponseType.Timeout:
                 {
-                    response.Code = -12;
+                    response.Code = BaseResponse.CODE_TIMEOUT;
                     response.Text = "Timeout";
                     break;
                 }
             case HttpResponseType.Error:
                 {
-                    response.Code = -11;
+                    response.Code = BaseResponse.CODE_HTTP_ERROR;
                     response.Text = httpResponse.www.error;
                     break;
                 }
@@ -311,7 +311,7 @@ public class OKMobileAdapter : BaseSocialAdapter
                 }
                 else
                 {
-                    response.Code = 10;
+                    response.Code = BaseResponse.CODE_SUCCESS;
                     response.Text = "no friends";
                     response.FriendsList = new List<SocialProfile>();
                     callback(response);
@@ -322,13 +322,13 @@ public class OKMobileAdapter : BaseSocialAdapter
             }
             case HttpResponseType.Error:
             {
-                response.Code = -11;
+                response.Code = BaseResponse.CODE_HTTP_ERROR;
                 response.Text = httpResponse.www.error;
                 break;
             }
             case HttpResponseType.Timeout:
             {
-                response.Code = -12;
+                response.Code = BaseResponse.CODE_TIMEOUT;
                 response.Text = "Timeout";
                 break;
             }
@@ -348,12 +348,12 @@ public class OKMobileAdapter : BaseSocialAdapter
                 JSON json = new JSON(httpResponse.www.text);
                 if (json.fields.ContainsKey("error_code"))
                 {
-                    response.Code = -11;
+                    response.Code = BaseResponse.CODE_HTTP_ERROR;
                     response.Text = httpResponse.www.text;
                     break;
                     
                 }
-                response.Code = 10;
+                response.Code = BaseResponse.CODE_SUCCESS;
 
                 StringBuilder jsonBuilder = new StringBuilder();
                 jsonBuilder.Append("{");
@@ -376,14 +376,14 @@ public class OKMobileAdapter : BaseSocialAdapter
             }
             case HttpResponseType.Timeout:
             {
-                response.Code = -12;
+                response.Code = BaseResponse.CODE_TIMEOUT;
                 response.Text = "Timeout";
                 SendGetFriendsFailEvent(inApp, response.Text);
                 break;
             }
             case HttpResponseType.Error:
             {
-                response.Code = -11;
+                response.Code = BaseResponse.CODE_HTTP_ERROR;
                 response.Text = httpResponse.www.error;
                 SendGetFriendsFailEvent(inApp, response.Text);
                 break;
@@ -418,7 +418,7 @@ public class OKMobileAdapter : BaseSocialAdapter
                 {
                     if (httpResponse.www.text.Contains("error"))
                     {
-                        response.Code = 0;
+                        response.Code = BaseResponse.UNKNOWN_ERROR;
                         response.Text = httpResponse.www.text;
                         callback(response);
                     }
@@ -428,7 +428,7 @@ public class OKMobileAdapter : BaseSocialAdapter
                         profile.ReadFromJson(new JSON(httpResponse.www.text));
                         if (profile.uid == id)
                         {
-                            response.Code = 10;
+                            response.Code = BaseResponse.CODE_SUCCESS;
                             response.Text = httpResponse.www.text;
 
                             _userProfile = profile;
@@ -440,14 +440,14 @@ public class OKMobileAdapter : BaseSocialAdapter
                 }
             case HttpResponseType.Error:
                 {
-                    response.Code = -11;
+                    response.Code = BaseResponse.CODE_HTTP_ERROR;
                     response.Text = httpResponse.www.error;
                     callback(response);
                     break;
                 }
             case HttpResponseType.Timeout:
                 {
-                    response.Code = -12;
+                    response.Code = BaseResponse.CODE_TIMEOUT;
                     response.Text = "Timeout";
                     callback(response);
                     break;
@@ -496,7 +496,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 		        case HttpResponseType.Success:
                     {
 			            result = new OKRefreshTokenResponse();
-			            result.Code = 10;
+			            result.Code = BaseResponse.CODE_SUCCESS;
 			            result.Text = httpResponse.www.text;
 
 			            OKTokenResponce OKtokenResponce = new OKTokenResponce();
@@ -512,7 +512,7 @@ public class OKMobileAdapter : BaseSocialAdapter
 			            (result as OKRefreshTokenResponse).AccessToken = OKtokenResponce.access_token;
 			            GetUserProfile(new GetProfileOptions(), delegate(ProfileResponse profileResponse)
 			                                                {
-			                                                    if (profileResponse.Code == 10)
+			                                                    if (profileResponse.Code == BaseResponse.CODE_SUCCESS)
 			                                                    {
 			                                                        callback(result);
 			                                                    }
@@ -532,18 +532,18 @@ public class OKMobileAdapter : BaseSocialAdapter
 			            }
 			            if (js != null && js.ToString("error").Equals("access_denied") && js.ToString("error_description").Equals("Logout all"))
 			            {
-				            result.Code = -14;
+				            result.Code = LoginResponse.CODE_ILLEGAL_TOKEN;
 			            }
 			            else
 			            {
-				            result.Code = -11;
+				            result.Code = BaseResponse.CODE_HTTP_ERROR;
 			            }
 				        result.Text = String.IsNullOrEmpty(httpResponse.www.error) ? httpResponse.www.text : httpResponse.www.error;
 				        callback(result);
 			            
                     break;
 			        case HttpResponseType.Timeout:
-				        result.Code = -12;
+				        result.Code = BaseResponse.CODE_TIMEOUT;
 				        result.Text = "Timeout";
 				        callback(result);
 				        break;
@@ -561,7 +561,7 @@ public class OKMobileAdapter : BaseSocialAdapter
         {
             case HttpResponseType.Success:
                 {
-                    response.Code = 10;
+                    response.Code = BaseResponse.CODE_SUCCESS;
                     response.Text = httpResponse.www.text;
 
                     OKSocialProfle profile = new OKSocialProfle();
@@ -576,13 +576,13 @@ public class OKMobileAdapter : BaseSocialAdapter
                 }
             case HttpResponseType.Timeout:
                 {
-                    response.Code = -12;
+                    response.Code = BaseResponse.CODE_TIMEOUT;
                     response.Text = "Timeout";
                     break;
                 }
             case HttpResponseType.Error:
                 {
-                    response.Code = -11;
+                    response.Code = BaseResponse.CODE_HTTP_ERROR;
                     response.Text = httpResponse.www.error;
                     break;
                 }
@@ -613,7 +613,7 @@ public class OKMobileAdapter : BaseSocialAdapter
         if (string.IsNullOrEmpty(webViewResult))
         {
             LoginResponse response = new LoginResponse();
-            response.Code = -13;
+            response.Code = LoginResponse.CODE_CANCEL;
             callback(response);
             return;
         }
@@ -670,13 +670,13 @@ public class OKMobileAdapter : BaseSocialAdapter
                 }
             case HttpResponseType.Timeout:
                 {
-                    response.Code = -12;
+                    response.Code = BaseResponse.CODE_TIMEOUT;
                     response.Text = "Timeout";
                     break;
                 }
             case HttpResponseType.Error:
                 {
-                    response.Code = -11;
+                    response.Code = BaseResponse.CODE_HTTP_ERROR;
                     response.Text = httpResponse.www.error;
                     break;
                 }
@@ -690,7 +690,7 @@ public class OKMobileAdapter : BaseSocialAdapter
         response.Code = profileResponse.Code;
         response.Text = profileResponse.Text;
 
-        if (profileResponse.Code == 10)
+        if (profileResponse.Code == BaseResponse.CODE_SUCCESS)
         {
             OKLoginData loginData = new OKLoginData();
             loginData.access_token = _accessToken;

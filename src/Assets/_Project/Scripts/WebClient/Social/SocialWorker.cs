@@ -223,7 +223,7 @@ public class SocialWorker : MonoBehaviour
                 loginResponse.UserId = _socialData.UserId;
                 loginResponse.Type = _socialData.Type;
                 loginResponse.AccessToken = _socialData.AccessToken;
-                loginResponse.Code = 10;
+                loginResponse.Code = BaseResponse.CODE_SUCCESS;
                 loginResponse.currentStep = LoginResponseStep.RefreshData;
 
                 RefreshData(loginResponse,
@@ -255,7 +255,7 @@ public class SocialWorker : MonoBehaviour
         _isSyncronizationStarted = false;
         if (OnSyncFinished != null)
         {
-            OnSyncFinished(response.Code == 10);
+            OnSyncFinished(response.Code == BaseResponse.CODE_SUCCESS);
         }
     }
 
@@ -277,8 +277,8 @@ public class SocialWorker : MonoBehaviour
         if (IsInternet())
         {
             SendAuthDebugEvent("OnLoginFinished", loginResponse.UserId,
-                "Social login " + (loginResponse.Code == 10 ? "success. Get friends" : "failed"));
-            if (loginResponse.Code == 10)
+                "Social login " + (loginResponse.Code == BaseResponse.CODE_SUCCESS ? "success. Get friends" : "failed"));
+            if (loginResponse.Code == BaseResponse.CODE_SUCCESS)
             {
                 GetFriendsOptions optons = new GetFriendsOptions();
                 optons.InApp = true;
@@ -307,7 +307,7 @@ public class SocialWorker : MonoBehaviour
         loginResponse.currentStep = LoginResponseStep.GetInAppFriends;
         if (IsInternet())
         {
-            if (friendsListResponse.Code == 10)
+            if (friendsListResponse.Code == BaseResponse.CODE_SUCCESS)
             {
                 if (!sync)
                 {
@@ -367,7 +367,7 @@ public class SocialWorker : MonoBehaviour
         loginResponse.currentStep = LoginResponseStep.GetInvitableFriends;
         if (IsInternet())
         {
-            if (invFriends.Code == 10)
+            if (invFriends.Code == BaseResponse.CODE_SUCCESS)
             {
                 if (!sync)
                 {
@@ -476,7 +476,7 @@ public class SocialWorker : MonoBehaviour
         }
         else
         {
-            loginResponse.Code = -11;
+            loginResponse.Code = BaseResponse.CODE_HTTP_ERROR;
             loginResponse.Code = 666;
             OnQueryFailed(callback, loginResponse, sync, OnQueryFailedCallReason.RefreshData);
         }
@@ -745,7 +745,7 @@ public class SocialWorker : MonoBehaviour
     {
         if (OnPostFinished != null)
         {
-            if (response.Code == 10)
+            if (response.Code == BaseResponse.CODE_SUCCESS)
             {
                 OnPostFinished(true, data);
             }
@@ -797,7 +797,7 @@ public class SocialWorker : MonoBehaviour
     {
         if (OnInviteFinished != null)
         {
-            OnInviteFinished(response.Code == 10, data);
+            OnInviteFinished(response.Code == BaseResponse.CODE_SUCCESS, data);
         }
 
         if (callback != null)
@@ -843,7 +843,7 @@ public class SocialWorker : MonoBehaviour
         Debug.Log("FinishRequest");
         if (OnFriendsRequestFinished != null)
         {
-            OnFriendsRequestFinished(response.Code == 10, data);
+            OnFriendsRequestFinished(response.Code == BaseResponse.CODE_SUCCESS, data);
         }
 
         if (callback != null)
@@ -1192,10 +1192,10 @@ public class SocialWorker : MonoBehaviour
         switch (login.Code)
         {
             //if user authorise:
-            case 10:
+            case BaseResponse.CODE_SUCCESS:
                 impl.Invoke(data, callback);
                 return;
-            case -13:
+            case LoginResponse.CODE_CANCEL:
                 response.Text = "Cancel";
                 response.Code = CODE_USER_CANCEL;
                 break;
@@ -1254,7 +1254,7 @@ public class SocialWorker : MonoBehaviour
                 BaseResponse response = new BaseResponse();
                 if (windowResult.Success)
                 {
-                    response.Code = 10;
+                    response.Code = BaseResponse.CODE_SUCCESS;
                     response.Text = "success";
                     data.Count = windowResult.Selected.Count;
                 }
@@ -1268,7 +1268,7 @@ public class SocialWorker : MonoBehaviour
     {
         if (FriendWindowFinished != null)
         {
-            FriendWindowFinished(data, response.Code == 10);
+            FriendWindowFinished(data, response.Code == BaseResponse.CODE_SUCCESS);
         }
 
         if (callback != null)
