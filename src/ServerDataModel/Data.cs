@@ -89,8 +89,8 @@ namespace ServerDataModel {
 
 		public Player() {
 			boosters = new Boosters();
-			seasons = new Season[53];
-			unlocked_levels = new bool[53];
+			seasons = new Season[UserData.SEASONS_COUNT];
+			unlocked_levels = new bool[UserData.SEASONS_COUNT];
 		}
 
 		public void ReadFromJsonObject(JSON jsonObject) {

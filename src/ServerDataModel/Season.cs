@@ -15,8 +15,8 @@ namespace ServerDataModel {
 
 		public Season() {
 			friends = new string[0];
-			levels = new Level[40];
-			bonus_levels = new Level[6];
+			levels = new Level[PlayerData.LEVELS_COUNT];
+			bonus_levels = new Level[PlayerData.BONUS_LEVELS_COUNT];
 		}
 
 		public void ReadFromJsonObject(JSON jsonObject) {

@@ -99,7 +99,7 @@ public class ViralController
 
 	public static void ClearFriendHelper()
 	{
-		_data.FriendHelperData = new string[53];
+		_data.FriendHelperData = new string[UserData.SEASONS_COUNT];
 		_data.FriendHelperData[0] = MERMAID_HELPER;
 		PlayerPrefsSaver.WriteViralData(_data);
 	}

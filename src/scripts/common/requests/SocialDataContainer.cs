@@ -19,7 +19,7 @@ public class SocialDataContainer {
 		FriendsProgress = new FriendProgress[0];
 		AppFriends = new SocialProfile[0];
 		InvitableFriends = new SocialProfile[0];
-		FriendsScore = new FriendsLevelScore[53, 40];
+		FriendsScore = new FriendsLevelScore[UserData.SEASONS_COUNT, PlayerData.LEVELS_COUNT];
 	}
 
 	public string ToJsonString() {

@@ -16,7 +16,7 @@ namespace ViralDataModel
         public ViralData()
         {
             FriendsRequests = new List<FriendRequestData>();
-            FriendHelperData = new string[53];
+            FriendHelperData = new string[UserData.SEASONS_COUNT];
             FriendHelperData[0] = ViralController.MERMAID_HELPER;
         }
 
@@ -60,7 +60,7 @@ namespace ViralDataModel
             if (rootObject.fields.ContainsKey(FRIEND_HELPER))
             {
                 var helpers = rootObject.ToArray<string>(FRIEND_HELPER);
-                if (helpers.Length < 53)
+                if (helpers.Length < UserData.SEASONS_COUNT)
                 {
                     Array.Copy(helpers, FriendHelperData, helpers.Length);
                 }

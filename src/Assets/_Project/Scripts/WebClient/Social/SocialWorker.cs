@@ -1044,7 +1044,7 @@ public class SocialWorker : MonoBehaviour
                 {
                     FriendProgress progress = new FriendProgress();
                     progress.profile = _appFriends[j];
-                    progress.Level = (remoteProgress[i].season) * 40 + (remoteProgress[i].level + 1);
+                    progress.Level = (remoteProgress[i].season) * PlayerData.LEVELS_COUNT + (remoteProgress[i].level + 1);
                     _friendsProgress.Add(progress);
                 }
             }
