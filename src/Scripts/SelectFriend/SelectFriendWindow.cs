@@ -131,27 +131,27 @@ public class SelectFriendWindow : WindowWithClose, ITestWindow
 
     private void RefreshArea(bool invite)
     {
-        List<SocialProfile> temp = null;
+        List<SocialProfile> profiles = null;
         
         if (_testMode)
         {
-            temp = TestProfilesGenerator.GetSocialProfiles(20);
+            profiles = TestProfilesGenerator.GetSocialProfiles(20);
         }
         else if (invite)
         {
-            temp = _socialWorker.Get50InvitableFriends();
+            profiles = _socialWorker.Get50InvitableFriends();
         }
         else
         {
-            temp = _socialWorker.Get50AppFriends();
+            profiles = _socialWorker.Get50AppFriends();
         }
 
         if (_allPersons == null)
         {
             _allPersons = new List<PersonDisplayData>();
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < profiles.Count; i++)
             {
-                _allPersons.Add(new PersonDisplayData(temp[i]) { Invite = invite });
+                _allPersons.Add(new PersonDisplayData(profiles[i]) { Invite = invite });
             }
         }
 

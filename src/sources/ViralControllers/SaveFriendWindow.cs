@@ -73,13 +73,13 @@ public class SaveFriendWindow : BaseInfoWindow, IShareReciever
             wallData.MessageSet.Add(SocialNetworkType.OK, text);
             wallData.MessageSet.Add(SocialNetworkType.VK, text);
 
-            var vkPicture = PostWallPictures.GetSeafriendPicture(seasonNumber, levelNumber, SocialNetworkType.Facebook);
-            var odnoklassnikiPicture = PostWallPictures.GetSeafriendPicture(seasonNumber, levelNumber, SocialNetworkType.VK);
-            var facebookPicture = PostWallPictures.GetSeafriendPicture(seasonNumber, levelNumber, SocialNetworkType.OK);
+            var facebookPicture = PostWallPictures.GetSeafriendPicture(seasonNumber, levelNumber, SocialNetworkType.Facebook);
+            var vkPicture = PostWallPictures.GetSeafriendPicture(seasonNumber, levelNumber, SocialNetworkType.VK);
+            var okPicture = PostWallPictures.GetSeafriendPicture(seasonNumber, levelNumber, SocialNetworkType.OK);
 
-            wallData.PictureSet.Add(SocialNetworkType.Facebook, vkPicture);
-            wallData.PictureSet.Add(SocialNetworkType.OK, facebookPicture);
-            wallData.PictureSet.Add(SocialNetworkType.VK, odnoklassnikiPicture);
+            wallData.PictureSet.Add(SocialNetworkType.Facebook, facebookPicture);
+            wallData.PictureSet.Add(SocialNetworkType.OK, okPicture);
+            wallData.PictureSet.Add(SocialNetworkType.VK, vkPicture);
 
             wallData.CaptionSet.Add(SocialNetworkType.Facebook, LangManager.GetText(LangElement.FriendHelperDefaultName));
 

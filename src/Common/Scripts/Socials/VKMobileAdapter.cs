@@ -41,10 +41,10 @@ public class VKMobileAdapter : BaseSocialAdapter
     private const string LOGIN_URL = "https://oauth.vk.com/authorize?";
 
     //app request
-    private Action<BaseResponse> CALLBACK_REQUEST;
-    private InviteData REQUEST_DATA;
-    private int REQUEST_INDEX;
-    private bool IS_ONE_SUCCESS_REQUEST;
+    private Action<BaseResponse> _requestCallback;
+    private InviteData _requestData;
+    private int _requestIndex;
+    private bool _isAnyRequestSuccessful;
 
     #region Login Zone
     private Action<string> _sdkLoginCallback;
@@ -333,28 +333,28 @@ public class VKMobileAdapter : BaseSocialAdapter
     {
         BaseResponse result = new BaseResponse();
         result.Code = BaseResponse.UNKNOWN_ERROR;
-        REQUEST_DATA = requestData;
-        REQUEST_INDEX = -1;
-        IS_ONE_SUCCESS_REQUEST = false;
+        _requestData = requestData;
+        _requestIndex = -1;
+        _isAnyRequestSuccessful = false;
         AppCicleRequset(callback);
     }
 
     public void AppCicleRequset(Action<BaseResponse> callback) 
     {
-        CALLBACK_REQUEST = callback;
+        _requestCallback = callback;
 
-        REQUEST_INDEX++;
+        _requestIndex++;
 
         string id = string.Empty;
         string message, link;
-        REQUEST_DATA.GetData(SocialNetworkType.VK, out message, out link);
+        _requestData.GetData(SocialNetworkType.VK, out message, out link);
 
         //если есть что отправлять, и индекс не вышел за пределы массива
-        if (REQUEST_DATA.UserIds.Length > 0 && REQUEST_INDEX < REQUEST_DATA.UserIds.Length)
+        if (_requestData.UserIds.Length > 0 && _requestIndex < _requestData.UserIds.Length)
         {
-            id = REQUEST_DATA.UserIds[REQUEST_INDEX];
+            id = _requestData.UserIds[_requestIndex];
         }
-        else if (REQUEST_DATA.UserIds.Length > 0 && REQUEST_INDEX >= REQUEST_DATA.UserIds.Length)
+        else if (_requestData.UserIds.Length > 0 && _requestIndex >= _requestData.UserIds.Length)
         {
             callback(new BaseResponse() { Code = BaseResponse.CODE_SUCCESS } );
             return;
@@ -394,25 +394,25 @@ public class VKMobileAdapter : BaseSocialAdapter
                 {
                     Debug.Log("User approve with invite. Send!");
                     VkApi.VkApiInstance.Call(vkResponseRaw.request, (a, b) => {
-                        IS_ONE_SUCCESS_REQUEST = true;
-                        AppCicleRequset(CALLBACK_REQUEST);
+                        _isAnyRequestSuccessful = true;
+                        AppCicleRequset(_requestCallback);
                     }, null);
                 }
                 else
                 {
-                    CALLBACK_REQUEST(!IS_ONE_SUCCESS_REQUEST ? new BaseResponse() { Code = BaseResponse.CODE_HTTP_ERROR } : new BaseResponse() { Code = BaseResponse.CODE_SUCCESS });
+                    _requestCallback(!_isAnyRequestSuccessful ? new BaseResponse() { Code = BaseResponse.CODE_HTTP_ERROR } : new BaseResponse() { Code = BaseResponse.CODE_SUCCESS });
                 }
             });
         }
         else
             if (err == null || string.IsNullOrEmpty(err.error_code))
             {
-                IS_ONE_SUCCESS_REQUEST = true;
-                AppCicleRequset(CALLBACK_REQUEST);
+                _isAnyRequestSuccessful = true;
+                AppCicleRequset(_requestCallback);
             }
-            else if (CALLBACK_REQUEST != null)
+            else if (_requestCallback != null)
             {
-                CALLBACK_REQUEST(!IS_ONE_SUCCESS_REQUEST ? new BaseResponse() { Code = BaseResponse.CODE_HTTP_ERROR } : new BaseResponse() { Code = BaseResponse.CODE_SUCCESS });
+                _requestCallback(!_isAnyRequestSuccessful ? new BaseResponse() { Code = BaseResponse.CODE_HTTP_ERROR } : new BaseResponse() { Code = BaseResponse.CODE_SUCCESS });
             }
     }
 

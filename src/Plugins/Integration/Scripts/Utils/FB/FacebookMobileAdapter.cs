@@ -122,10 +122,10 @@ public class FacebookMobileAdapter : BaseSocialAdapter {
             caption = post.CaptionSet[SocialNetworkType.Facebook];
         }
 
-        Uri pictureUri = string.IsNullOrEmpty(link) ? null : new Uri(link);
+        Uri linkUri = string.IsNullOrEmpty(link) ? null : new Uri(link);
         FB.FeedShare(
             string.Empty,
-            pictureUri,
+            linkUri,
             caption,
             caption,
             message,
