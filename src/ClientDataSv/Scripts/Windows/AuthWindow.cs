@@ -123,7 +123,6 @@ public class AuthWindow : WindowWithClose
 
     private void OnFailWindowClose(WindowWithClose obj)
     {
-        AuthFailWindow2 window = obj as AuthFailWindow2;
         ChangeLayout(WindowMode.Auth);
     }
 

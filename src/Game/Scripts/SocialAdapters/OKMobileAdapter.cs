@@ -124,8 +124,6 @@ public class OKMobileAdapter : BaseSocialAdapter
             appTitle = "";
         }
 
-        string key = _appKey;
-
         MediaPostAttachment attachment = new MediaPostAttachment();
         attachment.app.images[0].url = picUrl;
         attachment.app.images[0].title = appTitle;
@@ -136,7 +134,7 @@ public class OKMobileAdapter : BaseSocialAdapter
         string attach = attachment.ToJsonString();
         string returnUrl = REDIRECT;
         string sig = CalcMD5("st.attachment=" + attach +
-                             "st.return=" + returnUrl + key);
+                             "st.return=" + returnUrl + _appKey);
 
         StringBuilder sb = new StringBuilder();
         sb.Append("http://connect.ok.ru/dk?st.cmd=WidgetMediatopicPost");

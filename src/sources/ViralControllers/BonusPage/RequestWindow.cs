@@ -83,7 +83,7 @@ public class RequestWindow : BaseWindow, IShareReciever
 
     private FriendRequestNode GenerateNode(int index, SocialProfile profile)
     {
-        var instance = GameObject.Instantiate(nodePrefab) as GameObject;
+        var instance = GameObject.Instantiate(nodePrefab);
         var transform = instance.GetComponent<Transform>();
         transform.parent = contentParent;
         transform.localPosition = this.offest;

@@ -15,7 +15,7 @@ namespace SelectFriend
         {
             _data = data;
 
-            _maxCount = UnityEngine.Mathf.CeilToInt((float)_data.Count / (float)PerItemData);
+            _maxCount = UnityEngine.Mathf.CeilToInt((float)_data.Count / PerItemData);
 
             InitArea();
         }
