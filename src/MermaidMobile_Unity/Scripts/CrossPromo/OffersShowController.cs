@@ -101,7 +101,7 @@ public class OffersShowController : MonoBehaviour
                 return true;
 
             case OfferShowCallReason.AfterGame:
-                if ((DateTime.Now - _dataHolder.Data.LastShowTimeAfterGame).TotalMinutes < 60 ||
+                if ((DateTime.Now - _dataHolder.Data.LastShowTimeAfterGame).TotalMinutes < PAUSE_BETWEEN_OFFERS_AFTER_GAME ||
                     !UserDataHolder.IsLevelPassed(0, 9, LevelType.Normal))
                 {
                     return false;

@@ -86,7 +86,7 @@ public class BackgroundHelper
 
             if (STREAMING_ASSETS_MODE)
             {
-                for (var i = BACKGROUND_IN_BUILD; i < 53; i++)
+                for (var i = BACKGROUND_IN_BUILD; i < OpenedLevelData.SEASONS_COUNT; i++)
                 {
                     candidate = i;
                     candidatePath = GetBackgroundPath(i);
@@ -102,7 +102,7 @@ public class BackgroundHelper
             {
                 candidate = (seasonIndex + 1);
                 candidatePath = GetBackgroundPath(candidate);
-                if (candidate >= BACKGROUND_IN_BUILD && candidate < 53 &&
+                if (candidate >= BACKGROUND_IN_BUILD && candidate < OpenedLevelData.SEASONS_COUNT &&
                     !Caching.IsVersionCached(candidatePath, ASSET_VERSION))
                 {
                     additionalCacheIndex = candidate;

@@ -101,7 +101,7 @@ public class CrossPromo : MonoBehaviour
 
 	private IEnumerator StartPreloading()
 	{
-		string url = "http://crosspromo.example/v1?clientId=" + 130 + "&acceptedFormats=" + "mobile-popup-portrait-960" + "&targetLocale=" + LangManager.GetCurrentLanguageISO();
+		string url = promoUrl + "?clientId=" + clientId + "&acceptedFormats=" + bannerCode + "&targetLocale=" + LangManager.GetCurrentLanguageISO();
 		SocialProfile currentSocialProfile = AppController.GetInstance().SocialWorker.GetCurrentSocialProfile();
 		if (currentSocialProfile != null)
 		{
@@ -303,7 +303,7 @@ public class CrossPromo : MonoBehaviour
 		List<JsonObject.JSON> list = new List<JsonObject.JSON>();
 		for (int i = 0; i < banners.Length; i++)
 		{
-			if (banners[i].ToJSON("Format").ToString("Code") == "mobile-popup-portrait-960" && !_showedBannersToday.Contains(banners[i].ToInt("ID")))
+			if (banners[i].ToJSON("Format").ToString("Code") == bannerCode && !_showedBannersToday.Contains(banners[i].ToInt("ID")))
 			{
 				list.Add(banners[i]);
 			}
@@ -315,7 +315,7 @@ public class CrossPromo : MonoBehaviour
 	{
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		dictionary.Add("app", "crosspromo");
-		dictionary.Add("client_ads_version", "U.1.0");
+		dictionary.Add("client_ads_version", CROSSPROMO_VERSION);
 		dictionary.Add("event", event_name);
 		dictionary.Add("client_space_id", cachedClientInfo.ToString("Id"));
 		dictionary.Add("client_project", cachedClientInfo.ToString("ProjectSlug"));
