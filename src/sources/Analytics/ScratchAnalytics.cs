@@ -17,16 +17,16 @@ public static class ScratchAnalytics
     {
         var evt = new AnalyticsEvent();
 
-        string eventName = string.Empty;
+        string eventLabel = string.Empty;
         int coinsCount = 0;
         int bonusesCount = 0;
 
-        GetParametersFromReward(rewardInfo, ref eventName, ref coinsCount, ref bonusesCount);
+        GetParametersFromReward(rewardInfo, ref eventLabel, ref coinsCount, ref bonusesCount);
 
         evt.event_id = "10.79";
         evt.event_name = "scratch lottery";
         evt.event_category = "app reward";
-        evt.event_label = eventName;
+        evt.event_label = eventLabel;
         evt.event_value = rewardIndex + 1;
         evt.event_count = 1;
         evt.coin_operations = coinsCount;

@@ -244,23 +244,23 @@ public class OfferWallLoader : MonoBehaviour
 
         SplitBanners(banners, small, big);
 
-        int bigCount = Mathf.Min(small.Count, 4);
-        int mixedCount = Mathf.Min(big.Count, 3);
+        int smallCount = Mathf.Min(small.Count, 4);
+        int bigCount = Mathf.Min(big.Count, 3);
         if (big.Count > 0)
         {
             if (big.Count == 1)
             {
                 bannersToLoad.Add(big[0]);
-                AddBanners(bannersToLoad, bigCount, small);
+                AddBanners(bannersToLoad, smallCount, small);
             }
             else
             {
-                AddBanners(bannersToLoad, mixedCount, big);
+                AddBanners(bannersToLoad, bigCount, big);
             }
         }
         else
         {
-            AddBanners(bannersToLoad, bigCount, small);
+            AddBanners(bannersToLoad, smallCount, small);
         }
 
         return bannersToLoad;

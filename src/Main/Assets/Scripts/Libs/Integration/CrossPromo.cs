@@ -106,17 +106,17 @@ public class CrossPromo : MonoBehaviour
 		if (currentSocialProfile != null)
 		{
 			url = url + "&targetAge=" + currentSocialProfile.Age;
-			string str = "z";
+			string gender = "z";
 			switch (currentSocialProfile.Sex)
 			{
 			case 2:
-				str = "m";
+				gender = "m";
 				break;
 			case 1:
-				str = "f";
+				gender = "f";
 				break;
 			}
-			url = url + "&targetGender=" + str;
+			url = url + "&targetGender=" + gender;
 		}
 		WWW request = new WWW(url);
 		yield return request;
@@ -203,12 +203,12 @@ public class CrossPromo : MonoBehaviour
 				DebugLog("[CrossPromo Error]: Error loading crosspromo image");
 				yield break;
 			}
-			byte[] tex = request.texture.EncodeToJPG(85);
+			byte[] jpg = request.texture.EncodeToJPG(85);
 			try
 			{
 				using (FileStream file2 = new FileStream(bannerFullPath, FileMode.Create))
 				{
-					file2.Write(tex, 0, tex.Length);
+					file2.Write(jpg, 0, jpg.Length);
 				}
 			}
 			catch (Exception exc)
@@ -232,14 +232,14 @@ public class CrossPromo : MonoBehaviour
 		{
 			return;
 		}
-		string text = Application.persistentDataPath + "/crosspromo/";
+		string cacheFolder = Application.persistentDataPath + "/crosspromo/";
 		try
 		{
-			if (!Directory.Exists(text))
+			if (!Directory.Exists(cacheFolder))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(cacheFolder);
 			}
-			string[] files = Directory.GetFiles(text);
+			string[] files = Directory.GetFiles(cacheFolder);
 			for (int i = 0; i < files.Length; i++)
 			{
 				FileInfo fileInfo = new FileInfo(files[i]);
@@ -279,18 +279,18 @@ public class CrossPromo : MonoBehaviour
 
 	private JsonObject.JSON ChooseBanner(List<JsonObject.JSON> banners)
 	{
-		float[] array = new float[banners.Count];
-		float num = 0f;
+		float[] weights = new float[banners.Count];
+		float totalWeight = 0f;
 		for (int i = 0; i < banners.Count; i++)
 		{
-			array[i] = banners[i].ToFloat("Weight");
-			num += array[i];
+			weights[i] = banners[i].ToFloat("Weight");
+			totalWeight += weights[i];
 		}
-		float num2 = UnityEngine.Random.Range(0f, num);
-		for (int j = 0; j < array.Length; j++)
+		float randomWeight = UnityEngine.Random.Range(0f, totalWeight);
+		for (int j = 0; j < weights.Length; j++)
 		{
-			num2 -= array[j];
-			if (num2 <= 0f)
+			randomWeight -= weights[j];
+			if (randomWeight <= 0f)
 			{
 				return banners[j];
 			}
@@ -374,10 +374,10 @@ public class CrossPromo : MonoBehaviour
 		_crosspromoLastDay = PlayerPrefs.GetString("CrossPromoLastDay", DateTime.Today.ToString("d"));
 		if (_crosspromoLastDay == DateTime.Today.ToString("d"))
 		{
-			string @string = PlayerPrefs.GetString("ShowedBannersToday", "{\"list\": []}");
-			JsonObject.JSON jSON = new JsonObject.JSON(@string);
-			_showedBannersToday = new List<int>(jSON.ToArray<int>("list"));
-			DebugLog("[CrossPromo]: Loaded banners today: " + jSON.serialized);
+			string savedList = PlayerPrefs.GetString("ShowedBannersToday", "{\"list\": []}");
+			JsonObject.JSON json = new JsonObject.JSON(savedList);
+			_showedBannersToday = new List<int>(json.ToArray<int>("list"));
+			DebugLog("[CrossPromo]: Loaded banners today: " + json.serialized);
 		}
 		else
 		{
@@ -391,9 +391,9 @@ public class CrossPromo : MonoBehaviour
 		PlayerPrefs.SetString("CrossPromoLastDay", DateTime.Today.ToString("d"));
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		dictionary.Add("list", _showedBannersToday);
-		JsonObject.JSON jSON = new JsonObject.JSON();
-		jSON.fields = dictionary;
-		PlayerPrefs.SetString("ShowedBannersToday", jSON.serialized);
+		JsonObject.JSON json = new JsonObject.JSON();
+		json.fields = dictionary;
+		PlayerPrefs.SetString("ShowedBannersToday", json.serialized);
 	}
 
 	private void ResetPrefs()

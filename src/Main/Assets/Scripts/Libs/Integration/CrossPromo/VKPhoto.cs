@@ -4,12 +4,12 @@ public class VKPhotoRoot
 
 	public void ReadFromJson(JsonObject.JSON jsonOject)
 	{
-		JsonObject.JSON[] array = jsonOject.ToArray<JsonObject.JSON>("response");
-		response = new VKPhoto[array.Length];
-		for (int num = 0; num < response.Length; num++)
+		JsonObject.JSON[] photos = jsonOject.ToArray<JsonObject.JSON>("response");
+		response = new VKPhoto[photos.Length];
+		for (int i = 0; i < response.Length; i++)
 		{
-			response[num] = new VKPhoto();
-			response[num].ReadFromJson(array[num]);
+			response[i] = new VKPhoto();
+			response[i].ReadFromJson(photos[i]);
 		}
 	}
 }
