@@ -214,7 +214,7 @@ public class FBAnalyticsController : MonoBehaviour
     private void OnLoginFinished(LoginResponse response)
     {
         //code 10 is success
-        if (response.Code == 10)
+        if (response.Code == BaseResponse.CODE_SUCCESS)
         {
             Instance.SendThirdPartyLogin(response.Type, ThirdPartyLoginCallReason.Login);
         }
